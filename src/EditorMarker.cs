@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class EditorMarker : MonoBehaviour {
+    public bool notFontReplacer = false;
+}
