@@ -213,10 +213,10 @@ namespace Library.Common
 					for (int r = jj; l <= r; l++, r--) {
 						switch (ttype) 
 						{
-							// Descending sends values >= pivot to the left and values < pivot to
-							// the right. Ascending below does the reverse, using the same split.
-							case eOrderType.Descending: for (; l <= jj && nn[l] < xx; l++) ; for (; r >= ii && nn[r] >= xx; r--) ; break;
-							case eOrderType.Ascending: for (; l <= jj && nn[l] >= xx; l++) ; for (; r >= ii && nn[r] < xx; r--) ; break;
+							// Ascending sends values < pivot to the left and values >= pivot to
+							// the right. Descending below does the reverse, using the same split.
+							case eOrderType.Ascending: for (; l <= jj && nn[l] < xx; l++) ; for (; r >= ii && nn[r] >= xx; r--) ; break;
+							case eOrderType.Descending: for (; l <= jj && nn[l] >= xx; l++) ; for (; r >= ii && nn[r] < xx; r--) ; break;
 						}
 						if (l > r) break;
 
@@ -417,12 +417,10 @@ namespace Library.Common
 		/// <param name="value"></param>
 		/// <param name="ip"></param>
 		/// <returns></returns>
-		public static int Modf(float value, out int ip)
+		public static float Modf(float value, out int ip)
 		{
 			ip = (int)value;
-			// The cast to int truncates, so the returned value is not the fractional part. When ip
-			// is 0 (|value| < 1) the remainder is NaN before the cast.
-			return (int)(value % ip);
+			return value - ip;
 		}
 		/// <summary>
 		/// bool any(x)

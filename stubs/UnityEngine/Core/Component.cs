@@ -1,0 +1,116 @@
+// Stand-in for Unity's Component, Behaviour and MonoBehaviour (written fresh from Unity's
+// documented behaviour): lookups through the owning GameObject, enabled state, coroutines,
+// Invoke and messages.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject m_GameObject;
+
+		public Component() { m_GameObject = Engine.s_Constructing; }
+
+		public GameObject gameObject { get { return m_GameObject; } }
+		public Transform transform { get { return m_GameObject?.transform; } }
+		internal override string GetName() { return m_GameObject != null ? m_GameObject.name : base.GetName(); }
+		internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; else base.SetName(value); }
+		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+		public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
+
+		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
+		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
+		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
+		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+		public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInChildren(includeInactive, results); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
+		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+		public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
+		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
+
+		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
+		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessageUpwards(methodName, value, options); }
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, value, options); }
+
+		internal override void DestroyNow()
+		{
+			if (m_Destroyed) return;
+			if (this is Transform) { m_GameObject.DestroyNow(); return; }
+			Engine.DestroyComponent(this, m_GameObject.activeInHierarchy);
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool m_Enabled = true;
+		internal bool m_Awoken;
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value) return;
+				m_Enabled = value;
+				if (!m_Destroyed && m_GameObject.activeInHierarchy) Engine.EnabledChanged(this, value);
+			}
+		}
+		public bool isActiveAndEnabled { get { return m_Enabled && !m_Destroyed && m_GameObject.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
+		internal bool m_Started;
+
+		public bool useGUILayout { get; set; } = true;
+		public static void print(object message) { Debug.Log(message); }
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (!isActiveAndEnabled && m_GameObject != null && !m_GameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return Engine.StartCoroutine(this, routine, null);
+		}
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var m = Engine.FindMethod(GetType(), methodName, value != null ? 1 : 0);
+			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			var routine = (IEnumerator)m.Invoke(this, value != null ? new[] { value } : null);
+			return Engine.StartCoroutine(this, routine, methodName);
+		}
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
+		public void StopCoroutine(IEnumerator routine)
+		{
+			foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_Root == routine) c.Stop();
+		}
+		public void StopCoroutine(string methodName)
+		{
+			foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) c.Stop();
+		}
+		public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop(); }
+
+		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+		public bool IsInvoking() { return Engine.IsInvoking(this, null); }
+		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+	}
+}

@@ -1,0 +1,181 @@
+// Stand-in for Unity's UnityEngine.GameObject (written fresh from Unity's documented behaviour):
+// the component list, active state, tags, AddComponent with RequireComponent, Find and messages.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal Transform m_Transform;
+		internal bool m_ActiveSelf = true;
+		internal bool m_DontDestroy;
+		internal bool m_IsAsset;
+		internal int m_Scene;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, new Type[0]) { }
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			m_Scene = SceneManager.s_ActiveHandle;
+			m_Transform = (Transform)Engine.CreateComponent(typeof(Transform), this);
+			m_Components.Add(m_Transform);
+			Engine.Register(this);
+			foreach (Type t in components) AddComponent(t);
+		}
+
+		public Transform transform { get { return m_Transform; } }
+		public GameObject gameObject { get { return this; } }
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public bool isStatic { get; set; }
+		public Scene scene { get { return new Scene(transform.root.gameObject.m_DontDestroy ? -1 : m_Scene); } }
+		public bool activeSelf { get { return m_ActiveSelf; } }
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (m_Destroyed) return false;
+				for (Transform t = m_Transform; t != null; t = t.m_Parent)
+					if (!t.gameObject.m_ActiveSelf) return false;
+				return true;
+			}
+		}
+		public bool CompareTag(string t) { return tag == t; }
+
+		public void SetActive(bool value)
+		{
+			if (m_ActiveSelf == value || m_Destroyed) return;
+			bool was = activeInHierarchy;
+			m_ActiveSelf = value;
+			if (was != activeInHierarchy) Engine.ActivationChanged(this, !was);
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type type)
+		{
+			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+					if (req != null && GetComponent(req) == null) AddComponent(req);
+			if (typeof(Transform).IsAssignableFrom(type))
+				return type.IsInstanceOfType(m_Transform) ? m_Transform : m_Transform.ReplaceWith(type);
+			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null) return null;
+			Component c = Engine.CreateComponent(type, this);
+			m_Components.Add(c);
+			Engine.ComponentAdded(c);
+			return c;
+		}
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components) if (!c.m_Destroyed && c.GetType().Name == type) return c;
+			return null;
+		}
+		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
+		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+		public Component[] GetComponents(Type type) { return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray(); }
+
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+		public Component GetComponentInChildren(Type type, bool includeInactive) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			var list = new List<Component>();
+			CollectInChildren(type, includeInactive, list);
+			return list.ToArray();
+		}
+		void CollectInChildren(Type type, bool includeInactive, List<Component> list)
+		{
+			if (!includeInactive && !activeInHierarchy) return;
+			list.AddRange(GetComponents(type));
+			foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.CollectInChildren(type, includeInactive, list);
+		}
+		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+		public Component GetComponentInParent(Type type)
+		{
+			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+			{
+				Component c = t.gameObject.GetComponent(type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			var list = new List<T>();
+			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+				if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+			return list.ToArray();
+		}
+
+		// Find looks through active objects by name, or by a path of names from a root ("A/B").
+		public static GameObject Find(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return null;
+			string path = name.TrimStart('/');
+			string[] parts = path.Split('/');
+			foreach (GameObject go in Engine.AllGameObjects())
+			{
+				if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
+				if (parts.Length == 1 && !name.StartsWith("/")) return go;
+				Transform t = go.transform;
+				bool ok = true;
+				for (int i = parts.Length - 1; i >= 0 && ok; i--, t = t.m_Parent)
+					ok = t != null && t.name == parts[i];
+				if (ok && (!name.StartsWith("/") || t == null)) return go;
+			}
+			return null;
+		}
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (Component c in m_Components.ToArray())
+				if (c is MonoBehaviour mb && !mb.m_Destroyed) received |= Engine.SendTo(mb, methodName, value, true);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			for (Transform t = m_Transform; t != null; t = t.m_Parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+		}
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+			foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, options);
+		}
+
+		internal override void DestroyNow()
+		{
+			if (m_Destroyed) return;
+			bool active = activeInHierarchy;
+			foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.DestroyNow();
+			foreach (Component c in m_Components.ToArray()) Engine.DestroyComponent(c, active);
+			m_Destroyed = true;
+			m_Transform.DetachFromParent();
+			Engine.Unregister(this);
+		}
+	}
+}

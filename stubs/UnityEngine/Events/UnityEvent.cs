@@ -1,0 +1,76 @@
+// Stand-in for Unity's UnityEngine.Events (written fresh from Unity's documented behaviour):
+// UnityAction delegates and UnityEvent with runtime listeners. Persistent (editor-set) listeners
+// live in scene data, which is not here, so their count is always 0.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		internal readonly List<Delegate> m_Calls = new List<Delegate>();
+		public int GetPersistentEventCount() { return 0; }
+		public string GetPersistentMethodName(int index) { return ""; }
+		public Object GetPersistentTarget(int index) { return null; }
+		public void RemoveAllListeners() { m_Calls.Clear(); }
+		protected void AddCall(Delegate d) { if (d != null) m_Calls.Add(d); }
+		protected void RemoveCall(Delegate d)
+		{
+			int i = m_Calls.FindLastIndex(c => c.Equals(d));
+			if (i >= 0) m_Calls.RemoveAt(i);
+		}
+		// Listeners added or removed while invoking take effect on the next Invoke; a listener's
+		// exception reaches the caller.
+		protected void InvokeAll(params object[] args)
+		{
+			foreach (Delegate d in m_Calls.ToArray())
+			{
+				try { d.DynamicInvoke(args); }
+				catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+			}
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) { AddCall(call); }
+		public void RemoveListener(UnityAction call) { RemoveCall(call); }
+		public void Invoke() { InvokeAll(); }
+	}
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { AddCall(call); }
+		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+		public void Invoke(T0 arg0) { InvokeAll(arg0); }
+	}
+	[Serializable]
+	public class UnityEvent<T0, T1> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
+		public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
+		public void Invoke(T0 arg0, T1 arg1) { InvokeAll(arg0, arg1); }
+	}
+	[Serializable]
+	public class UnityEvent<T0, T1, T2> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
+		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokeAll(arg0, arg1, arg2); }
+	}
+	[Serializable]
+	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
+		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { InvokeAll(arg0, arg1, arg2, arg3); }
+	}
+}

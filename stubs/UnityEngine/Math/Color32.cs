@@ -1,0 +1,22 @@
+// Stand-in for Unity's UnityEngine.Color32 (written fresh from Unity's documented behaviour).
+// Components are bytes in 0..255; converts to and from Color implicitly.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Color32
+	{
+		public byte r;
+		public byte g;
+		public byte b;
+		public byte a;
+
+		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+		// Each component is clamped to 0..1, then scaled and rounded.
+		public static implicit operator Color32(Color c) { return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)); }
+		static byte ToByte(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
+	}
+}

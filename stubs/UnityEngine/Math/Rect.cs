@@ -1,0 +1,23 @@
+// Stand-in for Unity's UnityEngine.Rect (written fresh from Unity's documented behaviour):
+// a position (x, y) and a size (width, height).
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Rect
+	{
+		public float x;
+		public float y;
+		public float width;
+		public float height;
+
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+
+		public float xMin { get { return x; } }
+		public float yMin { get { return y; } }
+		public float xMax { get { return x + width; } }
+		public float yMax { get { return y + height; } }
+		public Vector2 size { get { return new Vector2(width, height); } }
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for Unity's UnityEngine.RectOffset (written fresh from Unity's documented behaviour):
+// the padding of a layout group, in whole units.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public class RectOffset
+	{
+		public int left;
+		public int right;
+		public int top;
+		public int bottom;
+
+		public RectOffset() { }
+		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+	}
+}
