@@ -1,4 +1,3 @@
-using CommonUtil;
 using SQLite4Unity3d;
 using System.Collections.Generic;
 

@@ -1,5 +1,6 @@
 using Library;
 using Library.DesignPattern;
+using static Library.Common.cnxDefine;
 using VIPNetworkAPI;
 
 public static class ErrorHandleExtension {
@@ -12,7 +13,7 @@ public static class ErrorHandleExtension {
 
         // True only when a request of type T is among the failed ones; false when there is no
         // error subject.
-        return VIP.VIPNetworkHelper.AnyNetwotkError(errorHandle.reasonSubject, e => e is T);
+        return VIPNetworkHelper.AnyNetwotkError(errorHandle.reasonSubject, e => e is T);
     }
     
     /// <summary>

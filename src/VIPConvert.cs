@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using VIPNetworkAPI;
 using NovelEngine;
-using LitJson;
 
 
 public static class VIPConvert

@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 using System.Linq;
 using System.Collections.Generic; 
 using Library.DesignPattern.cSubjectData;
-using Library.Common.cnxDefine;
+using static Library.Common.cnxDefine;
 
 using VIPNetworkAPI;
 
@@ -248,7 +248,7 @@ public static class VIPNetworkHelper {
 	return info;
   }
 
-  public static T GetAPI<T>(List<APIObject> objs) where T : class, APIObject {
+  public static T GetAPI<T>(this List<APIObject> objs) where T : class, APIObject {
 	return objs.Find(n => n is T) as T;
   }
 
@@ -257,7 +257,7 @@ public static class VIPNetworkHelper {
   /// itemは複数指定してもいいが、
   /// リクエストしそうな組を列挙して呼び出し元毎に指定した方がリークが多発して強そう
   /// </summary>
-  public static void EachConnectFinishSubject(cMonoBehaviourEx subject, string requestName, Action<List<APIObject>, bool> block) {
+  public static void EachConnectFinishSubject(this cMonoBehaviourEx subject, string requestName, Action<List<APIObject>, bool> block) {
 	Utils.EachSubject<cVIPServerConnectManager>(subject, (data) => {
 		if (data.Command == eSendType.ConnectFinished) {
 		  var eConnectType = (cVIPServerConnectManager.eConnectType)(int)data[2];
@@ -276,7 +276,7 @@ public static class VIPNetworkHelper {
 		} 
 	});
   }
-  public static void EachConnectFinishSubject(cMonoBehaviourEx subject, Action<List<APIObject>> block) {
+  public static void EachConnectFinishSubject(this cMonoBehaviourEx subject, Action<List<APIObject>> block) {
 	EachConnectFinishSubject(subject, null, (responses, withError) => {
 		block(responses);
 	});

@@ -1,11 +1,12 @@
 using Library;
 using Library.Common;
+using static Library.Common.cnxDefine;
 using Library.DesignPattern;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using VIP;
+using static VIP;
 using VIPNetworkAPI;
 using Debug = UnityEngine.Debug;
 
@@ -41,7 +42,7 @@ public abstract class VIPSceneBase : cScene
         this.ReadyToStart();
         // Runs after ReadyToStart, so a subclass has finished its own setup before the queued
         // actions for this scene fire.
-        this.cSystem.VIPSystemMgr.RunActionOnStartScene(cSystem.SceneCtrl.NextSceneName);
+        cSystem.VIPSystemMgr.RunActionOnStartScene(cSystem.SceneCtrl.NextSceneName);
     }
 
     protected virtual void ReadyToStart()
@@ -109,7 +110,7 @@ public abstract class VIPSceneBase : cScene
         Utils.UseMessage(popup, "popup_unknown_error_body");
         Utils.UsePositiveButton(popup, "button_ok", () =>
         {
-            this.cSystem.VIPServerMgr.ClearRequest();
+            cSystem.VIPServerMgr.ClearRequest();
             this.ErrorToTitle();
         });
         popup.Open();
@@ -121,7 +122,7 @@ public abstract class VIPSceneBase : cScene
     /// </summary>
     public void StartPurchase(string productId)
     {
-        if (this.cSystem.VIPGameMgr.GetCoreMaster().IAPDisabled)
+        if (cSystem.VIPGameMgr.GetCoreMaster().IAPDisabled)
         {
             Utils.ShowErrorMessage("IAP Disabled");
             return;
@@ -129,7 +130,7 @@ public abstract class VIPSceneBase : cScene
 
         // A pending receipt is resent instead of buying again, so a paid item is not lost when an
         // earlier send failed.
-        if (this.cSystem.PrefMgr.ReceiptData.HasReceipt())
+        if (cSystem.PrefMgr.ReceiptData.HasReceipt())
         {
             Utils.CreateMessageDialogWithLocalize(this, "popup_purchase_caption",
                     "popup_purchase_has_receipt_body", "button_ok", this.SendReceipt)
@@ -139,7 +140,7 @@ public abstract class VIPSceneBase : cScene
 
         // Blocks touches until a purchase callback or the IAP response releases the same level.
         VisibleConnectWithTouchNG(IAPBlockLevel);
-        this.cSystem.PurchaseMgr.Purchase(this, productId, string.Empty);
+        cSystem.PurchaseMgr.Purchase(this, productId, string.Empty);
     }
 
     public virtual void OnWillTabChange(System.Action onOk)
@@ -157,7 +158,7 @@ public abstract class VIPSceneBase : cScene
         {
             // Failures of purchase, variable-update or end-of-scenario requests always force a
             // return to title, because local and server state may now disagree.
-            var isCriticalError = VIP.VIPNetworkHelper.AnyNetwotkError(errorHandle.reasonSubject,
+            var isCriticalError = VIPNetworkHelper.AnyNetwotkError(errorHandle.reasonSubject,
                 n => n is Iap || n is ResUpdateVariables || n is EndOfScenario);
             if (isCriticalError)
             {
@@ -247,7 +248,7 @@ public abstract class VIPSceneBase : cScene
         UnityEngine.Events.UnityAction finishAction)
     {
         VIPNetworkAPI.ResCheckVersion checkVersion =
-            VIP.VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResCheckVersion>(responses);
+            VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResCheckVersion>(responses);
         // Responses without a version check just continue.
         if (checkVersion == null)
         {
@@ -259,7 +260,7 @@ public abstract class VIPSceneBase : cScene
             return;
         }
 
-        var appVersion = VIP.VIPNetworkHelper.GetAppVersionValue(100, 3);
+        var appVersion = VIPNetworkHelper.GetAppVersionValue(100, 3);
         // An app below the required version must update; the store button also leaves to title so
         // the game stays blocked on return.
         if (appVersion < checkVersion.requiredAppVersion)
@@ -276,7 +277,7 @@ public abstract class VIPSceneBase : cScene
             Utils.UsePositiveButton(popup, "button_store",
                 () =>
                 {
-                    this.cSystem.VIPServerMgr.ClearRequest();
+                    cSystem.VIPServerMgr.ClearRequest();
                     this.ErrorToTitle();
                     // Update
                     Application.OpenURL(VIP.GetStoreUrl());
@@ -288,7 +289,7 @@ public abstract class VIPSceneBase : cScene
             // Callers that pass ignoreResource skip the newer-resource check.
             if (!ignoreResource)
             {
-                var resourceVersion = this.cSystem.VIPGameMgr.GetCoreMaster().ResourceVersion;
+                var resourceVersion = cSystem.VIPGameMgr.GetCoreMaster().ResourceVersion;
                 // Newer resources send the player back to title instead of continuing with stale
                 // data.
                 if (resourceVersion < checkVersion.lastestResourceVersion)
@@ -298,7 +299,7 @@ public abstract class VIPSceneBase : cScene
                     Utils.UseMessage(popup, "popup_newresource_body");
                     Utils.UsePositiveButton(popup, "button_title", () =>
                     {
-                        this.cSystem.VIPServerMgr.ClearRequest();
+                        cSystem.VIPServerMgr.ClearRequest();
                         this.ErrorToTitle();
                     });
                     popup.Open();
@@ -307,7 +308,7 @@ public abstract class VIPSceneBase : cScene
                 }
             }
 
-            var beforeVersion = this.cSystem.VIPSystemMgr.lastestCheckVersion;
+            var beforeVersion = cSystem.VIPSystemMgr.lastestCheckVersion;
             if (appVersion < checkVersion.lastestAppVersion)
             {
                 // The optional-update notice appears once per newer latest version, tracked
@@ -315,7 +316,7 @@ public abstract class VIPSceneBase : cScene
                 if (beforeVersion == null || beforeVersion.lastestAppVersion < checkVersion.lastestAppVersion)
                 {
                     // 最新バージョンは一回だけ出す
-                    this.cSystem.VIPSystemMgr.lastestCheckVersion = checkVersion;
+                    cSystem.VIPSystemMgr.lastestCheckVersion = checkVersion;
 
                     string message = checkVersion.message;
                     if (string.IsNullOrEmpty(message))
@@ -363,7 +364,7 @@ public abstract class VIPSceneBase : cScene
             ResGetGameData gameData = VIPNetworkHelper.GetAPI<ResGetGameData>(responses);
             if (gameData != null)
             {
-                this.cSystem.VIPGameMgr.SetGameData(gameData);
+                cSystem.VIPGameMgr.SetGameData(gameData);
             }
 
             var resIap = VIPNetworkHelper.GetAPI<ResIap>(responses);
@@ -373,7 +374,7 @@ public abstract class VIPSceneBase : cScene
             }
         });
 
-        Utils.EachSubject<VIP.cPurchaseManager>(subject, this.ApplyPurchaseManager);
+        Utils.EachSubject<cPurchaseManager>(subject, this.ApplyPurchaseManager);
         return base.Notify(subject);
     }
 
@@ -381,7 +382,7 @@ public abstract class VIPSceneBase : cScene
     /// Maps purchase-manager events to receipt storage and UI. Each receipt change is saved before
     /// SendReceipt, so a crash between the two still leaves the receipt to resend.
     /// </summary>
-    private void ApplyPurchaseManager(cSubjectData.cData data)
+    private void ApplyPurchaseManager(Library.DesignPattern.cSubjectData.cData data)
     {
         switch (data.Command)
         {
@@ -404,7 +405,7 @@ public abstract class VIPSceneBase : cScene
                 // An owned but unconsumed item is consumed first; the consume callbacks then
                 // continue the flow.
                 var productId = data[0] as string;
-                this.cSystem.PurchaseMgr.ConsumePurchase(this, productId);
+                cSystem.PurchaseMgr.ConsumePurchase(this, productId);
                 break;
             case eSendType.PurchaseItemNotOwned:
                 // A product the store no longer holds counts as consumed locally, so its stored
@@ -497,7 +498,7 @@ public abstract class VIPSceneBase : cScene
                 Utils.UseNegativeButton(pendingPopup, "button_title",
                     delegate
                     {
-                        this.cSystem.VIPServerMgr.ClearRequest();
+                        cSystem.VIPServerMgr.ClearRequest();
                         this.ErrorToTitle();
                     });
                 pendingPopup.Open();
@@ -528,7 +529,7 @@ public abstract class VIPSceneBase : cScene
             return;   
         }
         
-        var receiptData = this.cSystem.PrefMgr.ReceiptData.GetFirst();
+        var receiptData = cSystem.PrefMgr.ReceiptData.GetFirst();
         if (receiptData != null)
         {
             if (receiptData.consumed)
@@ -547,7 +548,7 @@ public abstract class VIPSceneBase : cScene
             }
             else
             {
-                this.cSystem.PurchaseMgr.ConsumePurchase(this, receiptData.productId);
+                cSystem.PurchaseMgr.ConsumePurchase(this, receiptData.productId);
             }
         }
         else

@@ -84,7 +84,7 @@ public class cADVPlayerResourceLoader : cMonoBehaviourEx, iADVResourceLoader
         var key  = Path.GetFileName(dat.localPath);
         // Clips already registered with AudioMgr are reused by file-name key, so a repeat request
         // skips loading.
-        if (cSystem.AudioMgr.IsContains(key))
+        if (cSystem.AudioMgr.IsRegister(key))
         {
             callback(key);
             return;

@@ -4,7 +4,6 @@ using UnityEngine.Audio;
 using UnityEngine.Events;
 using System.IO;
 using System.Collections.Generic;
-using AssetBundles;
 using System;
 using Library.Common;
 

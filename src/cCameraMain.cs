@@ -2,7 +2,6 @@ using UnityEngine;
 using Library.Common;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Jewelry.Layout;
 
 [AddComponentMenu("Scripts/Behaviour/Object/Camera/CameraMain")]
 public sealed class cCameraMain : cCamera , IPointerDownHandler, IPointerClickHandler {

@@ -462,7 +462,7 @@ public sealed class cCameraManager : Library.DesignPattern.cFlyweight<GameObject
             if (obj == m_pAxis)
                 continue;
 
-            cSystem.PrefabFty.DestroyImmediate(obj);
+            cSystem.PrefabFty.DestroyImmediate<Transform>(obj);
         }
 
         m_vTempPosition = Vector3.zero;

@@ -35,7 +35,7 @@ public class cContactPopupNew : cMonoBehaviourEx
 	{
 		inputField.SafeSetActivate(s);
 		GetComponent<LayoutElement>().preferredHeight = s ? OpenHeight : CloseHeight;
-		openButton.SetState(s);
+		openButton.SetState(s, false);
 	}
 
 	public void OnSubmit()

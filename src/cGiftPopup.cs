@@ -94,7 +94,7 @@ public class cGiftPopup : cMonoBehaviourEx, cPopupCustom.IOnOpenPopup
 				continue;
 			}
 			switch (gift.type) {
-			case (int)ServerDefinitions.Gift.Type.Loveletter: {
+			case VIPNetworkAPI.GiftType.FreeLov: {
 				var addCount = gift.count;
 				// Letters are capped at 999999999 in total; a gift that would exceed it is skipped
 				// and flagged.
@@ -107,7 +107,7 @@ public class cGiftPopup : cMonoBehaviourEx, cPopupCustom.IOnOpenPopup
 				}
 				break;
 			}
-			case (int)ServerDefinitions.Gift.Type.Item: {
+			case VIPNetworkAPI.GiftType.Item: {
 				var itemId = gift.itemId;
 				// A count under 1 still counts as one item against the cap of 99.
 				var addCount = Mathf.Max(gift.count, 1);

@@ -19,11 +19,11 @@ public class cGiftPopupItem : cMonoBehaviourEx
 		limitDateText.SetMessage(ToLimitString(gift.limitDate), true);
 		subjectText.SetMessage(gift.text, true);
 		switch (gift.type) {
-		case (int)ServerDefinitions.Gift.Type.Loveletter:
+		case VIPNetworkAPI.GiftType.FreeLov:
 			iconImage.sprite = iconHeart;
 			contentText.SetMessage(Localize.S("gift_lov_format", gift.count), true);
 			break;
-		case (int)ServerDefinitions.Gift.Type.Item:
+		case VIPNetworkAPI.GiftType.Item:
 			var itemMaster = cSystem.VIPGameMgr.GetItemData(gift.itemId);
 			if (itemMaster != null) {
 				iconImage.sprite = VIP.GetSprite(cSystem.ObjPoolMgr, ResourcePath.Create(itemMaster.IconPath));

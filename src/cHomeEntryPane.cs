@@ -94,7 +94,7 @@ public class cHomeEntryPane : cMonoBehaviourEx
     string GetMessage(StoredMessage message)
     {
         // In-date messages show a fixed notice in place of their body.
-        if (message.mode == (int)VIP.VIPMessageMode.InDate)
+        if (message.mode == VIPNetworkAPI.MessageMode.Date)
         {
             var charData = cSystem.VIPGameMgr.GetCharacterData(this.charId);
             return Localize.S("in_date_message_format", charData.Name);
@@ -160,7 +160,7 @@ public class cHomeEntryPane : cMonoBehaviourEx
     static void SetMessageStype(StoredMessage message, cText component)
     {
         Color color = Color.black;
-        if (message.mode == (int)VIP.VIPMessageMode.InDate)
+        if (message.mode == VIPNetworkAPI.MessageMode.Date)
         {
             // Pink for in-date messages, gray for the player's own, black otherwise.
             color = new Color(1f, 0.627451f, 0.7058824f);

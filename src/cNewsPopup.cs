@@ -32,9 +32,9 @@ public class cNewsPopup : cMonoBehaviourEx, cPopupCustom.IOnOpenPopup {
 		// Offset is the count already shown, so each request pages in the next ten.
 		req.offset = newsIds.Count;
 		req.platform = VIPNetworkHelper.GetPlatform();
-		req.types.Add((int)cSystem.DefineData.NewsType.FromSystem);
+		req.types.Add(VIPNetworkAPI.NewsType.Public);
 		if(cSystem.VIPServerMgr.HasSessionId()) {
-			req.types.Add((int)cSystem.DefineData.NewsType.FromPersonal);
+			req.types.Add(VIPNetworkAPI.NewsType.Private);
 		}
 		cSystem.VIPServerMgr.Post(this, req);
 	}

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Library.DesignPattern;
 using UTNotifications;
-using VIP;
+using static VIP;
 
 /// <summary>
 /// Singleton that wires UTNotifications events to the active scene and keeps the push registration
@@ -92,7 +92,7 @@ public class cNotificationManager : cSingleton<cNotificationManager> {
     /// </summary>
     public string GetDeviceToken() {
         string deviceToken = null;
-        string platform = VIP.VIPNetworkHelper.GetPlatform();
+        string platform = VIPNetworkHelper.GetPlatform();
         if (platform != null) {
             switch (platform) {
                 case "ios":

@@ -113,8 +113,8 @@ public class cNovelSpriteController : cMonoBehaviourEx
 
 	public void RemoveCharacter(ADV.StandPosition position)
 	{
-		// Normal acts as "all positions" here and removes every character.
-		if (position == ADV.StandPosition.Normal) {
+		// All removes every character.
+		if (position == ADV.StandPosition.All) {
 			ReverseEachSprite(n => {
 				if (n.type == cNovelSprite.Type.Character) {
 					n.Bye();

@@ -494,7 +494,7 @@ public class cObjectPoolManager : cSingleton<cObjectPoolManager> {
 
         // Each entry is a new component on the pool's own object, so its lifetime follows Release
         // rather than any scene.
-        cObjectPoolData poolData = this._pInfo.GameObject.AddComponent< cObjectPoolData >();
+        cObjectPoolData poolData = this.m_pInfo.GameObject.AddComponent< cObjectPoolData >();
         poolData.Initialize( this, assetBundle, asset, interruptLoad, argument, type, load_multi_sprite );
 
         poolData.Set( cObjectPoolData.eEvntType.LoadComplete, loadComplete );
@@ -639,7 +639,7 @@ public class cObjectPoolManager : cSingleton<cObjectPoolManager> {
             }
         }
 
-        cObjectPoolData poolData = this._pInfo.GameObject.AddComponent< cObjectPoolData >();
+        cObjectPoolData poolData = this.m_pInfo.GameObject.AddComponent< cObjectPoolData >();
 
         // Stored before Initialize and SetLoadData, so events raised during loading can already
         // find this entry in the pool.

@@ -1,6 +1,6 @@
 using System;
 using Library;
-using VIP;
+using static VIP;
 
 /// <summary>
 /// Local data migration run after resources load.

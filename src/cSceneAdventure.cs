@@ -3,7 +3,7 @@ using UnityEngine;
 using Library.DesignPattern;
 using Library;
 using UnityEngine.UI;
-using VIP;
+using static VIP;
 
 /// <summary>
 /// Plays the current adventure script and reports the result to the server when it ends.

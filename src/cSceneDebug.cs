@@ -1,7 +1,7 @@
 using Library;
 using UnityEngine;
 using UnityEngine.UI;
-using VIP;
+using static VIP;
 using VIPNetworkAPI;
 
 public class cSceneDebug : VIPSceneBase
@@ -47,10 +47,10 @@ public class cSceneDebug : VIPSceneBase
         // Wipes preferences and the database, then reinitializes game data before reloading title.
         this.ShowConfirmDialog("全てのデータをリセットします。よろしいですか？", () =>
         {
-            this.cSystem.PrefMgr.ResetAllPreferenceFile();
+            cSystem.PrefMgr.ResetAllPreferenceFile();
             DatabaseService.DeleteDatabaseFile();
-            this.cSystem.VIPGameMgr.Initialize();
-            Utils.FastLoadScene(this.cSystem.SceneCtrl, "Title");
+            cSystem.VIPGameMgr.Initialize();
+            Utils.FastLoadScene(cSystem.SceneCtrl, "Title");
         });
     }
 
@@ -69,7 +69,7 @@ public class cSceneDebug : VIPSceneBase
             setLOV.freeLov = 10000;
             GetGameData getGameData = new GetGameData();
             getGameData.requests.Add("lov");
-            this.cSystem.VIPServerMgr.Post(this, VIPNetworkHelper.APIs(setLOV, getGameData),
+            cSystem.VIPServerMgr.Post(this, VIPNetworkHelper.APIs(setLOV, getGameData),
                 cVIPServerConnectManager.AutoIndicator.Full);
         });
     }
@@ -84,7 +84,7 @@ public class cSceneDebug : VIPSceneBase
             var updateVariables = VIPNetworkHelper.CreateUpdateVariables();
             if (updateVariables != null)
             {
-                this.cSystem.VIPServerMgr.Post(this, updateVariables, cVIPServerConnectManager.AutoIndicator.Full);
+                cSystem.VIPServerMgr.Post(this, updateVariables, cVIPServerConnectManager.AutoIndicator.Full);
             }
         });
     }
@@ -98,7 +98,7 @@ public class cSceneDebug : VIPSceneBase
             var updateVariables = VIPNetworkHelper.CreateUpdateVariables();
             if (updateVariables != null)
             {
-                this.cSystem.VIPServerMgr.Post(this, updateVariables, cVIPServerConnectManager.AutoIndicator.Full);
+                cSystem.VIPServerMgr.Post(this, updateVariables, cVIPServerConnectManager.AutoIndicator.Full);
             }
         });
     }
@@ -106,12 +106,12 @@ public class cSceneDebug : VIPSceneBase
     public void OnRunTestScript()
     {
         CommonResource.PlayClick();
-        var setting = new VIP.cVIPSystemManager.AdventureSetting("adv:adv_sample2");
+        var setting = new cVIPSystemManager.AdventureSetting("adv:adv_sample2");
         setting.enableExitButton = true;
         // Test runs skip end-of-scenario reporting and return to the Debug scene.
         setting.skipEndOfScenario = true;
         setting.nextScene = "Debug";
-        this.cSystem.VIPSystemMgr.StartAdventure(setting);
+        cSystem.VIPSystemMgr.StartAdventure(setting);
     }
 
     private void ShowConfirmDialog(string message, System.Action block)

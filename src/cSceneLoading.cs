@@ -9,8 +9,7 @@ using System
 
 using System.Linq;
 using System.Collections.Generic;
-using VIP;
-using FormulaBase;
+using static VIP;
 
 /// <summary>
 /// ロードシーン.

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Library.Common.NX;
-using Library.Common.NXUI;
 using System.Collections.Generic;
 
 /// <summary>

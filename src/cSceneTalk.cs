@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using VIP;
+using static VIP;
 
 /// <summary>
 /// トークを管理するシーン
@@ -107,7 +107,7 @@ public class cSceneTalk : VIPSceneBase
 
 		// Forces the uninvited layout first; the view is switched off again below because the
 		// toggle cannot be relied on here.
-		OnDateStateChanged((int)VIP.DateInfo.State.UnInvited);
+		OnDateStateChanged(VIPNetworkAPI.DateState.NoDate);
 		this.normalTalkView.SafeSetActivate(false);  // gamehook準備でOnが入ってるので、toggleにできない
 
 		normalTalkView.Init();
@@ -151,12 +151,12 @@ public class cSceneTalk : VIPSceneBase
 		VIP.DateInfo dateInfo = cSystem.VIPGameMgr.GetDateInfo();
 		// Only the uninvited and requesting states have a popup; any other state is logged and
 		// ignored.
-		switch ((VIP.DateInfo.State)dateInfo.state)
+		switch (dateInfo.state)
 		{
-			case VIP.DateInfo.State.UnInvited:
+			case VIPNetworkAPI.DateState.NoDate:
 				this.agent.OpenRequestDatePopup();
 				break;
-			case VIP.DateInfo.State.Requesting:
+			case VIPNetworkAPI.DateState.Requested:
 				this.agent.OpenCancelDatePopup();
 				break;
 			default:
@@ -221,7 +221,7 @@ public class cSceneTalk : VIPSceneBase
 		cTalkSerialNetwork sn = this.GetComponent<cTalkSerialNetwork>();
 		yield return new WaitWhile(() => sn.HasItem());
 
-		Utils.FastLoadScene(cSystem.SceneCtrl, cADVController.Scene.Home.ToString());
+		Utils.FastLoadScene(cSystem.SceneCtrl, cSceneName.Home);
 	}
 
 	/// <summary>
@@ -500,7 +500,7 @@ public class cSceneTalk : VIPSceneBase
 			{
 				errorHandle.useTransition = true;
 				errorHandle.transitionButtonCaption = "button_home";
-				errorHandle.transitionName = cADVController.LabelName.BACK.ToString();
+				errorHandle.transitionName = "BACK";
 			}
 
 
@@ -509,7 +509,7 @@ public class cSceneTalk : VIPSceneBase
 			{
 				errorHandle.useTransition = true;
 				errorHandle.transitionButtonCaption = "button_home";
-				errorHandle.transitionName = cADVController.LabelName.BACK.ToString();
+				errorHandle.transitionName = "BACK";
 			}
 		}
 
@@ -606,9 +606,9 @@ public class cSceneTalk : VIPSceneBase
 	{
 		VIPNetworkAPI.GetGameData request = new VIPNetworkAPI.GetGameData();
 		request.requests.Add("talkList");
-		// The talkList request runs with no indicator and may use the cache; the next periodic
-		// fetch is pushed back a full interval.
-		cSystem.VIPServerMgr.Post(this, request, cVIPServerConnectManager.AutoIndicator.None, unauthorize: true, useCache: true);
+		// The talkList request runs with no indicator and ignores errors (the next periodic fetch
+		// tries again); the next fetch is pushed back a full interval.
+		cSystem.VIPServerMgr.Post(this, request, cVIPServerConnectManager.AutoIndicator.None, notifyPermission: true, ignoreError: true);
 
 		this.nextFetchTalkHeadTime = Time.realtimeSinceStartup + FetchTalkHeadIntervalSecond;
 	}

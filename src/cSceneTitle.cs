@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using VIP;
+using static VIP;
 
 /// <summary>
 /// タイトルの処理を行う
@@ -66,7 +66,7 @@ public class cSceneTitle : VIPSceneBase
 
 	public void OnChangeNextScene()
 	{
-		Utils.FastLoadScene(cSystem.SceneCtrl, cADVController.Scene.Loading.ToString());
+		Utils.FastLoadScene(cSystem.SceneCtrl, cSceneName.Loading);
 	}
 
 	public void OpenTransfer()

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Library.Common;
-using VIP;
+using static VIP;
 
 /// <summary>
 /// 次の場面への遷移を担当する。

@@ -229,7 +229,7 @@ public class cTalkAgent : cMonoBehaviourEx
 		// lov状態保存をオブザーブ
 		((VIPSceneBase)cSystem.SceneCtrl.Scene).AttachGameUpdatedObserver("lov", reason =>
 		{
-			if (reason == VIP.GameUpdatedReason.lov)
+			if (reason == VIP.GameUpdatedReason.GameData)
 			{
 				// An outside LOV save takes a fresh token as the sync point, so socket responses
 				// to sends issued before it can no longer overwrite the newer LOV.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ADV;
+using static ADV;
 using VIPNetworkAPI;
 
 [DisallowMultipleComponent]

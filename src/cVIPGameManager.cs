@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Library.DesignPattern;
 using NovelEngine;
-using VIP;
+using static VIP;
 
 /// <summary>
 /// Singleton holding master data and the player's game state, and telling the active scene when
@@ -157,7 +157,7 @@ public class cVIPGameManager : cSingleton<cVIPGameManager> {
 
             VarEntry scriptVariable = this.GetScriptVariable(episode.OpenVarName);
             switch (scriptVariable.Type) {
-                case VarType.Int:
+                case VarEntry.VarType.Integer:
                     return scriptVariable.IntValue >= episode.OpenVarValue;
             }
 

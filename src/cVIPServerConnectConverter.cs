@@ -53,7 +53,7 @@ public static class cVIPServerConnectConverter {
 						n.AppendLine( VIPNetworkHelper.Dump( source ) );
 					}
 				),
-				showLog: true
+				separateByDate: true
 			);
 
 			ParseError( source, ref error );

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using Library.Common;
-using Library.Helper;
 using Library.DesignPattern;
 using CielaSpike;
 
@@ -580,7 +579,7 @@ public class cVIPServerConnectManager : cSingleton<cVIPServerConnectManager>
 
 		#region AttachMethods
 
-	private void HandleConnectNotify(cMonoBehaviourEx subject, System.Action<cSendInfo, cSubjectData.cData> block)
+	private void HandleConnectNotify(cMonoBehaviourEx subject, System.Action<cSendInfo, Library.DesignPattern.cSubjectData.cData> block)
 	{
 		// Observers are cleared on every notice, so a later SendSubject only reaches what this
 		// notice attaches.

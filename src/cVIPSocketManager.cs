@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using CommonUtil;
 using Library.DesignPattern;
 
 using SocketIO;

@@ -5,7 +5,7 @@ using Serialize;
 using UnityEngine;
 using Xunit;
 
-// Job 27: the pure library code (MersenneTwister, cMath, cBitConverterEx, ProgressValue, TableBase).
+// Job 27: the pure library code (MersenneTwister, cMath, cBitConverterEx, ProgressValue, Tween, TableBase).
 public class LibraryTests
 {
 	[Fact]
@@ -93,6 +93,21 @@ public class LibraryTests
 		p.Finish();
 		Assert.Equal(1f, p.proportion);
 		Assert.Equal(new[] { 0.1f, 0.2f, 0.3f, 0.4f, 0.4f, 0.7f, 0.7f, 1f }, seen.ConvertAll(v => (float)System.Math.Round(v, 4)));
+	}
+
+	[Fact]
+	public void TweenEasingsRunFromStartToEnd()
+	{
+		Assert.Equal(5f, Tween.Liner(0.5f, 0, 10), 4);
+		Assert.Equal(2.5f, Tween.EaseInQuad(0.5f, 0, 10), 4);
+		Assert.Equal(7.5f, Tween.EaseOutQuad(0.5f, 0, 10), 4);
+		Assert.Equal(1.25f, Tween.EaseInOutQuad(0.25f, 0, 10), 4);
+		Assert.Equal(8.75f, Tween.EaseInOutQuad(0.75f, 0, 10), 4);
+		foreach (Tween.Easing ease in new Tween.Easing[] { Tween.Liner, Tween.EaseInQuad, Tween.EaseOutQuad, Tween.EaseInOutQuad })
+		{
+			Assert.Equal(2f, ease(0f, 2, 6), 4);
+			Assert.Equal(6f, ease(1f, 2, 6), 4);
+		}
 	}
 
 	class Pair : KeyAndValue<string, int> { }

@@ -119,7 +119,7 @@ namespace UnityEngine
 				var c = (Component)Activator.CreateInstance(type, true);
 				c.m_GameObject = go;
 				Serialization.InitSerializedFields(c);
-				if (c is Behaviour) s_Behaviours.Add(c);
+				if (c is Behaviour && !go.m_IsAsset) s_Behaviours.Add(c);
 				return c;
 			}
 			catch (TargetInvocationException e) { throw e.InnerException; }
