@@ -238,9 +238,8 @@ public sealed class cPreferenceManager : Library.DesignPattern.cSingleton<cPrefe
 	{
 		if (File.Exists(path))
 		{
-			// Appends a timestamp suffix to the file name; the hh pattern is a 12-hour clock, so
-			// names can repeat within a day and Move then throws.
-			File.Move(path, path + DateTime.Now.ToString(".yyyyMMddhhmmss"));
+			// Appends a timestamp suffix (24-hour clock) to the file name.
+			File.Move(path, path + DateTime.Now.ToString(".yyyyMMddHHmmss"));
 		}
 	}
 

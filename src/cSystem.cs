@@ -390,9 +390,10 @@ public class cSystem : cMonoBehaviourEx
 		// MathRand初期化
 		CheckAndCreateRandomPtr();
 
-		// Both ends are inclusive. GetRand_N(n) is passed the range size: min 1 and max 6 gives n
-		// = 6.
-		return m_pRandMT.GetRand_N(max - min + 1) + min;
+		// Both ends are inclusive. The draw is scaled onto the range size, counted in 64 bits so
+		// the whole int range fits: min 1 and max 6 gives 6 values.
+		long range = (long)max - min + 1;
+		return (int)((long)(m_pRandMT.GetRand_uint32() * (range / 4294967296.0)) + min);
 	}
 
 	/// <summary>

@@ -62,7 +62,8 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
+					// Only a concrete component can be added; an interface is just required to be there.
+					if (req != null && !req.IsAbstract && typeof(Component).IsAssignableFrom(req) && GetComponent(req) == null) AddComponent(req);
 			if (typeof(Transform).IsAssignableFrom(type))
 				return type.IsInstanceOfType(m_Transform) ? m_Transform : m_Transform.ReplaceWith(type);
 			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null) return null;

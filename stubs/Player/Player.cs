@@ -1,0 +1,150 @@
+// Stand-in for Unity's player: it builds the scenes the game loads (only each scene's root object,
+// "Scene" + name with its cScene class and the PlayMaker FSM its graph would run on, since scene
+// data is not here), runs frames at about 60 a second and prints the log. Typed commands stand in
+// for what a person and the scene data would do:
+//   call <object path> <method> [argument]   a click, or the call a PlayMaker graph would make
+//   text <object path> <text>                 an InputField's text
+//   toggle <object path> on|off               a Toggle
+//   state <object path> <state>               the active state of the object's FSM
+//   child <object path> <field> [type]        a blank child wired to a serialized field
+//   frames <n> / wait <seconds>               let time pass
+//   quit
+// An object path is a root's name, then child names: "SceneTitle/popup".
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Player
+{
+	const string FirstScene = "Caution";
+	static readonly BlockingCollection<string> s_Commands = new BlockingCollection<string>();
+
+	public static int Main(string[] args)
+	{
+		SceneManager.sceneBuilder = BuildScene;
+		var reader = new Thread(() =>
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null) s_Commands.Add(line);
+			s_Commands.Add("quit");
+		}) { IsBackground = true };
+		reader.Start();
+
+		SceneManager.LoadScene(FirstScene);
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		long frame = 0;
+		int waitFrames = 0;
+		while (!Application.isQuitting)
+		{
+			if (waitFrames == 0 && s_Commands.TryTake(out string command))
+			{
+				Console.WriteLine("> " + command);
+				try { waitFrames = Run(command.Trim()); }
+				catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }
+				continue;
+			}
+			if (waitFrames > 0) waitFrames--;
+			Engine.Frame();
+			frame++;
+			// About 60 frames a second, as the game's target frame rate asks of a phone.
+			int ahead = (int)(frame * 1000 / 60 - clock.ElapsedMilliseconds);
+			if (ahead > 0) Thread.Sleep(ahead);
+		}
+		return 0;
+	}
+
+	// The scene's root object, as the scene data would create it.
+	static void BuildScene(string name)
+	{
+		Type type = typeof(cScene).Assembly.GetType("cScene" + name);
+		if (type == null) { Debug.LogError("No scene class for " + name); return; }
+		var root = new GameObject("Scene" + name);
+		root.AddComponent<PlayMakerFSM>();
+		root.AddComponent(type);
+		Debug.Log("[Player] scene " + name + " opened");
+	}
+
+	// Runs one command; returns the frames to let pass before the next one.
+	static int Run(string command)
+	{
+		string[] parts = command.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0) return 0;
+		switch (parts[0])
+		{
+			case "quit": Application.Quit(); return 0;
+			case "frames": return int.Parse(parts[1]);
+			case "wait": return (int)(float.Parse(parts[1], CultureInfo.InvariantCulture) * 60);
+			case "call": Call(Find(parts[1]), parts[2], parts.Length > 3 ? parts[3] : null); return 1;
+			case "text": Find(parts[1]).GetComponent<InputField>().text = command.Split(new[] { ' ' }, 3)[2]; return 1;
+			case "toggle": Find(parts[1]).GetComponent<Toggle>().isOn = parts[2] == "on"; return 1;
+			case "state": Find(parts[1]).GetComponent<PlayMakerFSM>().SetState(parts[2]); return 1;
+			case "child": Wire(Find(parts[1]), parts[2], parts.Length > 3 ? parts[3] : null); return 1;
+		}
+		throw new ArgumentException("unknown command " + parts[0]);
+	}
+
+	static GameObject Find(string path)
+	{
+		string[] names = path.Split('/');
+		GameObject root = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).FirstOrDefault(g => g.name == names[0]);
+		Transform found = root == null ? null : names.Length == 1 ? root.transform : root.transform.Find(string.Join("/", names.Skip(1)));
+		if (found == null) throw new ArgumentException("no object " + path);
+		return found.gameObject;
+	}
+
+	// Calls the first component's method of that name, converting the argument to its parameter.
+	static void Call(GameObject go, string method, string argument)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (argument == null ? 0 : 1));
+			if (m == null) continue;
+			object[] args = argument == null ? null : new[] { Convert(argument, m.GetParameters()[0].ParameterType) };
+			object result = m.Invoke(c, args);
+			if (result != null) Console.WriteLine("= " + result);
+			return;
+		}
+		throw new ArgumentException("no method " + method + " on " + go.name);
+	}
+
+	static object Convert(string text, Type type)
+	{
+		if (type.IsEnum) return Enum.Parse(type, text);
+		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	// A blank child named after the field, with the field's component (or the given type), put in
+	// the field of the object's component that declares it.
+	static void Wire(GameObject go, string field, string typeName)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = null;
+			for (Type t = c.GetType(); t != null && f == null; t = t.BaseType)
+				f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f == null) continue;
+			var child = new GameObject(field);
+			child.transform.SetParent(go.transform, false);
+			Type type = typeName != null ? FindType(typeName) : f.FieldType;
+			object value = child;
+			if (typeof(Component).IsAssignableFrom(type)) value = child.GetComponent(type) ?? child.AddComponent(type);
+			if (f.FieldType.IsInstanceOfType(value)) f.SetValue(c, value);
+			return;
+		}
+		throw new ArgumentException("no field " + field + " on " + go.name);
+	}
+
+	static Type FindType(string name)
+	{
+		return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+			?? throw new ArgumentException("no type " + name);
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine is one static world, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Does the player's part for a test: a fresh engine and run folder, scenes built as the player
+/// builds them (the scene's root with its cScene class and a PlayMaker FSM), frames on demand.
+/// </summary>
+public class GameHost : IDisposable
+{
+	public readonly string RunDirectory = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+	public GameHost()
+	{
+		Engine.Reset();
+		Application.RunDirectory = RunDirectory;
+		SceneManager.sceneBuilder = name =>
+		{
+			var root = new GameObject("Scene" + name);
+			root.AddComponent<PlayMakerFSM>();
+			root.AddComponent(typeof(cScene).Assembly.GetType("cScene" + name));
+		};
+	}
+
+	/// Opens the scene as the first scene and runs frames until its Start has run.
+	public T Open<T>(string name, int frames = 3) where T : cScene
+	{
+		SceneManager.LoadScene(name);
+		Engine.RunFrames(frames);
+		return GameObject.Find("Scene" + name).GetComponent<T>();
+	}
+
+	public static void Frames(int count) { Engine.RunFrames(count); }
+
+	public static bool Until(Func<bool> condition, int frames = 600) { return Engine.RunUntil(condition, frames); }
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		try { Directory.Delete(RunDirectory, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+	}
+}
