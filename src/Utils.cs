@@ -39,14 +39,14 @@ public static class Utils
 	/// </summary>
 	public static void UseCaption(this cPopup popup, string text, bool withLinefeed = true)
 	{
-		popup.SetCaptionMessage(ToText(text, withLinefeed));
 		popup.ActivateCaption(true);
+		popup.SetCaptionMessage(ToText(text, withLinefeed));
 	}
 
 	public static void UseMessage(this cPopup popup, string text, bool withLinefeed = true)
 	{
-		popup.SetBodyMessage(ToText(text, withLinefeed));
 		popup.ActivateBody(true);
+		popup.SetBodyMessage(ToText(text, withLinefeed));
 	}
 
 	/// <summary>

@@ -46,6 +46,7 @@ public static class VIPNetworkHelper {
     using (var crypto = new RijndaelManaged()) {
       crypto.Mode = CipherMode.CBC; 
       crypto.Key = GetSecretKey();
+      crypto.IV = new byte[16];
       using (var stream = new MemoryStream())
         using (var encryptor = new CryptoStream(stream, crypto.CreateEncryptor(), CryptoStreamMode.Write)) {
         encryptor.Write(packed, 0, packed.Length);
@@ -64,12 +65,13 @@ public static class VIPNetworkHelper {
     using (var crypto = new RijndaelManaged()) {
       crypto.Mode = CipherMode.CBC; 
       crypto.Key = GetSecretKey();
+      crypto.IV = new byte[16];
       using (var stream = new MemoryStream(bytes))
-        using (var decryptor = new CryptoStream(stream, crypto.CreateDecryptor(), CryptoStreamMode.Read)) {
-        var decrypted = new byte[bytes.Length];
-        decryptor.Read(decrypted, 0, decrypted.Length);
+        using (var decryptor = new CryptoStream(stream, crypto.CreateDecryptor(), CryptoStreamMode.Read))
+        using (var decrypted = new MemoryStream()) {
+        decryptor.CopyTo(decrypted);
         var packer = new MiniMessagePack.MiniMessagePacker();
-        return packer.Unpack(decrypted) as Dictionary<string, object>;
+        return packer.Unpack(decrypted.ToArray()) as Dictionary<string, object>;
       }
     }
   }

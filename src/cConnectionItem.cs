@@ -217,8 +217,8 @@ public sealed class cConnectionItem : cMonoBehaviourEx
                     continue;
 
 
-                // Only the newest request supplies the URL for logging; completion is checked
-                // across every request below.
+                // The newest request is this attempt's (the observer adds one on each
+                // ConnectBegin); it supplies the URL for logging and is the one checked below.
                 WWW www = m_WwwList[m_WwwList.Count - 1];
 
 
@@ -246,7 +246,7 @@ public sealed class cConnectionItem : cMonoBehaviourEx
                 int doneIndex = -1;
                 while (true)
                 {
-                    for (int i = 0; i < m_WwwList.Count; i ++)
+                    for (int i = m_WwwList.Count - 1; i < m_WwwList.Count; i ++)
                     {
                         WWW checkWWW = m_WwwList[i];
 

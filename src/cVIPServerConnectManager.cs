@@ -224,7 +224,7 @@ public class cVIPServerConnectManager : cSingleton<cVIPServerConnectManager>
                         case (cnxDefine.eSendType.ConnectTimeOut):
                         {
                             this.failedConnect = true;
-                            m_pSubjectData.Add(cnxDefine.eSendType.ConnectError);
+                            m_pSubjectData.Add(cnxDefine.eSendType.ConnectTimeOut);
                             SendSubject();
                         }break;
                     }

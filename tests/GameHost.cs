@@ -37,7 +37,8 @@ public class GameHost : IDisposable
 
 	public static void Frames(int count) { Engine.RunFrames(count); }
 
-	public static bool Until(Func<bool> condition, int frames = 600) { return Engine.RunUntil(condition, frames); }
+	/// Runs frames until the condition holds; realTime gives background work (HTTP, threads) time.
+	public static bool Until(Func<bool> condition, int frames = 600, bool realTime = false) { return Engine.RunUntil(condition, frames, realTime); }
 
 	public void Dispose()
 	{

@@ -1,0 +1,350 @@
+// Stand-in for the game server's store (written fresh for the stand-in): members, sessions, LOV, items, messages, gifts, news, contacts and each character's talk and date state, in memory; shared by the HTTP API and (later) the socket endpoint.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	// Dates go on the wire as UTC strings "yyyy-MM-ddTHH:mm:ssZ".
+	public static class Wire
+	{
+		public static string Date(DateTime utc) { return utc.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"); }
+		public static readonly string NoDate = Date(new DateTime(1, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+	}
+
+	public sealed class Lov
+	{
+		public int Free;
+		public int Payed;
+		// LOV spent so far.
+		public int Used;
+		public int Total { get { return Free + Payed; } }
+
+		// Free LOV first, then paid (the client's LOVCount.ReduceLOV); false when short.
+		public bool Reduce(int count)
+		{
+			if (count < 0 || Total < count) return false;
+			int fromFree = Math.Min(Free, count);
+			Free -= fromFree;
+			Payed -= count - fromFree;
+			Used += count;
+			return true;
+		}
+
+		public Dictionary<string, object> ToMap() { return new Dictionary<string, object> { ["free"] = Free, ["payed"] = Payed, ["used"] = Used }; }
+	}
+
+	public sealed class Message
+	{
+		public long MessageId;
+		public DateTime Date;
+		public int FromMemberId;
+		public int ToMemberId;
+		// 1 text, 3 stamp, 4 present.
+		public int Type = 1;
+		public string Body = "";
+		public int StampId;
+		public int PresentItemId;
+		public int ReadFlg;
+		// 1 normal, 2 during a date.
+		public int Mode = 1;
+
+		public Dictionary<string, object> ToMap()
+		{
+			return new Dictionary<string, object>
+			{
+				["messageId"] = MessageId, ["date"] = Wire.Date(Date), ["fromMemberId"] = FromMemberId, ["toMemberId"] = ToMemberId,
+				["type"] = Type, ["body"] = Body, ["stampId"] = StampId, ["presentItemId"] = PresentItemId, ["readFlg"] = ReadFlg, ["mode"] = Mode,
+			};
+		}
+	}
+
+	public sealed class StageObject
+	{
+		public string Filename = "";
+		public int X, Y, Rotation, Priority;
+		public float Scale = 1f;
+
+		public Dictionary<string, object> ToMap()
+		{
+			return new Dictionary<string, object> { ["filename"] = Filename, ["x"] = X, ["y"] = Y, ["rotation"] = Rotation, ["scale"] = Scale, ["priority"] = Priority };
+		}
+	}
+
+	// A member's talk with one character: messages, closeness, the event stage and the date.
+	public sealed class CharState
+	{
+		public readonly Data.Character Info;
+		public readonly List<Message> Messages = new List<Message>();
+		// Closeness per UTC day.
+		public readonly SortedDictionary<DateTime, int> Closeness = new SortedDictionary<DateTime, int>();
+
+		// The event stage the talk screen shows (getEventTalkState).
+		public string Background = "", Character = "", Bgm = "", Scenario = "", Still = "";
+		public int Face;
+		public readonly List<string> Effects = new List<string>();
+		public readonly List<StageObject> Objects = new List<StageObject>();
+
+		// Date: state 1 NoDate, 2 Requested, 3 AskStart, 4 DateNow, 5 AskContinue; invite type 1
+		// player, 2 character; the place chosen in requestDate; when the date time runs out.
+		public int DateState = 1;
+		public int DateInviteType;
+		public string DateBackground = "";
+		public DateTime DateEndsAt;
+
+		public CharState(Data.Character info) { Info = info; }
+
+		public int CharMemberId { get { return Info.MemberId; } }
+
+		public int DateRemainTime(DateTime now)
+		{
+			if (DateState != 4 && DateState != 5) return 0;
+			return Math.Max(0, (int)Math.Ceiling((DateEndsAt - now).TotalSeconds));
+		}
+
+		public void ClearStage()
+		{
+			Background = Character = Bgm = Scenario = Still = "";
+			Face = 0;
+			Effects.Clear();
+			Objects.Clear();
+		}
+	}
+
+	public sealed class Variable
+	{
+		public string Name = "";
+		// 1 int, 2 string.
+		public int Type = 1;
+		public int IntValue;
+		public string StringValue = "";
+	}
+
+	public sealed class Gift
+	{
+		public long GiftId;
+		public int Type;
+		public int ItemId;
+		public int Count;
+		public DateTime Date;
+		public DateTime LimitDate;
+		public string Text = "";
+	}
+
+	public sealed class News
+	{
+		public int NewsId;
+		public int Type;
+		public DateTime Date;
+		public string Subject = "";
+		public string Body = "";
+	}
+
+	public sealed class Contact
+	{
+		public long ContactId;
+		// 1 the member's contact, 2 an answer (none are written by the stand-in).
+		public int Type = 1;
+		public DateTime Date;
+		public string Subject = "";
+		public string Body = "";
+		public string Device = "";
+		public int ReadFlg;
+	}
+
+	public sealed class Member
+	{
+		public int Id;
+		public string RandKey;
+		public DateTime Created;
+		public readonly Lov Lov = new Lov();
+		// itemId → count.
+		public readonly SortedDictionary<int, int> Items = new SortedDictionary<int, int>();
+		// The nine profile keys as the client sends them (birthday as a date string).
+		public readonly Dictionary<string, string> Profile = NewProfile();
+		public readonly Dictionary<string, Variable> Variables = new Dictionary<string, Variable>();
+		public readonly List<Gift> Gifts = new List<Gift>();
+		public readonly List<News> PrivateNews = new List<News>();
+		// (type, newsId) of the news whose detail the member has read.
+		public readonly HashSet<(int, int)> ReadNews = new HashSet<(int, int)>();
+		public readonly List<Contact> Contacts = new List<Contact>();
+		// charMemberId → state, one per character.
+		public readonly Dictionary<int, CharState> Chars = new Dictionary<int, CharState>();
+		public string TransferCode;
+		// The socket keys of the last getSocketKey (checked by the socket endpoint).
+		public string ConnectKey, SocketPostKey;
+
+		public static readonly string[] ProfileKeys = { "name", "birthday", "birthdayMask", "prefecture", "food", "hobby", "color", "preference", "personality" };
+
+		static Dictionary<string, string> NewProfile()
+		{
+			var p = ProfileKeys.ToDictionary(k => k, k => "");
+			p["birthday"] = Wire.NoDate;
+			return p;
+		}
+
+		public int ItemCount(int itemId) { return Items.TryGetValue(itemId, out int n) ? n : 0; }
+	}
+
+	public sealed class GameState
+	{
+		// Every handler (HTTP or socket) holds this lock while it reads or changes the state.
+		public readonly object Sync = new object();
+
+		public readonly Dictionary<int, Member> Members = new Dictionary<int, Member>();
+		readonly Dictionary<string, int> m_Sessions = new Dictionary<string, int>();
+		readonly Dictionary<string, int> m_TransferCodes = new Dictionary<string, int>();
+		// Receipts already credited.
+		public readonly HashSet<string> UsedReceipts = new HashSet<string>();
+		public readonly List<News> PublicNews = new List<News>();
+
+		int m_NextMemberId = Data.FirstPlayerMemberId;
+		long m_NextMessageId = 1, m_NextGiftId = 1, m_NextContactId = 1;
+		int m_NextPrivateNewsId = 1;
+
+		public GameState(DateTime now)
+		{
+			for (int i = 0; i < Data.PublicNews.Length; i++)
+			{
+				Data.NewsText n = Data.PublicNews[i];
+				PublicNews.Add(new News { NewsId = i + 1, Type = 1, Date = now.Date.AddDays(-n.DaysAgo).AddHours(12), Subject = n.Subject, Body = n.Body });
+			}
+		}
+
+		// ---- members and sessions ----
+
+		public Member CreateMember(DateTime now)
+		{
+			var m = new Member { Id = m_NextMemberId++, RandKey = Crypto.RandomHex(16), Created = now };
+			m.Lov.Free = Data.StartFreeLov;
+			foreach (Data.Character c in Data.Characters) m.Chars[c.MemberId] = new CharState(c);
+			foreach (Data.NewsText n in Data.WelcomeNews)
+				m.PrivateNews.Add(new News { NewsId = m_NextPrivateNewsId++, Type = 2, Date = now, Subject = n.Subject, Body = n.Body });
+			foreach (Data.GiftTemplate g in Data.WelcomeGifts)
+				m.Gifts.Add(new Gift { GiftId = m_NextGiftId++, Type = g.Type, ItemId = g.ItemId, Count = g.Count, Date = now, LimitDate = now.AddDays(g.ValidDays), Text = g.Text });
+			Members[m.Id] = m;
+			return m;
+		}
+
+		public long NextContactId() { return m_NextContactId++; }
+
+		public Member FindMember(int memberId) { return Members.TryGetValue(memberId, out Member m) ? m : null; }
+
+		public string NewSession(Member m)
+		{
+			string id = Crypto.RandomHex(16);
+			m_Sessions[id] = m.Id;
+			return id;
+		}
+
+		public Member MemberOfSession(string sessionId)
+		{
+			return sessionId != null && m_Sessions.TryGetValue(sessionId, out int id) ? FindMember(id) : null;
+		}
+
+		// A member's transfer code, made on first use; renew replaces it.
+		public string TransferCode(Member m, bool renew)
+		{
+			if (m.TransferCode != null && !renew) return m.TransferCode;
+			if (m.TransferCode != null) m_TransferCodes.Remove(m.TransferCode);
+			string code;
+			do code = Crypto.RandomCode(10); while (m_TransferCodes.ContainsKey(code));
+			m.TransferCode = code;
+			m_TransferCodes[code] = m.Id;
+			return code;
+		}
+
+		// The member a transfer code names; the code is used up.
+		public Member UseTransferCode(string code)
+		{
+			if (code == null || !m_TransferCodes.TryGetValue(code.Trim().ToUpperInvariant(), out int id)) return null;
+			Member m = FindMember(id);
+			m_TransferCodes.Remove(m.TransferCode);
+			m.TransferCode = null;
+			return m;
+		}
+
+		// ---- news ----
+
+		// The news a member (or, with null, anyone before login) sees, newest first.
+		public List<News> NewsFor(Member m)
+		{
+			IEnumerable<News> all = PublicNews;
+			if (m != null) all = all.Concat(m.PrivateNews);
+			return all.OrderByDescending(n => n.Date).ThenByDescending(n => n.NewsId).ToList();
+		}
+
+		public static int ReadFlg(Member m, News n) { return m != null && m.ReadNews.Contains((n.Type, n.NewsId)) ? 1 : 0; }
+
+		// ---- messages and closeness (written by the socket endpoint) ----
+
+		public Message AddMessage(Member m, CharState cs, bool fromCharacter, int type, string body, int stampId, int presentItemId, int mode, DateTime now)
+		{
+			var msg = new Message
+			{
+				MessageId = m_NextMessageId++, Date = now,
+				FromMemberId = fromCharacter ? cs.CharMemberId : m.Id, ToMemberId = fromCharacter ? m.Id : cs.CharMemberId,
+				Type = type, Body = body ?? "", StampId = stampId, PresentItemId = presentItemId, Mode = mode,
+				// The member's own messages count as read.
+				ReadFlg = fromCharacter ? 0 : 1,
+			};
+			cs.Messages.Add(msg);
+			return msg;
+		}
+
+		public static int UnreadCount(CharState cs) { return cs.Messages.Count(n => n.FromMemberId == cs.CharMemberId && n.ReadFlg == 0); }
+
+		public static void AddCloseness(CharState cs, int amount, DateTime now)
+		{
+			cs.Closeness.TryGetValue(now.Date, out int v);
+			cs.Closeness[now.Date] = v + amount;
+		}
+
+		// One value per day from the member's first day (at most six days), newest first.
+		public static List<int> ClosenessDays(Member m, CharState cs, DateTime now)
+		{
+			var list = new List<int>();
+			for (DateTime day = now.Date; list.Count < 6 && day >= m.Created.Date; day = day.AddDays(-1))
+				list.Add(cs.Closeness.TryGetValue(day, out int v) ? v : 0);
+			return list;
+		}
+
+		// ---- dates: the moves made by the socket side (the HTTP ones are in Api.cs) ----
+
+		// The character accepts the player's request (2 → 3), or invites the player herself (1 → 3,
+		// invite type 2). False when the state does not allow it.
+		public static bool AskStartDate(CharState cs, int inviteType)
+		{
+			if (inviteType == 1 && cs.DateState != 2) return false;
+			if (inviteType == 2 && cs.DateState != 1) return false;
+			cs.DateState = 3;
+			cs.DateInviteType = inviteType;
+			return true;
+		}
+
+		// The character turns the request down (2 → 1).
+		public static bool RejectDate(CharState cs)
+		{
+			if (cs.DateState != 2) return false;
+			cs.DateState = 1;
+			return true;
+		}
+
+		// The date time is over: continuable → 5 (AskContinue), otherwise → 1 and the stage clears.
+		public static bool EndDate(CharState cs, bool continuable)
+		{
+			if (cs.DateState != 4) return false;
+			if (continuable) cs.DateState = 5;
+			else ExitDate(cs);
+			return true;
+		}
+
+		public static void ExitDate(CharState cs)
+		{
+			if (cs.DateState == 4 || cs.DateState == 5) cs.ClearStage();
+			cs.DateState = 1;
+			cs.DateInviteType = 0;
+			cs.DateBackground = "";
+		}
+	}
+}
