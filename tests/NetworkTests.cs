@@ -115,25 +115,13 @@ public class NetworkTests : GameHost
 		}
 	}
 
-	static cSceneLoading StartLoading(GameHost host)
-	{
-		Utils.FastLoadScene(cSystem.SceneCtrl, "Loading");
-		Frames(1);
-		var loading = Object.FindObjectOfType<cSceneLoading>();
-		loading.progressBar = SceneData.Child<RectTransform>(loading, "progressBar");
-		SceneData.GeneralPurposePopup(loading);
-		Frames(2);
-		loading.StartLoading();
-		return loading;
-	}
-
 	[Fact]
 	public void LoadingRunsTheWholeChainAndASecondStartLogsInAgain()
 	{
 		using (new ServerHost())
 		{
 			Open<cSceneCaution>("Caution");
-			var loading = StartLoading(this);
+			var loading = SceneData.StartLoading();
 			var fsm = loading.GetComponent<PlayMakerFSM>();
 			Assert.True(Until(() => fsm.SentEvents.Contains("TO_NEXT"), 3000, true));
 			Assert.Equal(1f, loading.progressBar.anchorMax.x, 3);
@@ -143,7 +131,7 @@ public class NetworkTests : GameHost
 			int memberId = cSystem.PrefMgr.AccountData.MemberId;
 			Assert.True(memberId > 0);
 
-			loading = StartLoading(this);
+			loading = SceneData.StartLoading();
 			fsm = loading.GetComponent<PlayMakerFSM>();
 			Assert.True(Until(() => fsm.SentEvents.Contains("TO_NEXT"), 3000, true));
 			Assert.Equal(memberId, cSystem.PrefMgr.AccountData.MemberId);
@@ -156,7 +144,7 @@ public class NetworkTests : GameHost
 		using (new ServerHost("--required-app-version", "20000"))
 		{
 			Open<cSceneCaution>("Caution");
-			var loading = StartLoading(this);
+			var loading = SceneData.StartLoading();
 			Assert.True(Until(() => SceneData.OpenPopups().Count > 0, 3000, true));
 			var popup = SceneData.OpenPopups().Single();
 			Assert.Equal(Localize.S("popup_required_versionup_body"), SceneData.Text(popup, "Message"));

@@ -78,6 +78,28 @@ public static class SceneData
 		popup.OnClosed();
 	}
 
+	/// The Loading scene started as its graph starts it (after its TRANSITION), with the objects its
+	/// fields need.
+	public static cSceneLoading StartLoading()
+	{
+		Utils.FastLoadScene(cSystem.SceneCtrl, "Loading");
+		GameHost.Frames(1);
+		var loading = Object.FindObjectOfType<cSceneLoading>();
+		loading.progressBar = Child<RectTransform>(loading, "progressBar");
+		GeneralPurposePopup(loading);
+		GameHost.Frames(2);
+		loading.StartLoading();
+		return loading;
+	}
+
+	/// A member made and logged in by the Loading scene (from Caution), with the masters and the
+	/// game data loaded, as the game is when it leaves Loading.
+	public static void LoggedIn()
+	{
+		var fsm = StartLoading().GetComponent<PlayMakerFSM>();
+		if (!GameHost.Until(() => fsm.SentEvents.Contains("TO_NEXT"), 3000, true)) throw new System.TimeoutException("Loading did not finish");
+	}
+
 	/// Records every notice an observer gets.
 	public class Receiver : cMonoBehaviourEx
 	{
