@@ -268,6 +268,7 @@ public class cSceneLoading : VIPSceneBase
 					if(this.downloadedResourceManifest == null)
 					{
 						OnIllegalError("failed manifest download.");
+						return;
 					}
 					NextAction(ResouceDownload);
 				}

@@ -123,6 +123,9 @@ public class cScenePrologue : VIPSceneBase {
 
 	public override bool Notify(cMonoBehaviourEx subject) {
 		VIPNetworkHelper.EachConnectFinishSubject(subject, delegate(System.Collections.Generic.List<VIPNetworkAPI.APIObject> responses) {
+			// Only the server's yes to updateProfile moves on; the form stays for another try.
+			var res = VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResUpdateProfile>(responses);
+			if (res == null || !res.status) return;
 			this.profilePane.SafeSetActivate(false);
 			// FirstStep is saved before Finish so that a crash between the two steps resumes
 			// without asking again.

@@ -61,7 +61,7 @@ public class cTitleDebugMenuPopup : cMonoBehaviourEx
 	{
 		cPopup popup = Utils.CreateCommonDialog( cSystem.SceneCtrl.Scene );
 
-		Utils.UseMessage( popup, message );
+		Utils.UseMessage( popup, message, false );
 
 		Utils.UsePositiveButton( popup, "button_yes", () => {
 			// The action runs only after the yes button is pressed; no does nothing.

@@ -19,12 +19,31 @@ public class GameHost : IDisposable
 	{
 		Engine.Reset();
 		Application.RunDirectory = RunDirectory;
+		// As the player builds a scene's root; the scene data's wiring (s_Wire) goes in before the
+		// root is activated, so Awake sees it as it sees Unity's serialized fields.
 		SceneManager.sceneBuilder = name =>
 		{
 			var root = new GameObject("Scene" + name);
+			root.SetActive(false);
 			root.AddComponent<PlayMakerFSM>();
-			root.AddComponent(typeof(cScene).Assembly.GetType("cScene" + name));
+			var scene = (cScene)root.AddComponent(typeof(cScene).Assembly.GetType("cScene" + name));
+			var wire = s_Wire;
+			s_Wire = null;
+			if (wire != null) wire(scene);
+			root.SetActive(true);
 		};
+	}
+
+	static Action<cScene> s_Wire;
+
+	/// Loads the scene as the game does (LoadSceneImmediate), with the objects its fields hold in
+	/// the scene data made by wire before its Awake; returns it before its Start.
+	public static T Load<T>(string name, Action<T> wire) where T : cScene
+	{
+		s_Wire = scene => wire((T)scene);
+		Utils.FastLoadScene(cSystem.SceneCtrl, name);
+		Frames(1);
+		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
 	/// Opens the scene as the first scene and runs frames until its Start has run.

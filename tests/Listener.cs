@@ -3,7 +3,7 @@ using System.Net;
 using System.Threading;
 
 /// A plain HTTP listener on 127.0.0.1 for the tests of the HTTP layer. It answers each request by
-/// its path: "/ok" 200, "/fail" 500 until `Failures` runs out, "/hang..." never, anything else the
+/// its path: "/fail..." 500 until `Failures` runs out, "/hang..." never, anything else (e.g. "/ok") 200 with the
 /// path itself as the body.
 public sealed class Listener : IDisposable
 {
@@ -38,7 +38,7 @@ public sealed class Listener : IDisposable
 			string path = c.Request.Url.AbsolutePath;
 			if (path.StartsWith("/hang")) { Thread.Sleep(Hang); return; }
 			Thread.Sleep(30);
-			bool fail = path == "/fail" && Interlocked.Decrement(ref Failures) >= 0;
+			bool fail = path.StartsWith("/fail") && Interlocked.Decrement(ref Failures) >= 0;
 			c.Response.StatusCode = fail ? 500 : 200;
 			byte[] body = System.Text.Encoding.UTF8.GetBytes(path);
 			c.Response.OutputStream.Write(body, 0, body.Length);

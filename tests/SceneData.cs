@@ -59,6 +59,13 @@ public static class SceneData
 		return popup;
 	}
 
+	/// A scene's own popup (cPopupCustom over a cPopup) under the parent, with the content component.
+	public static T CustomPopup<T>(Component parent, string name) where T : Component
+	{
+		var popup = Child<PlayMakerFSM>(parent, name).gameObject.AddComponent<cPopupCustom>();
+		return popup.GetComponent<T>() ?? popup.gameObject.AddComponent<T>();
+	}
+
 	/// The popups made from the scene's general-purpose popup that are open now.
 	public static List<cPopup> OpenPopups()
 	{
@@ -68,6 +75,14 @@ public static class SceneData
 	}
 
 	public static string Text(Component c, string child) { return c.transform.Find(child).GetComponentInChildren<Text>().text; }
+
+	/// A popup's opening as its PlayMaker graph runs it after the open animation.
+	public static cPopup Opened(cPopup popup)
+	{
+		popup.OnOpen();
+		popup.OnOpend();
+		return popup;
+	}
 
 	/// A popup's transition as its PlayMaker graph runs it: the close animation, then OnClose and
 	/// OnClosed (which runs the clicked button's action).

@@ -458,8 +458,15 @@ namespace GameServer
 		// Profile, shop, variables, debug
 		//=================================
 
+		// The name is given once (the client warns that it cannot be changed): an empty name, or
+		// another name than the one set, is refused with status false and nothing is stored.
 		Dictionary<string, object> UpdateProfile(Call c)
 		{
+			if (c.Req.ContainsKey("name"))
+			{
+				string name = Str(c.Req, "name"), set = c.M.Profile.TryGetValue("name", out string old) ? old : null;
+				if (name == "" || (!string.IsNullOrEmpty(set) && set != name)) return new Dictionary<string, object> { ["status"] = false };
+			}
 			foreach (string key in Member.ProfileKeys)
 				if (c.Req.ContainsKey(key)) c.M.Profile[key] = Str(c.Req, key);
 			return new Dictionary<string, object> { ["status"] = true };

@@ -6,7 +6,9 @@
 //   text <object path> <text>                 an InputField's text
 //   toggle <object path> on|off               a Toggle
 //   state <object path> <state>               the active state of the object's FSM
-//   child <object path> <field> [type]        a blank child wired to a serialized field
+//   child <object path> <field> [types]       a blank child named <field> with the components
+//                                             (comma-separated; the last one, or the object, goes
+//                                             in the field; "a.b": field b of the object in a)
 //   frames <n> / wait <seconds>               let time pass
 //   quit
 // An object path is a root's name, then child names: "SceneTitle/popup".
@@ -122,24 +124,43 @@ public static class Player
 	}
 
 	// A blank child named after the field, with the field's component (or the given type), put in
-	// the field of the object's component that declares it.
+	// the field of the object's component that declares it. "a.b" is field b of the serialized
+	// object in field a.
 	static void Wire(GameObject go, string field, string typeName)
 	{
+		string[] path = field.Split('.');
 		foreach (Component c in go.GetComponents<Component>())
 		{
-			FieldInfo f = null;
-			for (Type t = c.GetType(); t != null && f == null; t = t.BaseType)
-				f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			object owner = c;
+			FieldInfo f = FindField(owner, path[0]);
+			for (int i = 1; f != null && i < path.Length; i++)
+			{
+				owner = f.GetValue(owner);
+				f = owner == null ? null : FindField(owner, path[i]);
+			}
 			if (f == null) continue;
 			var child = new GameObject(field);
 			child.transform.SetParent(go.transform, false);
-			Type type = typeName != null ? FindType(typeName) : f.FieldType;
-			object value = child;
-			if (typeof(Component).IsAssignableFrom(type)) value = child.GetComponent(type) ?? child.AddComponent(type);
-			if (f.FieldType.IsInstanceOfType(value)) f.SetValue(c, value);
+			Component added = null;
+			foreach (string name in (typeName ?? f.FieldType.FullName).Split(','))
+			{
+				Type type = FindType(name);
+				if (typeof(Component).IsAssignableFrom(type)) added = child.GetComponent(type) ?? child.AddComponent(type);
+			}
+			f.SetValue(owner, f.FieldType.IsInstanceOfType(added) ? (object)added : child);
 			return;
 		}
 		throw new ArgumentException("no field " + field + " on " + go.name);
+	}
+
+	static FieldInfo FindField(object owner, string name)
+	{
+		for (Type t = owner.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null) return f;
+		}
+		return null;
 	}
 
 	static Type FindType(string name)

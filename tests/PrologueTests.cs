@@ -1,0 +1,145 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Job 12 (Prologue) and job 21 (the Debug scene).
+public class PrologueTests : GameHost
+{
+	// The Prologue scene with its profile pane as the scene data holds it.
+	static cScenePrologue OpenPrologue()
+	{
+		var scene = Load<cScenePrologue>("Prologue", prologue =>
+		{
+			SceneData.GeneralPurposePopup(prologue);
+			var pane = prologue.profilePane = SceneData.Child<cPrologueProfilePane>(prologue, "profilePane");
+			pane.nameInput = SceneData.Child<InputField>(pane, "name");
+			pane.nameInput.gameObject.AddComponent<Image>();
+			pane.birthday = SceneData.Child<cBirthday>(pane, "birthday");
+			foreach (string dropdown in new[] { "yearDropdown", "monthDropdown", "dayDropdown" })
+				SceneData.Set(pane.birthday, dropdown, SceneData.Child<Dropdown>(pane.birthday, dropdown));
+			pane.personalityList = SceneData.Child<cProloguePersonalityList>(pane, "personality");
+			pane.personalityList.gameObject.AddComponent<Image>();
+			SceneData.Child<Text>(SceneData.Child<Toggle>(pane.personalityList, "row"), "label");
+		});
+		Frames(2);
+		return scene;
+	}
+
+	[Fact]
+	public void TheFirstStepChoosesTheAdventureThePrologueOrHome()
+	{
+		using (new ServerHost())
+		{
+			Open<cSceneCaution>("Caution");
+			SceneData.LoggedIn();
+			cScenePrologue.GotoThisScene();
+			Frames(2);
+			Assert.Equal("prologue:prologue.vipscript.bytes", cSystem.VIPSystemMgr.adventureSetting.scriptPath);
+			Assert.Equal("Prologue", cSystem.VIPSystemMgr.adventureSetting.nextScene);
+			Assert.IsType<cSceneAdventure>(cSystem.SceneCtrl.Scene);
+			cSystem.VIPSystemMgr.adventureSetting.endAction();
+			Assert.Equal(cVIPPrologue.eFirstStep.PlayedPrologue, cSystem.PrefMgr.SaveData.FirstStep);
+
+			cScenePrologue.GotoThisScene();
+			Frames(2);
+			Assert.IsType<cScenePrologue>(cSystem.SceneCtrl.Scene);
+
+			cSystem.VIPGameMgr.playerProfile.name = "Hana";
+			cScenePrologue.GotoThisScene();
+			Frames(1);
+			Assert.IsType<cSceneHome>(cSystem.SceneCtrl.Scene);
+			Assert.Equal(cVIPPrologue.eFirstStep.Finished, cSystem.PrefMgr.SaveData.FirstStep);
+		}
+	}
+
+	[Fact]
+	public void TheProfileIsSentAfterConfirmingAndSavedOnlyOnTheServersYes()
+	{
+		using (new ServerHost())
+		{
+			Open<cSceneCaution>("Caution");
+			SceneData.LoggedIn();
+			var scene = OpenPrologue();
+			var pane = scene.profilePane;
+			Assert.False(pane.gameObject.activeSelf);
+			// The graph reaches MainLoop after the entry transition; then the form is shown.
+			scene.GetComponent<PlayMakerFSM>().SetState("MainLoop");
+			Assert.True(Until(() => pane.gameObject.activeSelf));
+			Frames(1);
+
+			// An empty name and no personality are marked and nothing is asked.
+			scene.OnSubmit();
+			Assert.Empty(SceneData.OpenPopups());
+			Assert.Equal(new Color(1f, 0.5f, 0.5f, 1f), pane.nameInput.GetComponent<Image>().color);
+
+			// A name the server refuses (another one is set) leaves the form for another try.
+			var r = SceneData.Receiver.Make();
+			cSystem.VIPServerMgr.Post(r, new VIPNetworkAPI.UpdateProfile { name = "Mika" }, cVIPServerConnectManager.AutoIndicator.None);
+			Assert.True(Until(() => r.Notices.Count > 0, 3000, true));
+			pane.nameInput.text = "Hana";
+			pane.personalityList.GetComponentsInChildren<Toggle>()[2].isOn = true;
+			scene.OnSubmit();
+			SceneData.Click(SceneData.Opened(SceneData.OpenPopups().Single()), "m_RightButton");
+			Frames(60);
+			Assert.True(pane.gameObject.activeSelf);
+			Assert.Equal(cVIPPrologue.eFirstStep.RegisteredMember, cSystem.PrefMgr.SaveData.FirstStep);
+
+			pane.nameInput.text = "Mika";
+			scene.OnSubmit();
+			var confirm = SceneData.Opened(SceneData.OpenPopups().Single());
+			Assert.Contains("Mika", SceneData.Text(confirm, "Message"));
+			SceneData.Click(confirm, "m_RightButton");
+			Assert.True(Until(() => scene.GetComponent<PlayMakerFSM>().SentEvents.Contains("TO_NEXT"), 3000, true));
+			Assert.Equal(cVIPPrologue.eFirstStep.Finished, cSystem.PrefMgr.SaveData.FirstStep);
+
+			// The server holds what was sent.
+			r.Notices.Clear();
+			var get = new VIPNetworkAPI.GetGameData();
+			get.requests.Add("profile");
+			cSystem.VIPServerMgr.Post(r, get, cVIPServerConnectManager.AutoIndicator.None);
+			Assert.True(Until(() => r.Notices.Count > 0, 3000, true));
+			var profile = VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResGetGameData>((System.Collections.Generic.List<VIPNetworkAPI.APIObject>)r.Notices[0][0]).profile;
+			Assert.Equal("Mika", profile.name);
+			Assert.Equal(VIP.PersonalityList[2], profile.personality);
+		}
+	}
+
+	[Fact]
+	public void DebugSetsFreeLovSkipsThePrologueAndResetsAll()
+	{
+		using (new ServerHost())
+		{
+			Open<cSceneCaution>("Caution");
+			SceneData.LoggedIn();
+			cDebugDataView view = null;
+			var debug = Load<cSceneDebug>("Debug", scene =>
+			{
+				SceneData.GeneralPurposePopup(scene);
+				SceneData.Set(scene, "environmentText", SceneData.Child<Text>(scene, "env"));
+				SceneData.Set(scene, "memberIdText", SceneData.Child<Text>(scene, "member"));
+				view = SceneData.Child<cDebugDataView>(SceneData.Child<RectTransform>(scene, "scroll"), "view");
+				SceneData.Set(view, "textComp", SceneData.Child<Text>(SceneData.Child<RectTransform>(view, "content"), "text"));
+				SceneData.Set(scene, "dataView", view);
+			});
+			Frames(2);
+			Assert.Equal(cSystem.PrefMgr.AccountData.MemberId.ToString(), ((Text)SceneData.Get(debug, "memberIdText")).text);
+
+			debug.OnSetFreeLovTo10k();
+			SceneData.Click(SceneData.OpenPopups().Single(), "m_RightButton");
+			Assert.True(Until(() => cSystem.VIPGameMgr.lovCount.freeCount == 10000, 3000, true));
+
+			debug.OnSkipPrologue();
+			SceneData.Click(SceneData.OpenPopups().Single(), "m_RightButton");
+			Assert.True(Until(() => !cSystem.VIPGameMgr.IsScriptVariableModified(), 3000, true));
+			debug.OnShowData();
+			Assert.Contains("@contactStep: ", ((Text)SceneData.Get(view, "textComp")).text);
+
+			debug.OnAllReset();
+			SceneData.Click(SceneData.OpenPopups().Single(), "m_RightButton");
+			Frames(2);
+			Assert.IsType<cSceneTitle>(cSystem.SceneCtrl.Scene);
+			Assert.False(cSystem.PrefMgr.AccountData.HasAccount());
+		}
+	}
+}
