@@ -45,6 +45,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) go.DestroyNow();
 			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_Invokes.Clear();
+			AssetBundle.UnloadAll();
 			lock (s_Posted) s_Posted.Clear();
 			s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
 			Time.Reset();

@@ -134,6 +134,14 @@ namespace UnityEngine
 		}
 
 		internal override void DestroyNow() { Unload(false); }
+
+		// A fresh engine (Engine.Reset) starts with no bundle loaded, as a new player run does.
+		internal static void UnloadAll()
+		{
+			AssetBundle[] loaded;
+			lock (s_Loaded) loaded = s_Loaded.Values.ToArray();
+			foreach (AssetBundle b in loaded) b.Unload(false);
+		}
 	}
 
 	public class AssetBundleRequest : AsyncOperation
