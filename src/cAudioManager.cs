@@ -66,6 +66,7 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
     private float m_FadeEndVolume = 0.0f; //フェード終了時音量.
     private float m_FadeTime = 0.0f;  //フェード時間.
     private float[] m_MuteVolume = new float[System.Enum.GetNames(typeof(eSoundType)).Length];    //ミュート前ボリューム保存用.
+    private HashSet<string> m_Paused = new HashSet<string>();    //一時停止中のID.
     #endregion
 
     #region 実装
@@ -198,9 +199,8 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
 
                 //再生が終了していたら削除.
                 var src = v.Value.Object.GetComponent<AudioSource>();
-                // A paused source also reports isPlaying as false, so pausing a sound releases it
-                // on the next Update and its ID stops being valid.
-                if (src && !src.isPlaying)
+                // A paused source also reports isPlaying as false; it stays until resumed or stopped.
+                if (src && !src.isPlaying && !m_Paused.Contains(v.Key))
                 {
                     Release(ref v.Value.Object, true);
                     isFinish = false;
@@ -805,9 +805,10 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
         }
         else
         {
-            // With no crossfade the other group's BGM is stopped at once. Stop ignores ID_NONE, so
-            // the first PlayBGM call passes through safely.
+            // With no crossfade the other group's BGM is stopped at once, and a crossfade still
+            // running ends. Stop ignores ID_NONE, so the first PlayBGM call passes through safely.
             Stop(m_BgmID[(byte)(((int)m_BgmGroup == 0) ? 1 : 0)]);
+            m_CrossFadeValue = m_CrossFadeTime = 0.0f;
             // If PlayCore returned ID_NONE (30 sounds already playing or a missing asset), the key
             // "-1" is absent and this indexer throws.
             mInfos[m_BgmID[(byte)(int)m_BgmGroup].ToString()].Object.volume = m_fBGMVolume * m_FadeNowVolume;
@@ -868,6 +869,7 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
         else
         {
             Stop(m_BgmID[(byte)(((int)m_BgmGroup == 0) ? 1 : 0)]);
+            m_CrossFadeValue = m_CrossFadeTime = 0.0f;
             mInfos[m_BgmID[(byte)(int)m_BgmGroup].ToString()].Object.volume = m_fBGMVolume * m_FadeNowVolume;
         }
 
@@ -943,6 +945,8 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
         //最大数登録しているので再生できない.
         if (mInfos.Count >= COUNT_MAX)
         {
+            // The refused source is not kept (a copy made by Creator would otherwise be left over).
+            Deletor(ref src);
             return ID_NONE;
         }
 
@@ -972,9 +976,9 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
         //グループ変更.
 		if (mInfos.ContainsKey(m_IdCounter.ToString()) && mInfos[m_IdCounter.ToString()].Object != null)
         {
-			// The group is looked up by the ToString of the current group object, not by its name,
-			// so the match depends on that string.
-			var group = m_Mixer.FindMatchingGroups(mInfos[m_IdCounter.ToString()].Object.outputAudioMixerGroup.ToString());
+			// The group is looked up by name in the manager's mixer; a source with no group keeps none.
+			var current = mInfos[m_IdCounter.ToString()].Object.outputAudioMixerGroup;
+			var group = current ? m_Mixer.FindMatchingGroups(current.name) : new AudioMixerGroup[0];
 			if (group.Length > 0)
             {
 				mInfos[m_IdCounter.ToString()].Object.outputAudioMixerGroup = group[0];
@@ -1012,6 +1016,7 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
         {
             src.Stop();
         }
+        m_Paused.Remove(id.ToString());
         Dispose(ref src);
     }
 
@@ -1030,6 +1035,7 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
         if (src)
         {
             src.Pause();
+            m_Paused.Add(id.ToString());
         }
         Dispose(ref src);
     }
@@ -1050,6 +1056,7 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
         {
             src.UnPause();
         }
+        m_Paused.Remove(id.ToString());
         Dispose(ref src);
     }
 

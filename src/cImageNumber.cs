@@ -180,6 +180,8 @@ public class cImageNumber : cMonoBehaviourEx {
 
 				for (int i = 0; i < fn_old - fn_now; i++) {
 					if (m_NumberData != null) {
+						// The dropped (most significant) digit's object goes too, or it stays shown.
+						Destroy(m_NumberData[0]);
 						m_NumberData.RemoveAt(0);
 					}
 				}

@@ -21,10 +21,9 @@ public class cLongPress : cMonoBehaviourEx,
     {
         get
         {
-            // Progress is capped at m_Time. m_DurationTime starts at the press time and grows by
-            // delta, so with m_Time 1 the comparison stays below m_Time and the raw accumulator is
-            // returned.
-            var time = ((m_DurationTime - (m_RealTime ? cRealTime.Time : Time.time)) > m_Time) ? m_Time : m_DurationTime;
+            // The time held so far, capped at m_Time. m_DurationTime starts at the press time
+            // (m_TargetTime - m_Time) and grows by delta.
+            var time = Mathf.Min(m_DurationTime - (m_TargetTime - m_Time), m_Time);
             return time;
         }
     }

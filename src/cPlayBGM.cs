@@ -35,11 +35,11 @@ public sealed class cPlayBGM : cUiSound
 		// m_SoundData.
 		if(!m_UseData)
 		{
-			m_SoundId = cSystem.AudioMgr.PlayBGM(m_SoundName, m_Delay);
+			m_SoundId = cSystem.AudioMgr.PlayBGM(m_SoundName, m_FadeTime, m_Delay);
 		}
 		else
 		{
-			m_SoundId = cSystem.AudioMgr.PlayBGM(cSystem.PrefabFty.Create<AudioSource>(m_SoundData), m_Delay);
+			m_SoundId = cSystem.AudioMgr.PlayBGM(cSystem.PrefabFty.Create<AudioSource>(m_SoundData), m_FadeTime, m_Delay);
 		}
 
 		// 設定をトレース.

@@ -305,7 +305,8 @@ public class cPlayTween : cMonoBehaviourEx
 			// 変化の方向を確認する.
 			if(cnxDefine.eDirection.Toggle == m_eDirection)
 			{
-				// アクションを登録する.
+				// アクションを登録する (once, however often Play is called).
+				tween.RemoveOnFinished(OnFinished);
 				tween.AddOnFinished(OnFinished);
 
 				// 状態閲覧(スイッチング)する.
@@ -320,7 +321,8 @@ public class cPlayTween : cMonoBehaviourEx
 					tween.ResetToBeginning();
 				}
 				
-				// アクションを登録する.
+				// アクションを登録する (once, however often Play is called).
+				tween.RemoveOnFinished(OnFinished);
 				tween.AddOnFinished(OnFinished);
 				
 				// 再生する.

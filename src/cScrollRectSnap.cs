@@ -156,9 +156,8 @@ public class cScrollRectSnap : ScrollRect
         if (horizontal && m_Pages.x > 0)
         {
             idx.x = Mathf.RoundToInt(normalizedPosition.x / m_PageValue.x);
-            // The clamp allows m_Pages, one past the last index, though rounding a normalized
-            // value within 0 to 1 does not reach it.
-            idx.x = Mathf.Clamp(idx.x, 0, m_Pages.x);
+            // A drag past either end (elastic) still lands on the first or last page.
+            idx.x = Mathf.Clamp(idx.x, 0, m_Pages.x - 1);
             if (idx.x != m_Index.x)
             {
                 change = true;
@@ -168,7 +167,7 @@ public class cScrollRectSnap : ScrollRect
         if (vertical && m_Pages.y > 0)
         {
             idx.y = Mathf.RoundToInt(normalizedPosition.y / m_PageValue.y);
-            idx.y = Mathf.Clamp(idx.y, 0, m_Pages.y);
+            idx.y = Mathf.Clamp(idx.y, 0, m_Pages.y - 1);
             if (idx.y != m_Index.y)
             {
                 change = true;

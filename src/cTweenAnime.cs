@@ -200,10 +200,10 @@ public class cTweenAnime : cUiTweener
 	}
 
 	// TweenLibrary用更新処理.
-	protected void OnUpdateTween(int value)
+	protected void OnUpdateTween(float value)
 	{
-		// Assumes the tween value is a valid index into the list.
-		this.value = m_pSprite[value];
+		// iTween sends a float; its whole part is the frame. Assumes a valid index into the list.
+		this.value = m_pSprite[(int)value];
 	}
 
 	// TweenLibrary用終了処理.

@@ -45,12 +45,12 @@ public class cTweenAnimeUV : cUiTweener
 				if (m_pImage == null)
 					return 0;
 
+				// Reads the frame back from uvRect, undoing the setter's flips, as row * columns + column.
+				Rect uv = m_pImage.uvRect;
 				Vector2 sPoint = new Vector2();
-				sPoint.x = m_pImage.material.mainTextureOffset.x * m_Partition.x;
-				sPoint.y = m_pImage.material.mainTextureOffset.y * m_Partition.y;
-				// Reads the frame back from the texture offset as row * columns + column; a
-				// flipped offset does not map back to the same frame.
-				return m_Partition.x * Mathf.FloorToInt(sPoint.y) + Mathf.FloorToInt(sPoint.x);
+				sPoint.x = (m_ReverseReferenceX ? 1.0f - uv.x - uv.width : uv.x) * m_Partition.x;
+				sPoint.y = (m_ReverseReferenceY ? uv.y : 1.0f - uv.y - uv.height) * m_Partition.y;
+				return m_Partition.x * Mathf.RoundToInt(sPoint.y) + Mathf.RoundToInt(sPoint.x);
 			}
 			// Mesh.
 			if (m_pMesh.materials != null)
@@ -76,16 +76,16 @@ public class cTweenAnimeUV : cUiTweener
 				if (m_pImage != null)
 				{
 					// For a RawImage, frame n maps to column n % x and row n / x; with 4x2
-					// partitions, frame 5 gives x = 0.25, y = 0.5 before any flip.
+					// partitions, frame 5 gives x = 0.25, y = 0.5 before the flip (0 after it).
 					float x = m_Partition.x != 0 ? (value % m_Partition.x) / (float)m_Partition.x : 0.0f;
 					float y = (m_Partition.x != 0 && m_Partition.y != 0) ? ((value / m_Partition.x) / (float)m_Partition.y) : 0.0f;
 					if (m_ReverseReferenceX == true)
-						x = 1.0f - x;
-					// RawImage uvRect has its origin at the bottom, so the row is flipped unless
-					// the Y reference is reversed; this flip is not applied on the MeshRenderer
-					// path.
+						x = 1.0f - x - 1.0f / m_Partition.x;
+					// RawImage uvRect has its origin at the bottom, so the row is flipped (row 0 is
+					// the top cell) unless the Y reference is reversed; this flip is not applied on
+					// the MeshRenderer path.
 					if (m_ReverseReferenceY == false)
-						y = 1.0f - y;
+						y = 1.0f - y - 1.0f / m_Partition.y;
 					m_pImage.uvRect = new Rect(
 						x, 
 						y, 
@@ -215,9 +215,9 @@ public class cTweenAnimeUV : cUiTweener
 	/// Called by iTween through the "onupdate" name, so renaming this method breaks the preset
 	/// tween.
 	/// </summary>
-	protected void OnUpdateTween(int value)
+	protected void OnUpdateTween(float value)
 	{
-		this.value = value;
+		this.value = (int)value;
 	}
 
 	/// <summary>

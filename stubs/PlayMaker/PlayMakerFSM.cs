@@ -49,26 +49,23 @@ public class PlayMakerFSM : MonoBehaviour
 		m_Fsm.SetActiveState(stateName);
 	}
 
-	// Runs an action whose fields the caller has filled: OnEnter now, then OnUpdate each frame
-	// until it calls Finish, then OnExit.
+	// Runs an action whose fields the caller has filled as one of the active state's: OnEnter now,
+	// then OnUpdate each frame until it calls Finish; OnExit when the state is left (SetState), as
+	// PlayMaker does. Running it again re-enters it (OnExit first).
 	public void RunAction(FsmStateAction action)
 	{
+		Exit(action);
 		action.Init(Fsm);
+		m_Running.Add(action);
 		action.OnEnter();
-		if (action.Finished) action.OnExit();
-		else m_Running.Add(action);
 	}
 
 	void Update()
 	{
 		foreach (FsmStateAction action in m_Running.ToArray())
 		{
-			if (!m_Running.Contains(action)) continue;
-			try
-			{
-				action.OnUpdate();
-				if (action.Finished) Exit(action);
-			}
+			if (!m_Running.Contains(action) || action.Finished) continue;
+			try { action.OnUpdate(); }
 			catch (Exception e) { Debug.LogException(e); }
 		}
 	}

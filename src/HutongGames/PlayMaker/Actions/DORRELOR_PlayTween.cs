@@ -310,8 +310,8 @@ namespace HutongGames.PlayMaker.Actions
                         {
                             if (this.eventTiming == eEventTiming.TweenFinished)
                             {
-                                // The handler is added on every play, so repeated entries may
-                                // stack handlers on the same tweener.
+                                // Added once, however often the state is entered.
+                                twA.RemoveOnFinished(this.OnFinished);
                                 twA.AddOnFinished(this.OnFinished);
                             }
                             twA.Switch();
@@ -327,6 +327,7 @@ namespace HutongGames.PlayMaker.Actions
 
                             if (this.eventTiming == eEventTiming.TweenFinished)
                             {
+                                twA.RemoveOnFinished(this.OnFinished);
                                 twA.AddOnFinished(this.OnFinished);
                             }
 
