@@ -111,16 +111,7 @@ public class cAnimatorAutoBind : cAutoBind
 
             // AnimatorControllerの要求に失敗した場合、avatarのロードを要求
             if (success == false)
-            {
-                if (m_LoadPool == true)
-                {
-                    RequestAssetBundle<GameObject>(m_AvatarAssetBundleName, m_AvatarPoolName);
-                }
-                else
-                {
-                    RequestAssetBundle<RuntimeAnimatorController>(m_AvatarAssetBundleName, m_AvatarAssetName);
-                }
-            }
+                success = RequestAvatar();
 
             // 両方とも取得できなかった場合、リクエスト完了
             if (success == false)
@@ -130,6 +121,18 @@ public class cAnimatorAutoBind : cAutoBind
         }
 
         return IsLoadFinished;
+    }
+
+    /// <summary>
+    /// Asks for the avatar (from its pool prefab, or as an Avatar asset); false when it cannot be
+    /// requested.
+    /// </summary>
+    private bool RequestAvatar()
+    {
+        m_Phase = eLoadPhase.Avatar;
+        if (m_LoadPool == true)
+            return RequestAssetBundle<GameObject>(m_AvatarAssetBundleName, m_AvatarPoolName);
+        return RequestAssetBundle<Avatar>(m_AvatarAssetBundleName, m_AvatarAssetName);
     }
 
     private void LoadFinish()
@@ -194,13 +197,9 @@ public class cAnimatorAutoBind : cAutoBind
                                 {
                                     Data.runtimeAnimatorController = ConvertAssetObject<RuntimeAnimatorController>(obj, m_AssetName);
                                     // Avatar未設定の場合はリクエスト完了
-                                    if (string.IsNullOrEmpty(m_AvatarAssetBundleName) == true)
+                                    if (string.IsNullOrEmpty(m_AvatarAssetBundleName) == true || RequestAvatar() == false)
                                     {
                                         m_Phase = eLoadPhase.None;
-                                    }
-                                    else
-                                    {
-                                        m_Phase = eLoadPhase.Avatar;
                                     }
                                     break;
                                 }

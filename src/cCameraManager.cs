@@ -218,9 +218,9 @@ public sealed class cCameraManager : Library.DesignPattern.cFlyweight<GameObject
             // 時間なし
             if (m_fTargetChangeTime == -1)
             {
-                // A time of -1 means an instant move. Setting it to 0 makes the next check, 0 +
-                // deltaTime >= 0, finish on the first frame after any delay.
-                m_fTargetChangeTime = 0f;
+                // A time of -1 means an instant move. The smallest positive time keeps the check
+                // above true through any delay, and 0 + deltaTime reaches it on the first frame after.
+                m_fTargetChangeTime = float.Epsilon;
             }
 
             float delta_time = Time.deltaTime;
@@ -847,7 +847,7 @@ public sealed class cCameraManager : Library.DesignPattern.cFlyweight<GameObject
 
             // The audio manager's own listener is turned on exactly when this camera's listener is
             // not.
-            cSystem.AudioMgr.ActiveListener(!chg_listener);
+            cSystem.AudioMgr.GetComponent<AudioListener>().enabled = !chg_listener;
         };
 
         GameObject main_camera = GetValue(type);

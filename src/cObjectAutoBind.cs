@@ -141,9 +141,10 @@ public class cObjectAutoBind : cAutoBind
 										OnLoadFinishedObject(this);
 									}
 								}
-								else if(OnLoadFinishedObject != null)
+								else
 								{
-									OnLoadFinishedObject(this);
+									IsLoadFinished	= true;
+									if (OnLoadFinishedObject != null) OnLoadFinishedObject(this);
                                 }
                                 break;
                         }

@@ -573,11 +573,6 @@ public class cObjectPoolData : cMonoBehaviourEx
         {
             m_Event[(int)type].RemoveListener(call);
         }
-
-        // Only runtime listeners are added here and they are not counted as persistent, so any
-        // slot touched by Remove is reset to null even if it still has listeners.
-        if (m_Event[(int)type] != null && m_Event[(int)type].GetPersistentEventCount() == 0)
-            m_Event[(int)type] = null;
     }
 
 

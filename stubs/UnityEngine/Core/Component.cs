@@ -10,6 +10,8 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject m_GameObject;
+		// OnDisable/OnDestroy already sent (a destroyed object sends them before removing anything).
+		internal bool m_DestroySent;
 
 		public Component() { m_GameObject = Engine.s_Constructing; }
 

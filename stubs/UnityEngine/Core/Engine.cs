@@ -171,12 +171,24 @@ namespace UnityEngine
 
 		internal static void DestroyComponent(Component c, bool active)
 		{
-			if (c.m_Destroyed) return;
+			NotifyDestroy(c, active);
+			RemoveComponent(c);
+		}
+		// A whole object sends every script OnDisable/OnDestroy before any component goes, so
+		// the scripts still find their siblings (as in Unity).
+		internal static void NotifyDestroy(Component c, bool active)
+		{
+			if (c.m_Destroyed || c.m_DestroySent) return;
+			c.m_DestroySent = true;
 			if (c is Behaviour b && b.m_Awoken && !c.m_GameObject.m_IsAsset)
 			{
 				if (active && b.m_Enabled) Call(b, "OnDisable");
 				Call(b, "OnDestroy");
 			}
+		}
+		internal static void RemoveComponent(Component c)
+		{
+			if (c.m_Destroyed) return;
 			if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); CancelInvoke(mb, null); }
 			c.m_Destroyed = true;
 			c.m_GameObject.m_Components.Remove(c);

@@ -97,8 +97,9 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
-			var list = new List<Component>();
-			CollectInChildren(type, includeInactive, list);
+			// The object it is called on is always searched; its children only when active.
+			var list = new List<Component>(GetComponents(type));
+			foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.CollectInChildren(type, includeInactive, list);
 			return list.ToArray();
 		}
 		void CollectInChildren(Type type, bool includeInactive, List<Component> list)
@@ -173,7 +174,9 @@ namespace UnityEngine
 			if (m_Destroyed) return;
 			bool active = activeInHierarchy;
 			foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.DestroyNow();
-			foreach (Component c in m_Components.ToArray()) Engine.DestroyComponent(c, active);
+			Component[] components = m_Components.ToArray();
+			foreach (Component c in components) Engine.NotifyDestroy(c, active);
+			foreach (Component c in components) Engine.RemoveComponent(c);
 			m_Destroyed = true;
 			m_Transform.DetachFromParent();
 			Engine.Unregister(this);

@@ -21,7 +21,7 @@ namespace UnityEngine
 
 		public int GetInstanceID() { return m_InstanceID; }
 		public override int GetHashCode() { return m_InstanceID; }
-		public override bool Equals(object other) { Object o = other as Object; return (other == null || o != null) && this == o; }
+		public override bool Equals(object other) { Object o = other as Object; return (other == null || !ReferenceEquals(o, null)) && this == o; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		// A destroyed object compares equal to null, as in Unity.
