@@ -11,7 +11,6 @@ using cnxDefine = Library.Common.cnxDefine;
 [AddComponentMenu("Scripts/VIP/Profile/TalkAgent")]
 [RequireComponent(typeof(cTalkSerialNetwork))]
 [RequireComponent(typeof(cTalkEventController))]
-[RequireComponent(typeof(cTalkViewNormal))]
 [DisallowMultipleComponent]
 public class cTalkAgent : cMonoBehaviourEx
 {

@@ -10,6 +10,9 @@ public class cTalkSerialNetwork : cMonoBehaviourEx
 {
     List<int> uapiIds = new List<int>();
     bool connecting;
+    // The head's request met a network or server error: the queue waits for a retry's answer and
+    // stops holding the scene; the save data keeps the requests for the next start.
+    bool failed;
 
     public void Add(APIObject api)
     {
@@ -23,14 +26,14 @@ public class cTalkSerialNetwork : cMonoBehaviourEx
     public bool HasItem()
     {
         // Still busy while a request is in flight, even when the queue is empty.
-        return connecting || uapiIds.Count > 0;
+        return !failed && (connecting || uapiIds.Count > 0);
     }
 
     protected override void Update()
     {
         base.Update();
 
-        if (!connecting && uapiIds.Count > 0)
+        if (!connecting && !failed && uapiIds.Count > 0)
         {
             var api = cSystem.PrefMgr.SaveData.GetUncompleteAPI(uapiIds.First());
             if (api != null)
@@ -65,7 +68,12 @@ public class cTalkSerialNetwork : cMonoBehaviourEx
                 }
             }, true);
             connecting = false;
+            failed = false;
         });
+        if (VIPNetworkHelper.AnyNetwotkError(subject, n => true))
+        {
+            failed = true;
+        }
 
         Utils.SendToSceneOnNetworkError(subject);
 

@@ -8,10 +8,10 @@ namespace GameServer
 	{
 		// ---- game settings (getGameMaster, checkVersion, new members) ----
 
-		// LOV a message costs, LOV a date costs, and a date's length in seconds.
+		// LOV a message costs, LOV a date costs, and a date's length in seconds (--date-time-seconds).
 		public const int SpeakLOV = 10;
 		public const int DateLOV = 100;
-		public const int DateTimeSeconds = 600;
+		public static int DateTimeSeconds = 600;
 
 		// App versions as the client counts them (1.2.3 → 10203); the client is 1.0.0.
 		public const int LatestAppVersion = 10000;

@@ -2,6 +2,7 @@
 //
 //   dotnet run --project stubs/GameServer [--port N] [--resources <dir>] [--settings <file>]
 //              [--required-app-version N] [--accept-test-receipts]
+//              [--reply-delay-ms N] [--date-time-seconds N] [--date-answer-seconds N]
 //
 // --port: default the port of the first url in the client's NetworkMasterSetting.asset.
 // --settings: that file (or its folder); default found by walking up from the working directory or
@@ -13,9 +14,14 @@
 //   a higher value sends the client to the force-update path.
 // --accept-test-receipts: iap pays a receipt signed "test-signature" (a test's own purchase);
 //   without it every receipt is refused, as nothing can be verified.
+// --reply-delay-ms: how long the character takes to answer a message or a date request (1500).
+// --date-time-seconds: a date's length (default 600; getGameMaster's dateTime).
+// --date-answer-seconds: how long the character waits for the player's answer to a date start
+//   or continue question before she withdraws it (60).
 //
 // Routes: POST /getDomain, POST /api/<name>, POST /api/multi (encrypted MessagePack, see Api.cs);
-// GET /resources/Android/manifest.bytes and /resources/Android/<bundle> (see Resources.cs).
+// GET /resources/Android/manifest.bytes and /resources/Android/<bundle> (see Resources.cs);
+// websocket /socket.io/ (socket.io, see Socket.cs and Talk.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,6 +43,8 @@ namespace GameServer
 		public bool AcceptTestReceipts;
 		public string SettingsFile;
 		public string ResourcesDir;
+		public int ReplyDelayMs = 1500;
+		public int DateAnswerSeconds = 60;
 	}
 
 	public static class Program
@@ -68,6 +76,8 @@ namespace GameServer
 
 			var state = new GameState(DateTime.UtcNow);
 			var api = new Api(state, o);
+			var talk = new Talk(state, o);
+			var sockets = new SocketServer(state, talk);
 			ResourceStore resources = ResourceStore.Build(key, iv, o.ResourcesDir);
 
 			using var listener = new HttpListener();
@@ -85,17 +95,20 @@ namespace GameServer
 			using var sigint = PosixSignalRegistration.Create(PosixSignal.SIGINT, onSignal);
 			using var sigterm = PosixSignalRegistration.Create(PosixSignal.SIGTERM, onSignal);
 			stop.Token.Register(() => { try { listener.Stop(); } catch (ObjectDisposedException) { } });
+			_ = talk.Start(stop.Token);
 
 			Console.WriteLine("Game server stand-in on " + o.BaseUrl + " (settings " + o.SettingsFile + ")");
 			Console.WriteLine("  bundles: " + string.Join(", ", resources.BundleNames) + (o.ResourcesDir != null ? " (extra files from " + o.ResourcesDir + ")" : ""));
 			Console.WriteLine("  required app version " + o.RequiredAppVersion + (o.AcceptTestReceipts ? "; test receipts are paid" : "; receipts are refused"));
+			Console.WriteLine("  talk: answers after " + o.ReplyDelayMs + " ms; dates of " + Data.DateTimeSeconds + " s; date questions wait " + o.DateAnswerSeconds + " s");
 
 			while (!stop.IsCancellationRequested)
 			{
 				HttpListenerContext ctx;
 				try { ctx = await listener.GetContextAsync(); }
 				catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException) { break; }
-				_ = Task.Run(() => Serve(ctx, api, resources));
+				if (ctx.Request.IsWebSocketRequest && ctx.Request.Url.AbsolutePath.StartsWith("/socket.io/", StringComparison.Ordinal)) _ = sockets.Serve(ctx);
+				else _ = Task.Run(() => Serve(ctx, api, resources));
 			}
 			Console.WriteLine("Game server stand-in stopped.");
 			return 0;
@@ -179,6 +192,9 @@ namespace GameServer
 						break;
 					case "--required-app-version": o.RequiredAppVersion = int.Parse(value()); break;
 					case "--accept-test-receipts": o.AcceptTestReceipts = true; break;
+					case "--reply-delay-ms": o.ReplyDelayMs = int.Parse(value()); break;
+					case "--date-time-seconds": Data.DateTimeSeconds = int.Parse(value()); break;
+					case "--date-answer-seconds": o.DateAnswerSeconds = int.Parse(value()); break;
 					default: throw new ArgumentException("unknown argument " + args[i] + " (see the top of Program.cs)");
 				}
 			}

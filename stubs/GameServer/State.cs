@@ -10,6 +10,9 @@ namespace GameServer
 	{
 		public static string Date(DateTime utc) { return utc.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"); }
 		public static readonly string NoDate = Date(new DateTime(1, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+		// A message's date keeps its milliseconds: the talk screen orders messages by date, so
+		// messages sent within one second keep their order.
+		public static string MessageDate(DateTime utc) { return utc.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'"); }
 	}
 
 	public sealed class Lov
@@ -53,7 +56,7 @@ namespace GameServer
 		{
 			return new Dictionary<string, object>
 			{
-				["messageId"] = MessageId, ["date"] = Wire.Date(Date), ["fromMemberId"] = FromMemberId, ["toMemberId"] = ToMemberId,
+				["messageId"] = MessageId, ["date"] = Wire.MessageDate(Date), ["fromMemberId"] = FromMemberId, ["toMemberId"] = ToMemberId,
 				["type"] = Type, ["body"] = Body, ["stampId"] = StampId, ["presentItemId"] = PresentItemId, ["readFlg"] = ReadFlg, ["mode"] = Mode,
 			};
 		}

@@ -6,14 +6,19 @@
 //   text <object path> <text>                 an InputField's text
 //   toggle <object path> on|off               a Toggle
 //   state <object path> <state>               the active state of the object's FSM
+//   set <object path> <field> <object path>   an existing object (or its component) in a field
+//   add <object path> <types>                 components added to an existing object
 //   child <object path> <field> [types]       a blank child named <field> with the components
 //                                             (comma-separated; the last one, or the object, goes
 //                                             in the field; "a.b": field b of the object in a)
 //   frames <n> / wait <seconds>               let time pass
 //   quit
-// An object path is a root's name, then child names: "SceneTitle/popup".
+// An object path is a root's name, then child names: "SceneTitle/popup". A new scene's root wakes
+// (Awake) once the wiring commands typed after it (child, set, add, text, toggle, state) are done,
+// as scene data is in place before Awake.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -26,7 +31,10 @@ using UnityEngine.UI;
 public static class Player
 {
 	const string FirstScene = "Caution";
-	static readonly BlockingCollection<string> s_Commands = new BlockingCollection<string>();
+	static readonly ConcurrentQueue<string> s_Commands = new ConcurrentQueue<string>();
+	static readonly HashSet<string> Wiring = new HashSet<string> { "child", "set", "add", "text", "toggle", "state" };
+	// A scene root built and not yet woken.
+	static GameObject s_Pending;
 
 	public static int Main(string[] args)
 	{
@@ -34,18 +42,24 @@ public static class Player
 		var reader = new Thread(() =>
 		{
 			string line;
-			while ((line = Console.ReadLine()) != null) s_Commands.Add(line);
-			s_Commands.Add("quit");
+			while ((line = Console.ReadLine()) != null) s_Commands.Enqueue(line);
+			s_Commands.Enqueue("quit");
 		}) { IsBackground = true };
 		reader.Start();
 
 		SceneManager.LoadScene(FirstScene);
+		Engine.Frame();
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		long frame = 0;
 		int waitFrames = 0;
 		while (!Application.isQuitting)
 		{
-			if (waitFrames == 0 && s_Commands.TryTake(out string command))
+			if (s_Pending != null && !(s_Commands.TryPeek(out string next) && Wiring.Contains(next.Trim().Split(' ')[0])))
+			{
+				s_Pending.SetActive(true);
+				s_Pending = null;
+			}
+			if (waitFrames == 0 && s_Commands.TryDequeue(out string command))
 			{
 				Console.WriteLine("> " + command);
 				try { waitFrames = Run(command.Trim()); }
@@ -68,8 +82,10 @@ public static class Player
 		Type type = typeof(cScene).Assembly.GetType("cScene" + name);
 		if (type == null) { Debug.LogError("No scene class for " + name); return; }
 		var root = new GameObject("Scene" + name);
+		root.SetActive(false);
 		root.AddComponent<PlayMakerFSM>();
 		root.AddComponent(type);
+		s_Pending = root;
 		Debug.Log("[Player] scene " + name + " opened");
 	}
 
@@ -84,10 +100,13 @@ public static class Player
 			case "frames": return int.Parse(parts[1]);
 			case "wait": return (int)(float.Parse(parts[1], CultureInfo.InvariantCulture) * 60);
 			case "call": Call(Find(parts[1]), parts[2], parts.Length > 3 ? parts[3] : null); return 1;
-			case "text": Find(parts[1]).GetComponent<InputField>().text = command.Split(new[] { ' ' }, 3)[2]; return 1;
-			case "toggle": Find(parts[1]).GetComponent<Toggle>().isOn = parts[2] == "on"; return 1;
-			case "state": Find(parts[1]).GetComponent<PlayMakerFSM>().SetState(parts[2]); return 1;
-			case "child": Wire(Find(parts[1]), parts[2], parts.Length > 3 ? parts[3] : null); return 1;
+			// Wiring and inputs take no frame, so a new scene's fields can all be set before its Start.
+			case "text": Find(parts[1]).GetComponent<InputField>().text = command.Split(new[] { ' ' }, 3)[2]; return 0;
+			case "toggle": Find(parts[1]).GetComponent<Toggle>().isOn = parts[2] == "on"; return 0;
+			case "state": Find(parts[1]).GetComponent<PlayMakerFSM>().SetState(parts[2]); return 0;
+			case "child": Wire(Find(parts[1]), parts[2], parts.Length > 3 ? parts[3] : null); return 0;
+			case "set": Wire(Find(parts[1]), parts[2], null, Find(parts[3])); return 0;
+			case "add": foreach (string t in parts[2].Split(',')) Find(parts[1]).AddComponent(FindType(t)); return 0;
 		}
 		throw new ArgumentException("unknown command " + parts[0]);
 	}
@@ -95,7 +114,8 @@ public static class Player
 	static GameObject Find(string path)
 	{
 		string[] names = path.Split('/');
-		GameObject root = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).FirstOrDefault(g => g.name == names[0]);
+		GameObject root = s_Pending != null && s_Pending.name == names[0] ? s_Pending
+			: UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).FirstOrDefault(g => g.name == names[0]);
 		Transform found = root == null ? null : names.Length == 1 ? root.transform : root.transform.Find(string.Join("/", names.Skip(1)));
 		if (found == null) throw new ArgumentException("no object " + path);
 		return found.gameObject;
@@ -126,7 +146,7 @@ public static class Player
 	// A blank child named after the field, with the field's component (or the given type), put in
 	// the field of the object's component that declares it. "a.b" is field b of the serialized
 	// object in field a.
-	static void Wire(GameObject go, string field, string typeName)
+	static void Wire(GameObject go, string field, string typeName, GameObject existing = null)
 	{
 		string[] path = field.Split('.');
 		foreach (Component c in go.GetComponents<Component>())
@@ -139,13 +159,18 @@ public static class Player
 				f = owner == null ? null : FindField(owner, path[i]);
 			}
 			if (f == null) continue;
-			var child = new GameObject(field);
-			child.transform.SetParent(go.transform, false);
+			GameObject child = existing;
 			Component added = null;
-			foreach (string name in (typeName ?? f.FieldType.FullName).Split(','))
+			if (child != null) added = typeof(Component).IsAssignableFrom(f.FieldType) ? child.GetComponent(f.FieldType) : null;
+			else
 			{
-				Type type = FindType(name);
-				if (typeof(Component).IsAssignableFrom(type)) added = child.GetComponent(type) ?? child.AddComponent(type);
+				child = new GameObject(field);
+				child.transform.SetParent(go.transform, false);
+				foreach (string name in (typeName ?? f.FieldType.FullName).Split(','))
+				{
+					Type type = FindType(name);
+					if (typeof(Component).IsAssignableFrom(type)) added = child.GetComponent(type) ?? child.AddComponent(type);
+				}
 			}
 			f.SetValue(owner, f.FieldType.IsInstanceOfType(added) ? (object)added : child);
 			return;

@@ -1,0 +1,522 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using VIPNetworkAPI;
+using Xunit;
+
+// Jobs 14 and 15: the Talk scene against the game server stand-in: chat over socket.io, history,
+// unread messages, dates.
+public class TalkTests : GameHost
+{
+	// The character answers after 300 ms; a date lasts 3 s.
+	static readonly string[] Quick = { "--reply-delay-ms", "300", "--date-time-seconds", "3" };
+	const int Asakura = 2, AsakuraMember = 10002, Sera = 4;
+
+	cSceneTalk scene;
+	cTalkAgent agent;
+	cTalkViewNormal normal;
+	cTalkViewDate date;
+	cTalkInputArea input;
+
+	//=================================
+	// The Talk scene's data, as its scene file would hold it
+	//=================================
+
+	// A child named after each field with the field's component (a RectTransform for a GameObject
+	// field), set in the field.
+	static void Fill(Component owner, params string[] fields)
+	{
+		foreach (string field in fields)
+		{
+			Type t = null;
+			for (Type o = owner.GetType(); t == null && o != null; o = o.BaseType)
+				t = o.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.FieldType;
+			var rt = SceneData.Child<RectTransform>(owner, field);
+			SceneData.Set(owner, field, t == typeof(GameObject) ? (object)rt.gameObject : rt.GetComponent(t) ?? rt.gameObject.AddComponent(t));
+		}
+	}
+
+	// A talk balloon (the view's prefab, or the date view's pane).
+	static cTalkPane Pane(Component parent, string name)
+	{
+		var pane = SceneData.Child<RectTransform>(parent, name).gameObject.AddComponent<cTalkPane>();
+		Fill(pane, "balloonNode", "textNode", "imageNode", "timeNode", "faceNode");
+		pane.visibleTime = true;
+		return pane;
+	}
+
+	// A picker pane: a scroll list whose first item (with T and a Button) is the template.
+	static GameObject Picker<T>(Component parent, string name, params string[] itemFields) where T : Component
+	{
+		var pane = SceneData.Child<ScrollRect>(parent, name);
+		pane.content = SceneData.Child<RectTransform>(pane, "Content");
+		Fill(SceneData.Child<Button>(pane.content, "Item").gameObject.AddComponent<T>(), itemFields);
+		return pane.gameObject;
+	}
+
+	static void Wire(cSceneTalk talk)
+	{
+		GameObject root = talk.gameObject;
+		root.AddComponent<Canvas>();
+		root.AddComponent<cADVGameResourceLoader>();
+		var agent = talk.GetComponent<cTalkAgent>();
+
+		// The use-LOV hint is awake before the scene hides it in its Awake.
+		var lovInfo = new GameObject("textUseLovInfo").AddComponent<CanvasGroup>().gameObject.AddComponent<cCanvasFade>().gameObject.AddComponent<cTalkUseLovInfo>();
+		lovInfo.transform.SetParent(root.transform, false);
+		talk.textUseLovInfo = lovInfo;
+		Fill(lovInfo, "valueTextComp");
+		Fill(talk, "titleBar", "background", "tutorial");
+		Fill(talk.titleBar, "background", "title", "backButton", "lovStatus", "lovValue");
+		talk.stampSelectPane = Picker<cTalkSelectStampItem>(talk, "stampSelectPane", "image");
+		talk.presentSelectPane = Picker<cTalkSelectPresentItem>(talk, "presentSelectPane", "image", "count");
+		SceneData.Child<RectTransform>(talk.presentSelectPane.transform, "NoItem");
+		var confirm = SceneData.CustomPopup<cPresentConfirmPane>(talk, "presentConfirmPopup");
+		Fill(confirm, "image", "nameText", "statusText", "messageText");
+		talk.presentConfirmPopup = confirm.GetComponent<cPopupCustom>();
+		talk.lackLOVPopup = SceneData.CustomPopup<cPopupCustom>(talk, "lackLOVPopup");
+		talk.howToDatePopup = SceneData.CustomPopup<cPopupCustom>(talk, "howToDatePopup");
+
+		var input = SceneData.Child<cTalkInputArea>(talk, "InputArea");
+		Fill(input, "dateButton", "dateButtonImage", "presentButton", "stampButton", "submitButton", "textInputField");
+		SceneData.Child<Text>(input.textInputField, "TextCalc");
+		input.textInputField.gameObject.AddComponent<Image>().gameObject.AddComponent<cInputFieldAdjuster>();
+		Fill(SceneData.Child<cTimeStatus>(talk, "TimeStatus"), "valueText");
+
+		var normal = SceneData.Child<cTalkViewNormal>(talk, "NormalView");
+		var scroll = normal.gameObject.AddComponent<ScrollRect>();
+		scroll.content = SceneData.Child<RectTransform>(scroll, "Content");
+		var prefabs = SceneData.Child<RectTransform>(talk, "Prefabs");
+		SceneData.Set(normal, "playerTalkPrefab", Pane(prefabs, "PlayerTalk").gameObject);
+		SceneData.Set(normal, "characterTalkPrefab", Pane(prefabs, "CharacterTalk").gameObject);
+		normal.onRequestOld.AddListener(agent.LoadOldMessage);
+		var date = SceneData.Child<RectTransform>(talk, "DateView").gameObject.AddComponent<cTalkViewDate>();
+		SceneData.Set(date, "playerPane", Pane(date, "PlayerPane"));
+		SceneData.Set(date, "characterPane", Pane(date, "CharacterPane"));
+
+		// The talk stage (the ADV controller's sprites).
+		var stage = SceneData.Child<cNovelSpriteController>(talk, "Stage");
+		talk.GetComponent<cADVController>().spriteController = stage;
+		stage.backgroundPrefab = SceneData.Child<Image>(prefabs, "Background").gameObject;
+		stage.backgroundPrefab.AddComponent<cNovelSprite>();
+
+		agent.logo = SceneData.Child<CanvasGroup>(talk, "Logo").gameObject.AddComponent<cCanvasFade>().gameObject.AddComponent<cTalkFirstLogo>();
+		// The date popup: the general-purpose popup's parts with the area dropdown.
+		cPopup datePopup = SceneData.GeneralPurposePopup(talk);
+		var dropdown = SceneData.Child<Dropdown>(datePopup, "Area");
+		dropdown.captionText = SceneData.Child<Text>(dropdown, "Label");
+		datePopup.gameObject.SetActive(false);
+		datePopup.transform.SetParent(root.transform, false);
+		agent.dateSelectPopup = datePopup.gameObject.AddComponent<cTalkDateSelectPopup>();
+		Fill(agent.dateSelectPopup, "areaSelect", "message", "subMessage");
+		SceneData.GeneralPurposePopup(talk);
+	}
+
+	// A member logged in by Loading; the Talk scene opened with the character as Home opens it,
+	// until its socket is open.
+	void OpenTalk(int charId, bool login = true)
+	{
+		if (login)
+		{
+			Open<cSceneCaution>("Caution");
+			SceneData.LoggedIn();
+		}
+		cSystem.VIPSystemMgr.talkCharId = charId;
+		scene = Load<cSceneTalk>("Talk", Wire);
+		agent = scene.GetComponent<cTalkAgent>();
+		normal = scene.GetComponentInChildren<cTalkViewNormal>(true);
+		date = scene.GetComponentInChildren<cTalkViewDate>(true);
+		input = scene.GetComponentInChildren<cTalkInputArea>(true);
+		Assert.True(Soon(() => agent.emitable), "the socket did not open");
+	}
+
+	List<cTalkPane> Panes() { return normal.GetComponent<ScrollRect>().content.GetComponentsInChildren<cTalkPane>().ToList(); }
+	static string Body(cTalkPane pane) { return ((HyphenationJpn)SceneData.Get(pane, "textNode")).text; }
+	List<StoredMessage> Stored(int charId) { return ((DatabaseService)SceneData.Get(agent, "database")).GetMessages(charId, 100).ToList(); }
+	static int Lov { get { return cSystem.VIPGameMgr.lovCount.totalCount; } }
+	static int DateState { get { return cSystem.VIPGameMgr.GetDateInfo().state; } }
+	static cPopup DatePopup(cTalkAgent agent) { return agent.dateSelectPopup.popupCustom.popup; }
+
+	// Until the condition holds, for up to about 5 s of real time (the server and the socket work
+	// in the background).
+	static bool Soon(Func<bool> condition) { return Until(condition, 5000, true); }
+
+	static void Wait(int ms)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		Until(() => clock.ElapsedMilliseconds >= ms, 100000, true);
+	}
+
+	// Asks the server again until the condition holds (for up to 5 s).
+	static bool Polled(Func<bool> condition)
+	{
+		for (int i = 0; i < 20; i++, Wait(250)) if (condition()) return true;
+		return false;
+	}
+
+	static int Unread(int charMemberId) { return Call(GameData("talkList")).GetAPI<ResGetGameData>().talkList.Single(t => t.charMemberId == charMemberId).unreadCount; }
+
+	void Type(string text)
+	{
+		input.textInputField.text = text;
+		scene.SendText();
+	}
+
+	// A list's item clicked, as a person taps it.
+	static void Tap(GameObject picker, int index)
+	{
+		picker.GetComponent<ScrollRect>().content.GetChild(index).GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+	}
+
+	// The history pulled down past its top, then let go.
+	void Pull()
+	{
+		RectTransform content = normal.GetComponent<ScrollRect>().content;
+		content.anchoredPosition = new Vector2(0, -20);
+		Frames(1);
+		content.anchoredPosition = Vector2.zero;
+		Frames(1);
+	}
+
+	// The server's replies to calls made outside the Talk scene's own (the shop, the debug menu).
+	static List<APIObject> Call(params APIObject[] apis)
+	{
+		var r = SceneData.Receiver.Make();
+		cSystem.VIPServerMgr.Post(r, apis, cVIPServerConnectManager.AutoIndicator.None);
+		Assert.True(Soon(() => r.Notices.Count > 0));
+		var res = (List<APIObject>)r.Notices[0][0];
+		var data = res.GetAPI<ResGetGameData>();
+		if (data != null) cSystem.VIPGameMgr.SetGameData(data);
+		return res;
+	}
+
+	static GetGameData GameData(params string[] keys)
+	{
+		var get = new GetGameData();
+		get.requests.AddRange(keys);
+		return get;
+	}
+
+	//=================================
+	// Job 14: talk
+	//=================================
+
+	[Fact]
+	public void ATextIsPaidAnsweredStoredAndLeavingWaitsForTheQueuedVariables()
+	{
+		using (new ServerHost(Quick))
+		{
+			OpenTalk(Asakura);
+			Type("こんにちは");
+			cTalkPane sent = Panes().Single();
+			Assert.Equal("こんにちは", Body(sent));
+			Assert.Equal(90, Lov);
+			Assert.Equal("", input.textInputField.text);
+
+			Assert.True(Soon(() => Panes().Count == 2));
+			Assert.True(sent.messageId > 0);
+			Assert.Equal(-1, sent.token);
+			Assert.Equal("「こんにちは」って送ってくれたね。", Body(Panes()[1]));
+			Assert.Equal(new[] { StoredMessage.Speaker.Character, StoredMessage.Speaker.Player }, Stored(Asakura).Select(m => m.speaker).ToArray());
+			Assert.Equal(sent.messageId, Stored(Asakura)[1].messageId);
+			// Answered as read over the socket.
+			Assert.True(Polled(() => Unread(AsakuraMember) == 0));
+
+			// A paid send in the prologue's talk step changes its variables, which go out through
+			// the serial queue; leaving for Home waits for them.
+			Assert.Contains("BACK", scene.GetComponent<PlayMakerFSM>().SentEvents);
+			Type("またね");
+			var serial = scene.GetComponent<cTalkSerialNetwork>();
+			Assert.True(Soon(() => Panes()[2].token == -1));
+			Assert.True(serial.HasItem());
+			scene.OnChangeToHomeScene();
+			Frames(1);
+			Assert.Same(scene, cSystem.SceneCtrl.Scene);
+			Assert.True(Soon(() => cSystem.SceneCtrl.Scene is cSceneHome));
+			Assert.False(serial.HasItem());
+		}
+	}
+
+	[Fact]
+	public void AStampAndAPresentAreSentFromTheirPickersAndAnswered()
+	{
+		using (new ServerHost(Quick))
+		{
+			OpenTalk(Asakura);
+			scene.OpenStampSelect();
+			Tap(scene.stampSelectPane, 0);
+			Assert.True(Soon(() => Panes().Count == 2));
+			Assert.Equal(90, Lov);
+			// The character sends the same stamp back, in her own picture.
+			Assert.Equal(new[] { StoredMessage.Type.Stamp, StoredMessage.Type.Stamp }, Stored(Asakura).Select(m => m.type).ToArray());
+			Assert.Equal(1, Stored(Asakura)[0].stampId);
+			Assert.NotNull(((Image)SceneData.Get(Panes()[1], "imageNode")).sprite);
+
+			// A rose bought in the shop shows in the present picker; giving it spends it.
+			Call(new BuyItem { itemId = 1, requestPrice = 30 }, GameData("lov", "itemList"));
+			scene.OpenPresentSelect();
+			Tap(scene.presentSelectPane, 0);
+			Assert.True(scene.presentConfirmPopup.popup.IsOpen);
+			scene.OnPresentItem();
+			Assert.Equal(0, cSystem.VIPGameMgr.GetItemStockCount(1));
+			Assert.True(Soon(() => Panes().Count == 4));
+			Assert.Equal("バラの花をありがとう！", Body(Panes()[3]));
+			Assert.Equal(StoredMessage.Type.Present, Stored(Asakura)[1].type);
+			Assert.Equal(60, Lov);
+		}
+	}
+
+	[Fact]
+	public void MessagesThatCameWhileTheSocketWasClosedAreFetchedShownAndRead()
+	{
+		using (new ServerHost(Quick))
+		{
+			OpenTalk(Asakura);
+			Type("おやすみ");
+			Assert.True(Soon(() => Panes()[0].token == -1));
+			// The app goes to the background before the answer: the socket closes.
+			Engine.Broadcast("OnApplicationPause", true);
+			Assert.True(Polled(() => Unread(AsakuraMember) == 1));
+			Assert.Single(Panes());
+
+			// Back in front: the handshake runs again and brings the unread answer, which is
+			// stored, shown and marked read.
+			Engine.Broadcast("OnApplicationPause", false);
+			Assert.True(Soon(() => Panes().Count == 2 && agent.emitable));
+			Assert.Equal(StoredMessage.Speaker.Character, Stored(Asakura)[0].speaker);
+			Assert.True(Polled(() => Unread(AsakuraMember) == 0));
+		}
+	}
+
+	[Fact]
+	public void AMessageFromAnotherCharacterOnTheSharedSocketIsIgnored()
+	{
+		using (new ServerHost(Quick))
+		{
+			OpenTalk(Asakura);
+			// The same member talks to Sera on another socket; Sera's answer reaches both.
+			var key = (ResGetSocketKey)SceneData.Get(agent, "socketKey");
+			var other = new GameObject("other").AddComponent<SocketIO.SocketIOComponent>();
+			other.url = "ws://127.0.0.1:" + new Uri(key.socketDomain).Port + "/socket.io/?EIO=4&transport=websocket&sessionId=" + cSystem.VIPServerMgr.GetSessionId() + "&connectKey=" + key.connectKey + "&toMemberId=10004";
+			other.Connect();
+			var msg = new SocketMessage { token = 1, postKey = key.socketPostKey, fromMemberId = cSystem.PrefMgr.AccountData.MemberId, toMemberId = 10004, mode = 1, body = "やあ" };
+			other.Emit(msg.GetName(), JsonWrap.Create(msg.PackValue()));
+			// Handled after the Talk scene's own handler.
+			bool arrived = false;
+			cSystem.VIPSocketMgr.On("messageTo", e => arrived = true);
+			Assert.True(Soon(() => arrived));
+			Assert.Empty(Panes());
+			Assert.Empty(Stored(Sera));
+			// Not answered as read by the Talk scene either.
+			Assert.Equal(1, Unread(10004));
+		}
+	}
+
+	[Fact]
+	public void OlderMessagesComeFromTheLocalStoreThenFromTheServer()
+	{
+		using (new ServerHost(Quick))
+		{
+			OpenTalk(Asakura);
+			Call(new DebugSetFreeLOV { freeLov = 1000 }, GameData("lov"));
+			for (int i = 0; i < 11; i++) Type("message " + i);
+			Assert.True(Soon(() => Panes().Count == 22 && Stored(Asakura).Count == 22));
+
+			// Opened again: the unsent text is back; the newest 20 from the store; pulling down adds
+			// the 2 older ones from it.
+			input.textInputField.text = "下書き";
+			OpenTalk(Asakura, false);
+			Assert.Equal("下書き", input.textInputField.text);
+			Assert.Equal(20, Panes().Count);
+			Pull();
+			Assert.Equal(22, Panes().Count);
+			Assert.Equal("message 0", Body(Panes()[0]));
+
+			// With the store emptied, the pages come from the server (getMessage), 20 then 2.
+			((DatabaseService)SceneData.Get(agent, "database")).DeleteMessageByCharId(Asakura);
+			OpenTalk(Asakura, false);
+			Assert.Empty(Panes());
+			Pull();
+			Assert.True(Soon(() => Panes().Count == 20));
+			Pull();
+			Assert.True(Soon(() => Panes().Count == 22));
+			Assert.Equal(22, Stored(Asakura).Count);
+		}
+	}
+
+	//=================================
+	// Job 15: dates
+	//=================================
+
+	static cTalkPane DatePane(cTalkViewDate view, string field) { return (cTalkPane)SceneData.Get(view, field); }
+	static string Caption(cPopup popup) { return SceneData.Text(popup, "Caption"); }
+	static bool Shows(string messageKey) { return SceneData.OpenPopups().Any(p => SceneData.Text(p, "Message") == Localize.S(messageKey)); }
+
+	// The date button, and the date popup's answer.
+	void RequestDate()
+	{
+		scene.DateRequestButtonClicked();
+		Assert.True(agent.dateSelectPopup.areaSelect.activeSelf);
+		SceneData.Click(DatePopup(agent), "m_RightButton");
+		Assert.True(Soon(() => DateState == 2));
+	}
+
+	void Answer(string button, int state)
+	{
+		SceneData.Click(DatePopup(agent), button);
+		Assert.True(Soon(() => DateState == state));
+	}
+
+	[Fact]
+	public void ADateRunsFromRequestToItsEnd()
+	{
+		using (new ServerHost(Quick))
+		{
+			OpenTalk(Asakura);
+			RequestDate();
+			// The character agrees: the start question.
+			Assert.True(Soon(() => DateState == 3 && DatePopup(agent).IsOpen));
+			Assert.Equal(Localize.S("popup_authorize_play_date_caption"), Caption(DatePopup(agent)));
+			Answer("m_RightButton", 4);
+			Assert.False(normal.gameObject.activeSelf);
+			Assert.True(date.gameObject.activeSelf);
+			Assert.False(scene.titleBar.gameObject.activeSelf);
+			Assert.Equal(32, input.textInputField.characterLimit);
+			var stage = scene.GetComponent<cADVController>().spriteController;
+			Assert.True(Soon(() => stage.GetBackground() != null));
+			Assert.Equal("adv:background/bg_park", stage.GetBackground().sourceName);
+
+			// Talk in a date is free and goes to the date view's two panes; ending the edit sends.
+			input.textInputField.text = "楽しいね";
+			input.textInputField.onEndEdit.Invoke(input.textInputField.text);
+			Assert.Equal("楽しいね", Body(DatePane(date, "playerPane")));
+			Assert.True(Soon(() => Body(DatePane(date, "characterPane")) == "「楽しいね」って送ってくれたね。"));
+			// Its reply brings the LOV the date took.
+			Assert.Equal(0, Lov);
+
+			// The date time runs out; with no LOV for another round the date ends.
+			Assert.True(Soon(() => DateState == 1));
+			Assert.True(Shows("popup_end_of_date_body"));
+			Assert.True(normal.gameObject.activeSelf);
+			Assert.False(date.gameObject.activeSelf);
+			Assert.Equal(128, input.textInputField.characterLimit);
+		}
+	}
+
+	[Fact]
+	public void ThePlayerCancelsRefusesContinuesAndExits()
+	{
+		using (new ServerHost("--reply-delay-ms", "1000", "--date-time-seconds", "1"))
+		{
+			OpenTalk(Asakura);
+			Call(new DebugSetFreeLOV { freeLov = 1000 }, GameData("lov"));
+			RequestDate();
+			scene.DateRequestButtonClicked();
+			Assert.Equal(Localize.S("popup_cancel_request_date_caption"), Caption(DatePopup(agent)));
+			Answer("m_RightButton", 1);
+			Wait(1200);
+			Assert.Equal(1, DateState);
+
+			RequestDate();
+			Assert.True(Soon(() => DateState == 3));
+			Answer("m_LeftButton", 1);
+
+			RequestDate();
+			Assert.True(Soon(() => DateState == 3));
+			Answer("m_RightButton", 4);
+			// Another round is offered while LOV lasts; taking it pays again.
+			Assert.True(Soon(() => DateState == 5 && DatePopup(agent).IsOpen));
+			Assert.Equal(Localize.S("popup_continuable_date_caption"), Caption(DatePopup(agent)));
+			Assert.True(date.gameObject.activeSelf);
+			Answer("m_RightButton", 4);
+			Assert.True(Soon(() => DateState == 5 && DatePopup(agent).IsOpen));
+			Answer("m_LeftButton", 1);
+			Assert.True(normal.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void TheCharacterRejectsAndWithdrawsHerQuestions()
+	{
+		using (new ServerHost("--reply-delay-ms", "500", "--date-time-seconds", "1", "--date-answer-seconds", "1"))
+		{
+			OpenTalk(Asakura);
+			// LOV spent after the request leaves too little for the date: she says no.
+			RequestDate();
+			Type("ごめんね");
+			Assert.True(Soon(() => Shows("popup_reject_request_date_body")));
+			Assert.Equal(1, DateState);
+
+			// Unanswered questions are withdrawn.
+			Call(new DebugSetFreeLOV { freeLov = 1000 }, GameData("lov"));
+			RequestDate();
+			Assert.True(Soon(() => Shows("popup_cancel_authorize_play_date_body")));
+			Assert.Equal(1, DateState);
+			Assert.False(DatePopup(agent).IsOpen);
+
+			RequestDate();
+			Assert.True(Soon(() => DateState == 3));
+			Answer("m_RightButton", 4);
+			Assert.True(Soon(() => Shows("popup_cancel_continuable_date_body")));
+			Assert.Equal(1, DateState);
+			Assert.True(normal.gameObject.activeSelf);
+		}
+	}
+
+	//=================================
+	// Errors
+	//=================================
+
+	[Fact]
+	public void LackOfLovStopsTheSendOrTheServerRefusesIt()
+	{
+		using (new ServerHost(Quick))
+		{
+			OpenTalk(Asakura);
+			Call(new DebugSetFreeLOV { freeLov = 5 }, GameData("lov"));
+			Type("ねえ");
+			Assert.True(scene.lackLOVPopup.popup.IsOpen);
+			Assert.Empty(Panes());
+			Assert.Equal("ねえ", input.textInputField.text);
+
+			// A client still counting LOV the server no longer has: the server refuses, the socket
+			// is closed and the error popup leads Home.
+			Call(new DebugSetFreeLOV { freeLov = 50 }, GameData("lov"));
+			Call(new DebugSetFreeLOV { freeLov = 0 });
+			scene.SendText();
+			Assert.True(Soon(() => !agent.emitable));
+			cPopup error = SceneData.OpenPopups().Single(p => p.Level == cPopup.eLevel.Error);
+			Assert.Equal(Localize.S("button_home"), SceneData.Text(error, "m_RightButton"));
+			Assert.Empty(Stored(Asakura));
+		}
+	}
+
+	[Fact]
+	public void ALostServerClosesTheTalkWithANetworkErrorAndLeavingDoesNotWaitForTheLostSend()
+	{
+		var server = new ServerHost(Quick);
+		using (server)
+		{
+			OpenTalk(Asakura);
+			cSystem.ConnectMgr.AutoRetryCount = 0;
+			Type("もしもし");
+			var serial = scene.GetComponent<cTalkSerialNetwork>();
+			Assert.True(Soon(() => Panes()[0].token == -1));
+			Assert.True(serial.HasItem());
+			server.Dispose();
+
+			Assert.True(Soon(() => !agent.emitable));
+			Assert.True(Soon(() => SceneData.OpenPopups().Any(p => SceneData.Text(p, "Message") == Localize.S("popup_network_error_body"))));
+			Type("もしもし");
+			Assert.Single(Panes());
+			// The variables' request failed too; closing the popups drops it (the save data keeps it
+			// for the next start), and leaving no longer waits for it.
+			foreach (cPopup p in SceneData.OpenPopups()) SceneData.Click(p, "m_LeftButton");
+			scene.OnChangeToHomeScene();
+			Assert.True(Soon(() => cSystem.SceneCtrl.Scene is cSceneHome));
+		}
+	}
+}
