@@ -13,10 +13,11 @@ public class cBadge : cMonoBehaviourEx
     {
         get
         {
-            // The Text is looked up on first use and then cached.
+            // The Text is looked up on first use and then cached; a hidden badge (value 0 first)
+            // still finds it.
             if (_textComponent == null)
             {
-                _textComponent = GetComponentInChildren<Text>();
+                _textComponent = GetComponentInChildren<Text>(true);
             }
             return _textComponent;
         }

@@ -76,6 +76,7 @@ public class cBirthday : cMonoBehaviourEx
     /// </summary>
     protected override void Awake()
     {
+        base.Awake();
         DateTime now = DateTime.Now;
         // Index i holds min + i - 1 because index 0 is blank. For example, year index 1 is 1900.
         SetRange(yearDropdown, YearMin, now.Year - YearMaxDecFromNow);

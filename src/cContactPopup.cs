@@ -86,7 +86,8 @@ public class cContactPopup : cMonoBehaviourEx, cPopupCustom.IOnOpenPopup
 			}
 		});
 
-		Utils.SendToSceneOnNetworkError(subject);
+		// The scene gets the whole reply, errors and the unreadContactCount asked for with the list.
+		cSystem.SceneCtrl.Scene.Notify(subject);
 
 		return base.Notify(subject);
 	}

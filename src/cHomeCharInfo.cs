@@ -18,6 +18,8 @@ public class cHomeCharInfo : cMonoBehaviourEx
 
 	cLargePopup popup;
 	GameObject profile;
+	// The bundle the profile was requested from, given back on close.
+	string profileBundle;
 
 	/// <summary>
 	/// Fills the card for one character and shows it. It may be called again while open, so every
@@ -32,6 +34,11 @@ public class cHomeCharInfo : cMonoBehaviourEx
 
 		// キャラを取得
 		var charData = cSystem.VIPGameMgr.GetCharacterData(charId);
+		if (charData == null)
+		{
+			Log.Error("invalid charId: " + charId);
+			return;
+		}
 
 		// きらびやか
 		titleBarBackground.color = charData.FrontColor;
@@ -42,6 +49,7 @@ public class cHomeCharInfo : cMonoBehaviourEx
 		// The profile prefab arrives asynchronously. Notify receives it and OnLoadProfile places
 		// it in the view.
 		var bundle = cSystem.DatabaseMgr.GetAssetBundleInfo(path.bundleName);
+		profileBundle = path.bundleName;
 
 		// 読み込みリクエスト作成
 		var request = cAssetBundleManager.tagRequestConfig.Create(bundle.Hash, bundle.CRC);
@@ -107,12 +115,12 @@ public class cHomeCharInfo : cMonoBehaviourEx
 
 		this.popup = GetComponent<cLargePopup>();
 
-		// On close, destroys the profile and releases the "charprof" bundle, so the next open
-		// loads it fresh.
+		// On close, destroys the profile and gives back the reference on the bundle it came from
+		// (the one the character master names), so an unshared bundle is unloaded.
 		this.popup.onClosed.AddListener(() =>
 		{
 			ClearProfile();
-			cSystem.AssetBundleMgr.Release("charprof", true);
+			cSystem.AssetBundleMgr.Release(profileBundle, false);
 		});
 	}
 

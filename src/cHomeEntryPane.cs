@@ -31,6 +31,7 @@ public class cHomeEntryPane : cMonoBehaviourEx
 
     protected override void Awake()
     {
+        base.Awake();
         // -1 matches no character, so the first SetEntry always runs SetCharacter.
         this.charId = -1;
     }

@@ -27,9 +27,12 @@ public class cShowCloseness : cSubPanelBase
 
 		this.tabBar.Initialize();
 		this.tabBar.onSelected.AddListener(OnSelected);
-		// Selects the first tab, and OnSelected loads its graph. If no characters qualify there is
-		// no tab 0.
-		this.tabBar.SetActiveTab(0, true);
+		// Selects the first tab, and OnSelected loads its graph; with no character to contact yet
+		// there is no tab to select.
+		if (charDatas.Count > 0)
+		{
+			this.tabBar.SetActiveTab(0, true);
+		}
 	}
 
 	protected override string GetTitle()

@@ -5,6 +5,7 @@ public class cSystemSettingPopup : cMonoBehaviourEx, cPopupCustom.IOnOpenPopup
 {
 	public Toggle soundToggle;
 	public Toggle notificationToggle;
+	bool closeHooked;
 
 	public void OnOpenPopup()
 	{
@@ -12,7 +13,9 @@ public class cSystemSettingPopup : cMonoBehaviourEx, cPopupCustom.IOnOpenPopup
 		soundToggle.isOn = data.IsSound;
 		notificationToggle.isOn = data.IsNotification;
 
-		// A listener is added on every open, so each close runs every handler added so far.
+		// The close handler is added on the first open only, so each close saves once.
+		if (closeHooked) return;
+		closeHooked = true;
 		GetComponent<cPopupCustom>().onClosed.AddListener(() => {
 			Utils.SaveSystemTransaction(sd => {
 				sd.IsSound = soundToggle.isOn;

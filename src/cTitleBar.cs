@@ -28,6 +28,7 @@ public class cTitleBar : cMonoBehaviourEx
 
 	protected override void Start()
 	{
+		base.Start();
 		// The count is read at Start and then refreshed whenever the scene reports a "lov" update.
 		lovValue.SetIntValue(cSystem.VIPGameMgr.lovCount.totalCount);
 

@@ -16,6 +16,7 @@ public class cTitleStartAnimation : cMonoBehaviourEx {
 	/// </summary>
 	protected override void Awake()
 	{
+		base.Awake();
 		outline = GetComponent<cOutline>();
 
 		// Storing the start time makes each instance begin its cycle at transparent.
@@ -27,6 +28,7 @@ public class cTitleStartAnimation : cMonoBehaviourEx {
 	/// </summary>
 	protected override void Update()
 	{
+		base.Update();
 		// 2秒周期の円を基にした角度
 		float radA = (Time.realtimeSinceStartup - this.timeOffset) * Mathf.PI / cTitleStartAnimation.UnitSecond;
 		// 0 ～ 1 に正規化 -π/2 オフセットで 0 から開始させる

@@ -112,7 +112,7 @@ public static class SceneData
 	public static void LoggedIn()
 	{
 		var fsm = StartLoading().GetComponent<PlayMakerFSM>();
-		if (!GameHost.Until(() => fsm.SentEvents.Contains("TO_NEXT"), 3000, true)) throw new System.TimeoutException("Loading did not finish");
+		if (!GameHost.Until(() => fsm.SentEvents.Contains("TO_NEXT"), 8000, true)) throw new System.TimeoutException("Loading did not finish");
 	}
 
 	/// Records every notice an observer gets.

@@ -64,7 +64,7 @@ namespace GameServer
 			{
 				placeholder(c.HomeIconPath, ".png", png);
 				placeholder(c.TalkIconPath, ".png", png);
-				placeholder(c.ProfilePrefabPath, ".prefab", Encoding.UTF8.GetBytes("{\"name\":\"" + c.ProfilePrefabPath.Substring(c.ProfilePrefabPath.LastIndexOf('/') + 1) + "\",\"active\":true}"));
+				placeholder(c.ProfilePrefabPath, ".prefab", Encoding.UTF8.GetBytes("{\"name\":\"" + c.ProfilePrefabPath.Substring(c.ProfilePrefabPath.LastIndexOf('/') + 1) + "\",\"active\":true,\"components\":[{\"type\":\"UnityEngine.RectTransform\"}]}"));
 			}
 			foreach (Data.Stamp s in Data.Stamps)
 			{

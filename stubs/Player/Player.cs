@@ -10,7 +10,8 @@
 //   add <object path> <types>                 components added to an existing object
 //   child <object path> <field> [types]       a blank child named <field> with the components
 //                                             (comma-separated; the last one, or the object, goes
-//                                             in the field; "a.b": field b of the object in a)
+//                                             in the field; "a.b": field b of the object in a;
+//                                             with no such field, a child no field holds)
 //   frames <n> / wait <seconds>               let time pass
 //   quit
 // An object path is a root's name, then child names: "SceneTitle/popup". A new scene's root wakes
@@ -175,7 +176,11 @@ public static class Player
 			f.SetValue(owner, f.FieldType.IsInstanceOfType(added) ? (object)added : child);
 			return;
 		}
-		throw new ArgumentException("no field " + field + " on " + go.name);
+		if (existing != null || field.Contains(".")) throw new ArgumentException("no field " + field + " on " + go.name);
+		// No field of that name: a child that no field holds (a list's template row, a tab).
+		var plain = new GameObject(field);
+		plain.transform.SetParent(go.transform, false);
+		foreach (string name in (typeName ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) plain.AddComponent(FindType(name));
 	}
 
 	static FieldInfo FindField(object owner, string name)

@@ -1,0 +1,234 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UTNotifications;
+using VIPNetworkAPI;
+using Xunit;
+
+// Job 20: the system menu's popups against the game server stand-in.
+public class SystemMenuTests : GameHost
+{
+	// The SystemMenu scene as the game opens it, with its popups (the contact form's onSubmitted
+	// wired to the contact list, as in the scene data).
+	static cSceneSystemMenu OpenMenu()
+	{
+		var opened = Load<cSceneSystemMenu>("SystemMenu", menu =>
+		{
+			SceneData.GeneralPurposePopup(menu);
+			menu.titleBar = Parts.TitleBar(menu);
+			menu.termPopup = SceneData.CustomPopup<cPopupCustom>(menu, "termPopup");
+			menu.termPopup.scrollableText = SceneData.Child<cText>(SceneData.Child<RectTransform>(menu.termPopup, "Scroll"), "Text");
+			menu.webViewPopup = Parts.LargePopup<cWebViewPopup>(SceneData.Child<Canvas>(menu, "canvas"), "webViewPopup");
+			var transfer = SceneData.CustomPopup<cTransferCodePopup>(menu, "transferCodePopup");
+			menu.transferCodePopup = transfer.GetComponent<cPopupCustom>();
+			transfer.refreshedComp = SceneData.Child<RectTransform>(transfer, "refreshed");
+			transfer.transferCodeText = SceneData.Child<cText>(transfer, "code");
+			var setting = SceneData.CustomPopup<cSystemSettingPopup>(menu, "systemSettingPopup");
+			menu.systemSettingPopup = setting.GetComponent<cPopupCustom>();
+			setting.soundToggle = SceneData.Child<Toggle>(setting, "sound");
+			setting.notificationToggle = SceneData.Child<Toggle>(setting, "notification");
+			menu.contactPopup = ContactPopup(menu);
+			menu.unreadCount = Parts.Badge(menu, "unreadCount");
+			menu.debugBtn = SceneData.Child<Button>(menu, "debugBtn");
+		});
+		Frames(2);
+		return opened;
+	}
+
+	// The contact popup: a list whose first row is the new-message form and whose second is the
+	// template of a contact, and the "more" button.
+	static cLargePopup ContactPopup(cSceneSystemMenu menu)
+	{
+		var contact = Parts.LargePopup<cContactPopup>(menu, "contactPopup");
+		var entries = Parts.Scroll(contact, "entries");
+		var form = SceneData.Child<LayoutElement>(entries.content, "new").gameObject.AddComponent<cContactPopupNew>();
+		SceneData.Set(form, "inputField", SceneData.Child<RectTransform>(form, "input").gameObject);
+		var body = SceneData.Child<InputField>(form, "body");
+		body.gameObject.AddComponent<Image>();
+		SceneData.Set(form, "bodyInput", body);
+		SceneData.Set(form, "openButton", SceneData.Child<cButtonToggle>(form, "open"));
+		var confirm = SceneData.CustomPopup<cPopupCustom>(menu, "confirmPopup");
+		confirm.scrollableText = SceneData.Child<cText>(SceneData.Child<RectTransform>(confirm, "Scroll"), "Text");
+		confirm.gameObject.SetActive(false);
+		SceneData.Set(form, "confirmPopup", confirm);
+		form.onSubmitted.AddListener(contact.OnSubmitted);
+
+		var row = SceneData.Child<LayoutElement>(entries.content, "row").gameObject.AddComponent<cContactPopupItem>();
+		row.gameObject.AddComponent<Image>();
+		foreach (string field in new[] { "subjectText", "dateText", "bodyText" }) SceneData.Set(row, field, SceneData.Child<cText>(row, field));
+		SceneData.Set(row, "newItemMark", SceneData.Child<RectTransform>(row, "new").gameObject);
+		var toggle = SceneData.Child<cButtonToggle>(row, "open");
+		toggle.onValueChanged.AddListener(row.OnClick);
+		SceneData.Set(row, "openToggle", toggle);
+
+		var more = SceneData.Child<Button>(contact, "more");
+		SceneData.Child<Text>(more, "label").gameObject.AddComponent<cOutline>();
+		SceneData.Set(contact, "contactEntryPane", entries);
+		SceneData.Set(contact, "moreButton", more);
+		SceneData.Set(contact, "newContact", form);
+		return contact.GetComponent<cLargePopup>();
+	}
+
+	static List<cContactPopupItem> Rows(cContactPopup contact) { return contact.GetComponentsInChildren<cContactPopupItem>().ToList(); }
+
+	static string Subject(cContactPopupItem row) { return ((cText)SceneData.Get(row, "subjectText")).Data.text; }
+
+	[Fact]
+	public void TheTransferCodeIsShownAndRenewed()
+	{
+		using (new ServerHost())
+		{
+			Open<cSceneCaution>("Caution");
+			SceneData.LoggedIn();
+			var menu = OpenMenu();
+			var transfer = menu.transferCodePopup.GetComponent<cTransferCodePopup>();
+			menu.OpenTransferSetting();
+			Assert.True(Until(() => transfer.transferCodeText.Data.text.Length == 10, 3000, true));
+			string code = transfer.transferCodeText.Data.text;
+			Assert.False(transfer.refreshedComp.gameObject.activeSelf);
+
+			transfer.OnRenew();
+			var dialog = SceneData.OpenPopups().Single(p => p != menu.transferCodePopup.popup);
+			Assert.Equal("引き継ぎコードを再発行しますか？", SceneData.Text(dialog, "Message"));
+			SceneData.Click(dialog, "m_RightButton");
+			Assert.True(Until(() => transfer.refreshedComp.gameObject.activeSelf, 3000, true));
+			Assert.NotEqual(code, transfer.transferCodeText.Data.text);
+			Assert.Equal(10, transfer.transferCodeText.Data.text.Length);
+		}
+	}
+
+	[Fact]
+	public void SoundAndNotificationSettingsAreSavedAndAppliedOnClose()
+	{
+		using (new ServerHost())
+		{
+			Open<cSceneCaution>("Caution");
+			SceneData.LoggedIn();
+			var menu = OpenMenu();
+			var setting = menu.systemSettingPopup.GetComponent<cSystemSettingPopup>();
+			menu.OpenSystemSetting();
+			Assert.True(setting.soundToggle.isOn);
+			Assert.True(setting.notificationToggle.isOn);
+			setting.soundToggle.isOn = false;
+			setting.notificationToggle.isOn = false;
+			menu.systemSettingPopup.Close();
+			menu.systemSettingPopup.popup.OnClose();
+			menu.systemSettingPopup.popup.OnClosed();
+			Assert.False(menu.systemSettingPopup.gameObject.activeSelf);
+
+			cSystem.PrefMgr.LoadSystem();
+			Assert.False(cSystem.PrefMgr.SaveData.IsSound);
+			Assert.False(cSystem.PrefMgr.SaveData.IsNotification);
+			Assert.False(Manager.Instance.NotificationsEnabled());
+			Assert.Equal(0f, AudioListener.volume);
+
+			menu.OpenSystemSetting();
+			Assert.False(setting.soundToggle.isOn);
+			Assert.False(setting.notificationToggle.isOn);
+		}
+	}
+
+	[Fact]
+	public void ContactsArePostedListedPagedAndRead()
+	{
+		using (new ServerHost())
+		{
+			Open<cSceneCaution>("Caution");
+			SceneData.LoggedIn();
+			// An earlier refresh saw two unread answers.
+			cSystem.VIPGameMgr.SetGameData(new ResGetGameData { keys = { "unreadContactCount" }, unreadContactCount = 2 });
+			var menu = OpenMenu();
+			Assert.Equal("2", menu.unreadCount.GetComponent<Text>().text);
+			var contact = menu.contactPopup.GetComponent<cContactPopup>();
+			var form = contact.GetComponentInChildren<cContactPopupNew>(true);
+			var body = (InputField)SceneData.Get(form, "bodyInput");
+			var confirm = (cPopupCustom)SceneData.Get(form, "confirmPopup");
+
+			// No contact yet: the list opens on the new-message form, and the count is refreshed.
+			menu.OpenContact();
+			Assert.True(Until(() => ((GameObject)SceneData.Get(form, "inputField")).activeSelf, 3000, true));
+			Assert.Empty(Rows(contact));
+			Assert.False(menu.unreadCount.gameObject.activeSelf);
+
+			// An empty body is refused.
+			body.text = "   ";
+			form.OnSubmit();
+			Assert.Equal(new Color(1f, 0.5f, 0.5f, 1f), body.GetComponent<Image>().color);
+			Assert.False(confirm.popup.IsOpen);
+
+			// A message: confirmed, posted with its first 20 characters as the subject, listed.
+			string message = "アプリが起動しません。再起動しても同じ画面で止まってしまいます。";
+			body.text = message;
+			form.OnSubmit();
+			Assert.True(confirm.popup.IsOpen);
+			Assert.Equal(message, confirm.scrollableText.Data.text);
+			confirm.popup.OnClick_RightButton();
+			confirm.popup.OnClose();
+			confirm.popup.OnClosed();
+			Assert.True(Until(() => Rows(contact).Count == 1, 3000, true));
+			Assert.Equal("アプリが起動しません。再起動しても同じ...", Subject(Rows(contact)[0]));
+			Assert.Equal("", body.text);
+
+			// A row opened shows the body the server holds.
+			var row = Rows(contact)[0];
+			((cButtonToggle)SceneData.Get(row, "openToggle")).OnPointerClick(null);
+			var bodyText = (cText)SceneData.Get(row, "bodyText");
+			Assert.True(Until(() => bodyText.gameObject.activeSelf, 3000, true));
+			Assert.Equal(message, bodyText.Data.text);
+
+			// Ten a page: on a later visit, with eleven contacts more, a second page, then no more.
+			var r = SceneData.Receiver.Make();
+			for (int i = 1; i <= 11; i++) cSystem.VIPServerMgr.Post(r, new PostContact { subject = "件名" + i, body = "本文" + i }, cVIPServerConnectManager.AutoIndicator.None);
+			Assert.True(Until(() => r.Notices.Count == 11, 3000, true));
+			menu = OpenMenu();
+			contact = menu.contactPopup.GetComponent<cContactPopup>();
+			menu.OpenContact();
+			Assert.True(Until(() => Rows(contact).Count == 10, 3000, true));
+			contact.OnMore();
+			Assert.True(Until(() => Rows(contact).Count == 12, 3000, true));
+			var more = (Button)SceneData.Get(contact, "moreButton");
+			Assert.True(more.interactable);
+			contact.OnMore();
+			Assert.True(Until(() => !more.interactable, 3000, true));
+			Assert.Equal(12, Rows(contact).Select(Subject).Distinct().Count());
+		}
+	}
+
+	[Fact]
+	public void TermsHelpAndLicenceAreShownAndTheMenuLeadsToTitleAndDebug()
+	{
+		using (new ServerHost())
+		{
+			Open<cSceneCaution>("Caution");
+			SceneData.LoggedIn();
+			var menu = OpenMenu();
+			var fsm = menu.GetComponent<PlayMakerFSM>();
+			Assert.Contains("TRANSITION", fsm.SentEvents);
+
+			menu.OpenTerm();
+			Assert.True(menu.termPopup.popup.IsOpen);
+			Assert.Equal(cSystem.VIPGameMgr.GetTermText(), menu.termPopup.scrollableText.Data.text);
+
+			var web = menu.webViewPopup.GetComponent<WebViewObject>();
+			menu.OpenHelp();
+			Frames(30);
+			Assert.Equal("ヘルプ", menu.webViewPopup.GetComponent<cLargePopup>().titleText.Data.text);
+			Assert.Equal(cSystem.AssetBundleMgr.BaseURL + "help/index.html", web.Url);
+			Assert.True(web.GetVisibility());
+			menu.webViewPopup.GetComponent<cLargePopup>().Close();
+			Frames(30);
+			Assert.False(web.GetVisibility());
+			menu.OpenLicense();
+			Frames(30);
+			Assert.Equal(cSystem.AssetBundleMgr.BaseURL + "license.html", web.Url);
+
+			menu.ToTitle();
+			Assert.Equal("TO_TITLE", fsm.SentEvents.Last());
+			Assert.True(menu.debugBtn.gameObject.activeSelf);
+			menu.ToDebug();
+			Frames(2);
+			Assert.IsType<cSceneDebug>(cSystem.SceneCtrl.Scene);
+		}
+	}
+}
