@@ -204,8 +204,8 @@ public class cADVController : cMonoBehaviourEx
 		if (this.backLog != null)
 		{
 			// The backlog always receives the whole string, even when part of it is held for the
-			// next page.
-			this.backLog.AddText(text);
+			// next page, with its words replaced as on the page.
+			this.backLog.AddText(this.novelText.ReplaceWords(text));
 		}
 	}
 	public void AddLineFeed()
@@ -234,7 +234,7 @@ public class cADVController : cMonoBehaviourEx
 	}
 	public void SetNameTag(string name)
 	{
-		this.namePane.GetComponentInChildren<Text>().text = name;
+		this.namePane.GetComponentInChildren<Text>(true).text = name;
 	}
 	public void SetNameVisible(bool s)
 	{
@@ -524,7 +524,7 @@ public class cADVController : cMonoBehaviourEx
 	/// screen centre with y pointing up. With the 720x1280 screen, an object 100x100 at (0,0) lands
 	/// at (-310, 590).
 	/// </summary>
-	private static Vector2 ToGamePosition(Vector2 from, Vector2 size)
+	public static Vector2 ToGamePosition(Vector2 from, Vector2 size)
 	{
 		var screen = ADV.VirtualScreenSize;
 		var x = -screen.x / 2f + from.x + size.x / 2f;

@@ -14,11 +14,12 @@ public class cADVPlayerResourceLoader : cMonoBehaviourEx, iADVResourceLoader
     public GameObject sePrefab;
     private HashSet<string> externalFiles = new HashSet<string>();
 
-    protected override void Start()
+    protected override void Awake()
     {
-        base.Start();
+        base.Awake();
         // Stores paths relative to the script folder by stripping the directory prefix, so lookups
-        // must use that same relative form.
+        // must use that same relative form. Filled in Awake, so a script played from any Start
+        // finds its file.
         externalFiles.Clear();
         var directory = cStandalonePlayerSupport.GetScriptDataDirectory();
         var files = Directory.GetFiles(directory, "*", SearchOption.AllDirectories);
@@ -135,13 +136,12 @@ public class cADVPlayerResourceLoader : cMonoBehaviourEx, iADVResourceLoader
         var prefab = name.IndexOf("bgm", StringComparison.InvariantCultureIgnoreCase) < 0 ? sePrefab : bgmPrefab;
         var go = Utils.InstantiateWithParent(prefab, null);
         var audioSource = go.GetComponent<AudioSource>();
-        audioSource.name = name;
+        // Registered under the file name, the key LoadAudio looks for.
+        audioSource.name = Path.GetFileName(name);
         audioSource.clip = clip;
         cSystem.AudioMgr.RegisterDirect(audioSource);
-        callback(name);
-        // The temporary object is destroyed once RegisterDirect has been handed the source and the
-        // callback has run.
-        UnityEngine.Object.Destroy(go);
+        callback(audioSource.name);
+        // The object stays: the audio manager plays copies of the registered source.
     }
 
     public void LoadScript(string name, Action<byte[]> callback)

@@ -58,9 +58,7 @@ public class cNovelText : cMonoBehaviourEx
 
 	public string AddText(string newText, out bool added)
 	{
-		foreach (var n in wordMap) {
-			newText = newText.Replace(n.Key, n.Value);
-		}
+		newText = ReplaceWords(newText);
 
 		var old = text;
 
@@ -114,6 +112,14 @@ public class cNovelText : cMonoBehaviourEx
 	public void RegisterWordMap(string from, string to)
 	{
 		wordMap[from] = to;
+	}
+
+	public string ReplaceWords(string value)
+	{
+		foreach (var n in wordMap) {
+			value = value.Replace(n.Key, n.Value);
+		}
+		return value;
 	}
 
 	public bool EndOfText()

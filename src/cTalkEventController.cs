@@ -163,11 +163,12 @@ public class cTalkEventController : cMonoBehaviourEx
         foreach (var exists in existsObjects)
         {
             var tf = exists.transform as RectTransform;
-            if (obj.filename == exists.name &&
+            var pos = cADVController.ToGamePosition(new Vector2(obj.x, obj.y), exists.size);
+            if (obj.filename == exists.sourceName &&
                 obj.priority == exists.priority &&
-                EqualValue(obj.x, tf.anchoredPosition.x, 1) &&
-                EqualValue(obj.y, tf.anchoredPosition.y, 1) &&
-                EqualValue(obj.rotation, tf.localRotation.z, 1f) &&
+                EqualValue(pos.x, tf.anchoredPosition.x, 1) &&
+                EqualValue(pos.y, tf.anchoredPosition.y, 1) &&
+                EqualValue(Mathf.DeltaAngle(obj.rotation, tf.localEulerAngles.z), 0f, 1f) &&
                 EqualValue(obj.scale, tf.localScale.x, 0.01f) &&
                 EqualValue(obj.scale, tf.localScale.y, 0.01f))
             {
@@ -196,7 +197,7 @@ public class cTalkEventController : cMonoBehaviourEx
         // Skips redrawing when the same background is already shown, so it does not transition
         // again.
         var back = advController.spriteController.GetBackground(false);
-        if (back != null && back.name == filename)
+        if (back != null && back.sourceName == filename)
         {
             return;
         }
@@ -213,7 +214,7 @@ public class cTalkEventController : cMonoBehaviourEx
         var back = advController.spriteController.GetCharacter(CharPosition, false);
         // Same character already shown: only the face is changed, so the character is not
         // re-entered.
-        if (back != null && back.name == filename)
+        if (back != null && back.sourceName == filename)
         {
             if (back.faceNumber != faceNumber)
             {
@@ -313,7 +314,7 @@ public class cTalkEventController : cMonoBehaviourEx
 
     public void ScaleObjectTo(string filename, float scale, float time)
     {
-        advController.RotateObjectTo(filename, scale, time);
+        advController.ScaleObjectTo(filename, scale, time);
     }
 
     public void StartScenario(string filename)

@@ -81,10 +81,13 @@ namespace GameServer
 			placeholder(LoadingSprite, ".png", png);
 			foreach (Data.Background b in Data.Backgrounds) placeholder(b.ResourcePath, ".png", png);
 
+			// The novel scripts assembled from their listings, and placeholders for what they name (Scripts.cs).
+			foreach (Scripts.Entry e in Scripts.Build(overlayDir, png)) put(e.Bundle, e.Path, e.Data);
+
 			if (overlayDir != null && Directory.Exists(overlayDir))
 				foreach (string dir in Directory.GetDirectories(overlayDir))
 					foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-						put(Path.GetFileName(dir), Path.GetRelativePath(dir, file).Replace('\\', '/'), File.ReadAllBytes(file));
+						if (!Scripts.IsListing(file)) put(Path.GetFileName(dir), Path.GetRelativePath(dir, file).Replace('\\', '/'), File.ReadAllBytes(file));
 
 			var store = new ResourceStore();
 			foreach (var bundle in files) store.m_Bundles[bundle.Key] = Zip(bundle.Value);
