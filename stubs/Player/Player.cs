@@ -8,14 +8,16 @@
 //   state <object path> <state>               the active state of the object's FSM
 //   set <object path> <field> <object path>   an existing object (or its component) in a field
 //   add <object path> <types>                 components added to an existing object
+//   active <object path> on|off               an object shown or hidden (as the scene data has it)
 //   child <object path> <field> [types]       a blank child named <field> with the components
 //                                             (comma-separated; the last one, or the object, goes
-//                                             in the field; "a.b": field b of the object in a;
+//                                             in the field; "a.b": field b of the object in a,
+//                                             "a.0": element 0 of array a;
 //                                             with no such field, a child no field holds)
 //   frames <n> / wait <seconds>               let time pass
 //   quit
 // An object path is a root's name, then child names: "SceneTitle/popup". A new scene's root wakes
-// (Awake) once the wiring commands typed after it (child, set, add, text, toggle, state) are done,
+// (Awake) once the wiring commands typed after it (child, set, add, active, text, toggle, state) are done,
 // as scene data is in place before Awake.
 using System;
 using System.Collections.Concurrent;
@@ -33,7 +35,7 @@ public static class Player
 {
 	const string FirstScene = "Caution";
 	static readonly ConcurrentQueue<string> s_Commands = new ConcurrentQueue<string>();
-	static readonly HashSet<string> Wiring = new HashSet<string> { "child", "set", "add", "text", "toggle", "state" };
+	static readonly HashSet<string> Wiring = new HashSet<string> { "child", "set", "add", "active", "text", "toggle", "state" };
 	// A scene root built and not yet woken.
 	static GameObject s_Pending;
 
@@ -107,6 +109,7 @@ public static class Player
 			case "state": Find(parts[1]).GetComponent<PlayMakerFSM>().SetState(parts[2]); return 0;
 			case "child": Wire(Find(parts[1]), parts[2], parts.Length > 3 ? parts[3] : null); return 0;
 			case "set": Wire(Find(parts[1]), parts[2], null, Find(parts[3])); return 0;
+			case "active": Find(parts[1]).SetActive(parts[2] == "on"); return 0;
 			case "add": foreach (string t in parts[2].Split(',')) Find(parts[1]).AddComponent(FindType(t)); return 0;
 		}
 		throw new ArgumentException("unknown command " + parts[0]);
@@ -122,10 +125,11 @@ public static class Player
 		return found.gameObject;
 	}
 
-	// Calls the first component's method of that name, converting the argument to its parameter.
+	// Calls the first component's method of that name (or the object's own, e.g. SetActive),
+// converting the argument to its parameter.
 	static void Call(GameObject go, string method, string argument)
 	{
-		foreach (Component c in go.GetComponents<Component>())
+		foreach (object c in go.GetComponents<Component>().Concat(new object[] { go }))
 		{
 			MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (argument == null ? 0 : 1));
@@ -152,28 +156,51 @@ public static class Player
 		string[] path = field.Split('.');
 		foreach (Component c in go.GetComponents<Component>())
 		{
-			object owner = c;
-			FieldInfo f = FindField(owner, path[0]);
-			for (int i = 1; f != null && i < path.Length; i++)
-			{
-				owner = f.GetValue(owner);
-				f = owner == null ? null : FindField(owner, path[i]);
-			}
+			// The slot the path names: a field, or an element of an array field ("a.0").
+			FieldInfo f = FindField(c, path[0]);
 			if (f == null) continue;
+			object owner = c;
+			Type slot = f.FieldType;
+			Func<object> get = () => f.GetValue(owner);
+			Action<object> set = v => f.SetValue(owner, v);
+			for (int i = 1; i < path.Length; i++)
+			{
+				if (slot.IsArray && int.TryParse(path[i], out int index))
+				{
+					var array = (Array)get() ?? Array.CreateInstance(slot.GetElementType(), 0);
+					if (array.Length <= index)
+					{
+						var grown = Array.CreateInstance(slot.GetElementType(), index + 1);
+						Array.Copy(array, grown, array.Length);
+						set(array = grown);
+					}
+					var a = array;
+					get = () => a.GetValue(index);
+					set = v => a.SetValue(v, index);
+					slot = slot.GetElementType();
+					continue;
+				}
+				object next = get();
+				FieldInfo nf = next == null ? null : FindField(next, path[i]);
+				if (nf == null) throw new ArgumentException("no field " + field + " on " + go.name);
+				get = () => nf.GetValue(next);
+				set = v => nf.SetValue(next, v);
+				slot = nf.FieldType;
+			}
 			GameObject child = existing;
 			Component added = null;
-			if (child != null) added = typeof(Component).IsAssignableFrom(f.FieldType) ? child.GetComponent(f.FieldType) : null;
+			if (child != null) added = typeof(Component).IsAssignableFrom(slot) ? child.GetComponent(slot) : null;
 			else
 			{
 				child = new GameObject(field);
 				child.transform.SetParent(go.transform, false);
-				foreach (string name in (typeName ?? f.FieldType.FullName).Split(','))
+				foreach (string name in (typeName ?? slot.FullName).Split(','))
 				{
 					Type type = FindType(name);
 					if (typeof(Component).IsAssignableFrom(type)) added = child.GetComponent(type) ?? child.AddComponent(type);
 				}
 			}
-			f.SetValue(owner, f.FieldType.IsInstanceOfType(added) ? (object)added : child);
+			set(slot.IsInstanceOfType(added) ? (object)added : child);
 			return;
 		}
 		if (existing != null || field.Contains(".")) throw new ArgumentException("no field " + field + " on " + go.name);
