@@ -56,8 +56,14 @@ public class GameHost : IDisposable
 
 	public static void Frames(int count) { Engine.RunFrames(count); }
 
-	/// Runs frames until the condition holds; realTime gives background work (HTTP, threads) time.
-	public static bool Until(Func<bool> condition, int frames = 600, bool realTime = false) { return Engine.RunUntil(condition, frames, realTime); }
+	/// Runs frames until the condition holds; realTime gives background work (HTTP, threads, the
+	/// server) time: at least the frames and, on a slow or busy machine, up to 30 s of wall clock.
+	public static bool Until(Func<bool> condition, int frames = 600, bool realTime = false)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		do { if (Engine.RunUntil(condition, frames, realTime)) return true; } while (realTime && clock.ElapsedMilliseconds < 30000);
+		return false;
+	}
 
 	public void Dispose()
 	{
