@@ -1,8 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Threading;
 
 /// <summary>
 /// The game server stand-in (stubs/GameServer, built by `dotnet test Game.slnx`) run for a test on
@@ -24,15 +23,14 @@ public sealed class ServerHost : IDisposable
 			UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Root(),
 		};
 		m_Process = Process.Start(info);
-		m_Process.OutputDataReceived += (s, e) => { };
+		// Ready once it says so (its listener started); no connection is made before that, as
+		// HttpListener can fail on a connection that comes while it starts.
+		var ready = new ManualResetEventSlim();
+		m_Process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("Game server stand-in on")) ready.Set(); };
 		m_Process.BeginOutputReadLine();
 		m_Process.BeginErrorReadLine();
-		// Ready once it accepts connections.
-		for (var waited = Stopwatch.StartNew(); waited.ElapsedMilliseconds < 20000; System.Threading.Thread.Sleep(50))
-		{
-			try { using (var c = new TcpClient()) { c.Connect(IPAddress.Loopback, Port); break; } }
-			catch (SocketException) { if (m_Process.HasExited) throw new InvalidOperationException("the game server stand-in did not start"); }
-		}
+		for (var waited = Stopwatch.StartNew(); !ready.Wait(50) && waited.ElapsedMilliseconds < 20000; )
+			if (m_Process.HasExited) throw new InvalidOperationException("the game server stand-in did not start");
 		cNetworkMasterSetting.Instance.Items[0].url = Url;
 	}
 
