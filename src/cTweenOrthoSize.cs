@@ -9,65 +9,8 @@ using UnityEngine;
  * @class	    cTweenOrthoSize
  */
 [AddComponentMenu("Scripts/Behaviour/UserInterface/TweenOrthoSize")]
-[RequireComponent(typeof(Camera))]
-public class cTweenOrthoSize : cUiTweener
+public class cTweenOrthoSize : cTweenCameraValue<cTweenOrthoSize>
 {
-	public float value
-	{
-		get
-		{
-			if (m_pCamera == null)
-			{
-				m_pCamera = GetComponent<Camera>();
-			}
-			return (m_pCamera) ? m_pCamera.orthographicSize : 0f;
-		}
-		set
-		{
-			if (m_pCamera == null)
-			{
-				m_pCamera = GetComponent<Camera>();
-			}
-			if (m_pCamera)
-			{
-				m_pCamera.orthographicSize = value;
-			}
-		}
-	}
-
-	private	Camera	m_pCamera;
-
-	[SerializeField]
-	private float		m_fFrom;
-	[SerializeField]
-	private float		m_fTo;
-
-	// 即時再生する.
-	public static cTweenOrthoSize Begin(GameObject go, float duration, float target)
-	{
-		var comp		= Begin<cTweenOrthoSize>(go, duration);
-		// Animates from the current value to the target.
-		comp.m_fFrom	= comp.value;
-		comp.m_fTo		= target;
-
-		// A zero or negative duration applies the end value at once and disables the component.
-		if (duration <= 0f)
-		{
-			comp.Animation(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
-	}
-
-	// 開始状態を現在の状態で更新する.
-	public override void SetStartToCurrentValue() { m_fFrom = value; }
-
-	// 終了状態を現在の状態で更新する.
-	public override void SetEndToCurrentValue() { m_fTo = value; }
-
-	// 効果を更新する.
-	protected override void OnUpdate(float factor, bool is_finished)
-	{
-		value = Mathf.Lerp(m_fFrom, m_fTo, factor);
-	}
+	protected override float GetValue(Camera camera) { return camera.orthographicSize; }
+	protected override void SetValue(Camera camera, float value) { camera.orthographicSize = value; }
 }
