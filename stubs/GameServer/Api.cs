@@ -64,7 +64,7 @@ namespace GameServer
 			Add("postContact", "resPostContact", true, PostContact);
 			Add("getContacts", "resGetContacts", true, GetContacts);
 			Add("getContactDetail", "resGetContactDetail", true, GetContactDetail);
-			Add("getGameMaster", "resGetGameMaster", true, c => new Dictionary<string, object> { ["speakLOV"] = Data.SpeakLOV, ["dateLOV"] = Data.DateLOV, ["dateTime"] = Data.DateTimeSeconds });
+			Add("getGameMaster", "resGetGameMaster", true, c => new Dictionary<string, object> { ["speakLOV"] = Data.SpeakLOV, ["dateLOV"] = Data.DateLOV, ["dateTime"] = O.DateTimeSeconds });
 			Add("getGameData", "resGetGameData", true, GetGameData);
 			Add("getGifts", "resGetGifts", true, GetGifts);
 			Add("pullGifts", "resPullGifts", true, PullGifts);
@@ -80,8 +80,8 @@ namespace GameServer
 			Add("endOfStill", "resEndOfStill", true, c => EndOf(c, true));
 			Add("debugSetFreeLOV", "resDebugSetFreeLOV", true, DebugSetFreeLOV);
 			Add("requestDate", "resRequestDate", true, RequestDate);
-			Add("cancelRequestDate", "resCancelRequestDate", true, c => DateMove(c, 2, 1));
-			Add("refuseDate", "resRefuseDate", true, c => DateMove(c, 3, 1));
+			Add("cancelRequestDate", "resCancelRequestDate", true, c => DateMove(c, 2));
+			Add("refuseDate", "resRefuseDate", true, c => DateMove(c, 3));
 			Add("playDate", "resPlayDate", true, PlayDate);
 			Add("continueDate", "resContinueDate", true, ContinueDate);
 			Add("exitDate", "resExitDate", true, ExitDate);
@@ -115,7 +115,7 @@ namespace GameServer
 			{
 				// Any body that does not decrypt and unpack to a map.
 				log = name + ": bad bytes (" + e.Message + ")";
-				return Failure(ErrorCode.BadBytes, "bad bytes");
+				return ErrorMap(ErrorCode.BadBytes, "bad bytes");
 			}
 
 			// The calls: a multi request maps names to fields; a single one is the whole map.
@@ -130,7 +130,7 @@ namespace GameServer
 				if (!m_Apis.ContainsKey(name))
 				{
 					log = name + ": unknown api";
-					return Failure(ErrorCode.InvalidApi, "unknown api " + name);
+					return ErrorMap(ErrorCode.InvalidApi, "unknown api " + name);
 				}
 				calls.Add(new KeyValuePair<string, Dictionary<string, object>>(name, req));
 			}
@@ -145,7 +145,7 @@ namespace GameServer
 				if (member == null && calls.Any(c => m_Apis.TryGetValue(c.Key, out Entry e) && e.NeedsSession))
 				{
 					log = string.Join(", ", calls.Select(c => c.Key)) + " (" + who + "): invalid session";
-					return Failure(ErrorCode.InvalidSession, "invalid session");
+					return ErrorMap(ErrorCode.InvalidSession, "invalid session");
 				}
 
 				var reply = new Dictionary<string, object>();
@@ -190,13 +190,10 @@ namespace GameServer
 			}
 		}
 
-		static Dictionary<string, object> ErrorMap(int code, string reason)
+		internal static Dictionary<string, object> ErrorMap(int code, string reason)
 		{
 			return new Dictionary<string, object> { ["error"] = code, ["reason"] = reason ?? "", ["message"] = "" };
 		}
-
-		// A whole-request failure: the error keys at the top level.
-		static Dictionary<string, object> Failure(int code, string reason) { return ErrorMap(code, reason); }
 
 		// A short look at a reply for the console: its status, or "ok".
 		static string Summary(Dictionary<string, object> fields)
@@ -209,9 +206,9 @@ namespace GameServer
 		// Reading fields (integers may come as any integer type)
 		//=================================
 
-		static int Int(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToInt32(v) : 0; }
-		static long Long(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToInt64(v) : 0L; }
-		static string Str(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToString(v) : ""; }
+		internal static int Int(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToInt32(v) : 0; }
+		internal static long Long(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToInt64(v) : 0L; }
+		internal static string Str(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToString(v) : ""; }
 		static List<object> List(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v is List<object> l ? l : new List<object>(); }
 
 		static IEnumerable<T> Page<T>(IEnumerable<T> items, int limit, int offset)
@@ -434,7 +431,7 @@ namespace GameServer
 			var received = new List<object>();
 			foreach (long id in List(c.Req, "requests").Select(n => Convert.ToInt64(n)))
 			{
-				Gift g = ValidGifts(m, c.Now).Find(x => x.GiftId == id);
+				Gift g = m.Gifts.Find(x => x.GiftId == id && x.LimitDate > c.Now);
 				if (g == null) continue;
 				if (g.Type == Data.GiftFreeLov)
 				{
@@ -517,7 +514,7 @@ namespace GameServer
 		Dictionary<string, object> GetUnreadMessage(Call c)
 		{
 			CharState cs = CharOf(c, "fromMemberId");
-			List<Message> unread = cs.Messages.Where(n => n.FromMemberId == cs.CharMemberId && n.ReadFlg == 0).OrderBy(n => n.MessageId).ToList();
+			List<Message> unread = GameState.Unread(cs).OrderBy(n => n.MessageId).ToList();
 			List<Message> page = Page(unread, Int(c.Req, "limit"), 0).ToList();
 			return new Dictionary<string, object> { ["messages"] = page.Select(n => (object)n.ToMap()).ToList(), ["unreadCount"] = unread.Count - page.Count };
 		}
@@ -532,10 +529,7 @@ namespace GameServer
 
 		Dictionary<string, object> DidReadMessage(Call c)
 		{
-			var ids = new HashSet<long>(List(c.Req, "items").Select(n => Convert.ToInt64(n)));
-			foreach (CharState cs in c.M.Chars.Values)
-				foreach (Message n in cs.Messages)
-					if (ids.Contains(n.MessageId) && n.ToMemberId == c.M.Id) n.ReadFlg = 1;
+			GameState.MarkRead(c.M, new HashSet<long>(List(c.Req, "items").Select(n => Convert.ToInt64(n))));
 			return new Dictionary<string, object> { ["status"] = true };
 		}
 
@@ -586,7 +580,7 @@ namespace GameServer
 		}
 
 		// cancelRequestDate (2 → 1), refuseDate (3 → 1).
-		Dictionary<string, object> DateMove(Call c, int from, int to)
+		Dictionary<string, object> DateMove(Call c, int from)
 		{
 			CharState cs = CharOf(c, "charMemberId");
 			if (cs.DateState != from) return DateReply(false, cs);
@@ -594,16 +588,16 @@ namespace GameServer
 			return DateReply(true, cs);
 		}
 
-		// 3 → 4: the date starts on the chosen place (a date the character asked for is free).
+		// 3 → 4: the date starts on the chosen place.
 		Dictionary<string, object> PlayDate(Call c)
 		{
 			CharState cs = CharOf(c, "charMemberId");
 			var actions = new List<object>();
-			bool ok = cs.DateState == 3 && (cs.DateInviteType == 2 || c.M.Lov.Reduce(Data.DateLOV));
+			bool ok = cs.DateState == 3 && c.M.Lov.Reduce(Data.DateLOV);
 			if (ok)
 			{
 				cs.DateState = 4;
-				cs.DateEndsAt = c.Now.AddSeconds(Data.DateTimeSeconds);
+				cs.DateEndsAt = c.Now.AddSeconds(O.DateTimeSeconds);
 				cs.ClearStage();
 				cs.Background = cs.DateBackground.Length > 0 ? cs.DateBackground : Data.Backgrounds[0].ResourcePath;
 				cs.Character = cs.Info.StandPath;
@@ -634,7 +628,7 @@ namespace GameServer
 			if (ok)
 			{
 				cs.DateState = 4;
-				cs.DateEndsAt = c.Now.AddSeconds(Data.DateTimeSeconds);
+				cs.DateEndsAt = c.Now.AddSeconds(O.DateTimeSeconds);
 			}
 			Dictionary<string, object> reply = DateReply(ok, cs);
 			reply["dateRemainTime"] = cs.DateRemainTime(c.Now);

@@ -27,25 +27,17 @@ namespace GameServer
 		}
 
 		// API bodies: AES-256-CBC, PKCS7, IV of 16 zero bytes (both directions).
-		static Aes BodyCipher()
-		{
-			Aes aes = Aes.Create();
-			aes.Key = s_BodyKey;
-			aes.IV = new byte[16];
-			aes.Mode = CipherMode.CBC;
-			aes.Padding = PaddingMode.PKCS7;
-			return aes;
-		}
+		static readonly byte[] s_BodyIV = new byte[16];
 
 		public static byte[] EncryptBody(byte[] plain)
 		{
-			using (Aes aes = BodyCipher()) return aes.EncryptCbc(plain, aes.IV, PaddingMode.PKCS7);
+			using (Aes aes = Aes.Create()) { aes.Key = s_BodyKey; return aes.EncryptCbc(plain, s_BodyIV); }
 		}
 
 		// Throws CryptographicException on a body that is not ours.
 		public static byte[] DecryptBody(byte[] cipher)
 		{
-			using (Aes aes = BodyCipher()) return aes.DecryptCbc(cipher, aes.IV, PaddingMode.PKCS7);
+			using (Aes aes = Aes.Create()) { aes.Key = s_BodyKey; return aes.DecryptCbc(cipher, s_BodyIV); }
 		}
 
 		// Resource files (cIOManager.Encrypt): Rijndael with a 256-bit key and a 256-bit block, CBC,
@@ -55,13 +47,6 @@ namespace GameServer
 			var cipher = new PaddedBufferedBlockCipher(new CbcBlockCipher(new RijndaelEngine(256)), new Pkcs7Padding());
 			cipher.Init(true, new ParametersWithIV(new KeyParameter(Encoding.UTF8.GetBytes(key)), Encoding.UTF8.GetBytes(iv)));
 			return cipher.DoFinal(plain);
-		}
-
-		public static byte[] DecryptResource(byte[] data, string key, string iv)
-		{
-			var cipher = new PaddedBufferedBlockCipher(new CbcBlockCipher(new RijndaelEngine(256)), new Pkcs7Padding());
-			cipher.Init(false, new ParametersWithIV(new KeyParameter(Encoding.UTF8.GetBytes(key)), Encoding.UTF8.GetBytes(iv)));
-			return cipher.DoFinal(data);
 		}
 
 		// CRC-32 (IEEE, reflected, as zip and PNG use): a bundle's CRC and PNG chunks.
@@ -78,11 +63,10 @@ namespace GameServer
 			return table;
 		}
 
-		public static uint Crc32(byte[] data, int offset = 0, int count = -1)
+		public static uint Crc32(byte[] data)
 		{
-			if (count < 0) count = data.Length - offset;
 			uint crc = 0xFFFFFFFF;
-			for (int i = offset; i < offset + count; i++) crc = s_CrcTable[(crc ^ data[i]) & 0xFF] ^ (crc >> 8);
+			foreach (byte b in data) crc = s_CrcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
 			return ~crc;
 		}
 

@@ -8,10 +8,9 @@ namespace GameServer
 	{
 		// ---- game settings (getGameMaster, checkVersion, new members) ----
 
-		// LOV a message costs, LOV a date costs, and a date's length in seconds (--date-time-seconds).
+		// LOV a message costs and LOV a date costs (a date's length: Options.DateTimeSeconds).
 		public const int SpeakLOV = 10;
 		public const int DateLOV = 100;
-		public static int DateTimeSeconds = 600;
 
 		// App versions as the client counts them (1.2.3 → 10203); the client is 1.0.0.
 		public const int LatestAppVersion = 10000;
@@ -57,11 +56,6 @@ namespace GameServer
 			new Character { CharId = 4, MemberId = 10004, Name = "芹沢ゆりあ", Key = "sera", BackColor = new[] { 0.94f, 1f, 0.94f, 1f }, FrontColor = new[] { 0.35f, 0.7f, 0.45f, 1f } },
 			new Character { CharId = 5, MemberId = 10005, Name = "想桜すみれ", Key = "ousaka", BackColor = new[] { 1f, 0.97f, 0.9f, 1f }, FrontColor = new[] { 0.9f, 0.6f, 0.3f, 1f } },
 		};
-
-		public static Character CharacterByMemberId(int memberId)
-		{
-			return Array.Find(Characters, c => c.MemberId == memberId);
-		}
 
 		// ---- CoreMasterSetting ----
 

@@ -45,6 +45,7 @@ namespace GameServer
 		public string ResourcesDir;
 		public int ReplyDelayMs = 1500;
 		public int DateAnswerSeconds = 60;
+		public int DateTimeSeconds = 600;
 	}
 
 	public static class Program
@@ -100,7 +101,7 @@ namespace GameServer
 			Console.WriteLine("Game server stand-in on " + o.BaseUrl + " (settings " + o.SettingsFile + ")");
 			Console.WriteLine("  bundles: " + string.Join(", ", resources.BundleNames) + (o.ResourcesDir != null ? " (extra files from " + o.ResourcesDir + ")" : ""));
 			Console.WriteLine("  required app version " + o.RequiredAppVersion + (o.AcceptTestReceipts ? "; test receipts are paid" : "; receipts are refused"));
-			Console.WriteLine("  talk: answers after " + o.ReplyDelayMs + " ms; dates of " + Data.DateTimeSeconds + " s; date questions wait " + o.DateAnswerSeconds + " s");
+			Console.WriteLine("  talk: answers after " + o.ReplyDelayMs + " ms; dates of " + o.DateTimeSeconds + " s; date questions wait " + o.DateAnswerSeconds + " s");
 
 			while (!stop.IsCancellationRequested)
 			{
@@ -193,7 +194,7 @@ namespace GameServer
 					case "--required-app-version": o.RequiredAppVersion = int.Parse(value()); break;
 					case "--accept-test-receipts": o.AcceptTestReceipts = true; break;
 					case "--reply-delay-ms": o.ReplyDelayMs = int.Parse(value()); break;
-					case "--date-time-seconds": Data.DateTimeSeconds = int.Parse(value()); break;
+					case "--date-time-seconds": o.DateTimeSeconds = int.Parse(value()); break;
 					case "--date-answer-seconds": o.DateAnswerSeconds = int.Parse(value()); break;
 					default: throw new ArgumentException("unknown argument " + args[i] + " (see the top of Program.cs)");
 				}

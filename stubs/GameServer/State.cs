@@ -89,7 +89,7 @@ namespace GameServer
 		public readonly List<StageObject> Objects = new List<StageObject>();
 
 		// Date: state 1 NoDate, 2 Requested, 3 AskStart, 4 DateNow, 5 AskContinue; invite type 1
-		// player, 2 character; the place chosen in requestDate; when the date time runs out.
+		// (the player asked); the place chosen in requestDate; when the date time runs out.
 		public int DateState = 1;
 		public int DateInviteType;
 		public string DateBackground = "";
@@ -295,7 +295,17 @@ namespace GameServer
 			return msg;
 		}
 
-		public static int UnreadCount(CharState cs) { return cs.Messages.Count(n => n.FromMemberId == cs.CharMemberId && n.ReadFlg == 0); }
+		// The character's messages the member has not read.
+		public static IEnumerable<Message> Unread(CharState cs) { return cs.Messages.Where(n => n.FromMemberId == cs.CharMemberId && n.ReadFlg == 0); }
+		public static int UnreadCount(CharState cs) { return Unread(cs).Count(); }
+
+		// The member's messages of those ids are read (didReadMessage, resMessageTo/resStampTo).
+		public static void MarkRead(Member m, ICollection<long> ids)
+		{
+			foreach (CharState cs in m.Chars.Values)
+				foreach (Message n in cs.Messages)
+					if (ids.Contains(n.MessageId) && n.ToMemberId == m.Id) n.ReadFlg = 1;
+		}
 
 		public static void AddCloseness(CharState cs, int amount, DateTime now)
 		{
@@ -312,35 +322,7 @@ namespace GameServer
 			return list;
 		}
 
-		// ---- dates: the moves made by the socket side (the HTTP ones are in Api.cs) ----
-
-		// The character accepts the player's request (2 → 3), or invites the player herself (1 → 3,
-		// invite type 2). False when the state does not allow it.
-		public static bool AskStartDate(CharState cs, int inviteType)
-		{
-			if (inviteType == 1 && cs.DateState != 2) return false;
-			if (inviteType == 2 && cs.DateState != 1) return false;
-			cs.DateState = 3;
-			cs.DateInviteType = inviteType;
-			return true;
-		}
-
-		// The character turns the request down (2 → 1).
-		public static bool RejectDate(CharState cs)
-		{
-			if (cs.DateState != 2) return false;
-			cs.DateState = 1;
-			return true;
-		}
-
-		// The date time is over: continuable → 5 (AskContinue), otherwise → 1 and the stage clears.
-		public static bool EndDate(CharState cs, bool continuable)
-		{
-			if (cs.DateState != 4) return false;
-			if (continuable) cs.DateState = 5;
-			else ExitDate(cs);
-			return true;
-		}
+		// ---- dates (the moves are in Api.cs and Talk.MoveDate) ----
 
 		public static void ExitDate(CharState cs)
 		{

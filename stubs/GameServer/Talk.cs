@@ -30,6 +30,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using static GameServer.Api;
 
 namespace GameServer
 {
@@ -133,18 +134,14 @@ namespace GameServer
 				}
 				catch (ApiError e)
 				{
-					conn.Emit("serverError", new Dictionary<string, object> { ["error"] = e.Code, ["reason"] = e.Message, ["message"] = "" });
+					conn.Emit("serverError", ErrorMap(e.Code, e.Message));
 				}
 				catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
 				{
-					conn.Emit("serverError", new Dictionary<string, object> { ["error"] = ErrorCode.InvalidRequest, ["reason"] = e.Message, ["message"] = "" });
+					conn.Emit("serverError", ErrorMap(ErrorCode.InvalidRequest, e.Message));
 				}
 			}
 		}
-
-		static int Int(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToInt32(v) : 0; }
-		static long Long(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToInt64(v) : 0L; }
-		static string Str(Dictionary<string, object> d, string key) { return d.TryGetValue(key, out object v) && v != null ? Convert.ToString(v) : ""; }
 
 		static void CheckPostKey(Member m, Dictionary<string, object> d)
 		{
@@ -202,9 +199,7 @@ namespace GameServer
 			Member m = conn.Member;
 			CheckPostKey(m, d);
 			if (Int(d, "memberId") != m.Id) throw new ApiError(ErrorCode.InvalidRequest, "memberId is not the member");
-			long id = Long(d, "messageId");
-			Message msg = m.Chars.Values.SelectMany(cs => cs.Messages).FirstOrDefault(n => n.MessageId == id && n.ToMemberId == m.Id);
-			if (msg != null) msg.ReadFlg = 1;
+			GameState.MarkRead(m, new[] { Long(d, "messageId") });
 		}
 
 		//=================================
@@ -259,10 +254,18 @@ namespace GameServer
 			{
 				case 2:
 					if (held.TotalMilliseconds < O.ReplyDelayMs) return;
-					if (m.Lov.Total >= Data.DateLOV && GameState.AskStartDate(cs, 1))
+					// The character accepts the player's request (→ 3) or turns it down (→ 1).
+					if (m.Lov.Total >= Data.DateLOV)
+					{
+						cs.DateState = 3;
+						cs.DateInviteType = 1;
 						Push(m, "authorizePlayDate", new Dictionary<string, object> { ["dateInviteType"] = 1, ["fromMemberId"] = cs.CharMemberId });
-					else if (GameState.RejectDate(cs))
+					}
+					else
+					{
+						cs.DateState = 1;
 						Push(m, "rejectRequestDate", from);
+					}
 					break;
 				case 3:
 					if (held.TotalSeconds < O.DateAnswerSeconds) return;
@@ -272,7 +275,8 @@ namespace GameServer
 				case 4:
 					if (now < cs.DateEndsAt) return;
 					bool continuable = m.Lov.Total >= Data.DateLOV;
-					GameState.EndDate(cs, continuable);
+					if (continuable) cs.DateState = 5;
+					else GameState.ExitDate(cs);
 					Push(m, "endOfDate", new Dictionary<string, object> { ["continuable"] = continuable, ["fromMemberId"] = cs.CharMemberId });
 					break;
 				case 5:
