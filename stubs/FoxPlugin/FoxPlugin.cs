@@ -1,14 +1,10 @@
-// Stand-in for the F.O.X SDK's FoxPlugin (written fresh from the SDK's documented behaviour): no ad measurement service is called; conversions and LTV events are recorded and logged only.
+// Stand-in for the F.O.X SDK's FoxPlugin (written fresh from the SDK's documented behaviour): no ad measurement service is called; conversions and LTV events are logged only.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 public static class FoxPlugin
 {
-	// Events as they would have been sent, e.g. "conversion default" or "ltv 8530 _sku=a&_price=120"
-	// (kept for the host and tests).
-	public static readonly List<string> Sent = new List<string>();
-
 	// Parameters added since the last LTV event; they go out with the next one.
 	static readonly List<KeyValuePair<string, string>> s_Parameters = new List<KeyValuePair<string, string>>();
 
@@ -28,9 +24,9 @@ public static class FoxPlugin
 		s_Parameters.Add(new KeyValuePair<string, string>(name, value));
 	}
 
+	// An event as it would have been sent, e.g. "conversion default" or "ltv 8530 _sku=a&_price=120".
 	static void Record(string hit)
 	{
-		Sent.Add(hit);
 		Debug.Log("[FoxPlugin stand-in] " + hit + " (not sent)");
 	}
 }

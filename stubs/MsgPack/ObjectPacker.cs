@@ -35,6 +35,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Text;
 using MessagePack;
+using MessagePackStandIn;
 
 namespace MsgPack
 {
@@ -42,7 +43,7 @@ namespace MsgPack
 	{
 		public byte[] Pack(object o)
 		{
-			var buffer = new ByteBuffer();
+			var buffer = new PlainMessagePack.ByteBuffer();
 			var writer = new MessagePackWriter(buffer);
 			Write(ref writer, o, 0);
 			writer.Flush();
@@ -118,7 +119,7 @@ namespace MsgPack
 
 			Type nullable = Nullable.GetUnderlyingType(type);
 			if (nullable != null) type = nullable;
-			if (type == typeof(object)) return ReadPlain(ref reader, depth);
+			if (type == typeof(object)) return PlainMessagePack.Read(ref reader);
 			if (type == typeof(string)) return ReadString(ref reader);
 			if (type == typeof(bool)) return reader.ReadBoolean();
 			if (type == typeof(byte[]) && reader.NextMessagePackType == MessagePackType.Binary) return reader.ReadBytes()?.ToArray();
@@ -209,41 +210,6 @@ namespace MsgPack
 			}
 		}
 
-		// A value read into an object-typed field: map → Dictionary<string, object>, array →
-		// List<object>, integer → long, float32 → float, float64 → double, str → string, bin → byte[].
-		static object ReadPlain(ref MessagePackReader reader, int depth)
-		{
-			switch (reader.NextMessagePackType)
-			{
-				case MessagePackType.Nil: reader.ReadNil(); return null;
-				case MessagePackType.Boolean: return reader.ReadBoolean();
-				case MessagePackType.Integer:
-				case MessagePackType.Float: return ReadNumber(ref reader);
-				case MessagePackType.String: return reader.ReadString();
-				case MessagePackType.Binary: return reader.ReadBytes()?.ToArray();
-				case MessagePackType.Array:
-				{
-					int count = reader.ReadArrayHeader();
-					var list = new List<object>(count);
-					for (int i = 0; i < count; i++) list.Add(ReadPlain(ref reader, depth + 1));
-					return list;
-				}
-				case MessagePackType.Map:
-				{
-					int count = reader.ReadMapHeader();
-					var dict = new Dictionary<string, object>(count);
-					for (int i = 0; i < count; i++)
-					{
-						object key = ReadPlain(ref reader, depth + 1);
-						dict[Convert.ToString(key, CultureInfo.InvariantCulture) ?? string.Empty] = ReadPlain(ref reader, depth + 1);
-					}
-					return dict;
-				}
-				default:
-					throw new FormatException("ObjectPacker: unsupported MessagePack code 0x" + reader.NextCode.ToString("x2"));
-			}
-		}
-
 		//=================================
 		// Types
 		//=================================
@@ -331,30 +297,6 @@ namespace MsgPack
 			ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 			if (ctor != null) return ctor.Invoke(null);
 			return FormatterServices.GetUninitializedObject(type);
-		}
-
-		// A growing byte array the MessagePack writer writes into.
-		sealed class ByteBuffer : IBufferWriter<byte>
-		{
-			byte[] m_Buffer = new byte[256];
-			int m_Count;
-
-			public void Advance(int count) { m_Count += count; }
-			public Memory<byte> GetMemory(int sizeHint = 0) { Ensure(sizeHint); return new Memory<byte>(m_Buffer, m_Count, m_Buffer.Length - m_Count); }
-			public Span<byte> GetSpan(int sizeHint = 0) { Ensure(sizeHint); return new Span<byte>(m_Buffer, m_Count, m_Buffer.Length - m_Count); }
-
-			void Ensure(int sizeHint)
-			{
-				if (sizeHint < 1) sizeHint = 1;
-				if (m_Buffer.Length - m_Count < sizeHint) Array.Resize(ref m_Buffer, Math.Max(m_Buffer.Length * 2, m_Count + sizeHint));
-			}
-
-			public byte[] ToArray()
-			{
-				var result = new byte[m_Count];
-				Array.Copy(m_Buffer, result, m_Count);
-				return result;
-			}
 		}
 	}
 }

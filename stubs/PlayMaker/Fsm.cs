@@ -15,8 +15,6 @@ namespace HutongGames.PlayMaker
 		string m_ActiveStateName = "";   // runtime state: a copy starts with none
 
 		public string Name { get { return m_Name; } set { m_Name = value; } }
-		public MonoBehaviour Owner { get { return m_Owner; } }
-		public string OwnerName { get { return m_Owner ? m_Owner.name : ""; } }
 		public GameObject GameObject { get { return m_Owner ? m_Owner.gameObject : null; } }
 		public FsmVariables Variables { get { return m_Variables; } }
 		public string ActiveStateName { get { return m_ActiveStateName; } }

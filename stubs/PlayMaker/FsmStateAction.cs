@@ -35,25 +35,8 @@ namespace HutongGames.PlayMaker
 
 namespace HutongGames.PlayMaker.Actions
 {
-	// An action on a component of type T, cached per GameObject.
-	public abstract class ComponentAction<T> : FsmStateAction where T : Component
-	{
-		protected GameObject cachedGameObject;
-		protected T cachedComponent;
-
-		// Finds T on go (again only when go changes); false when go has none.
-		protected bool UpdateCache(GameObject go)
-		{
-			if (go == null) return false;
-			if (cachedComponent == null || cachedGameObject != go)
-			{
-				cachedComponent = go.GetComponent<T>();
-				cachedGameObject = go;
-				if (cachedComponent == null) LogWarning("Missing component: " + typeof(T).FullName + " on: " + go.name);
-			}
-			return cachedComponent != null;
-		}
-	}
+	// An action on a component of type T.
+	public abstract class ComponentAction<T> : FsmStateAction where T : Component { }
 
 	// Eases each of fromFloats to toFloats into resultFloats over `time` seconds (or at `speed`
 	// units a second) after `delay`, calling UpdateCallback each frame. At the end it sets

@@ -27,125 +27,31 @@ namespace HutongGames.PlayMaker
 
 	// The typed variables: Value holds the value; the plain values convert to them as PlayMaker's do.
 	[Serializable]
-	public class FsmBool : NamedVariable
+	public abstract class FsmVariable<T> : NamedVariable
 	{
-		[SerializeField] bool m_Value;
-		public FsmBool() { }
-		public bool Value { get { return m_Value; } set { m_Value = value; } }
-		public static implicit operator FsmBool(bool value) { return new FsmBool { m_Value = value }; }
+		[SerializeField] protected T m_Value;
+		public T Value { get { return m_Value; } set { m_Value = value; } }
 		public override string ToString() { return Show(m_Value); }
 	}
 
+	[Serializable] public class FsmBool : FsmVariable<bool> { public static implicit operator FsmBool(bool value) { return new FsmBool { m_Value = value }; } }
+	[Serializable] public class FsmFloat : FsmVariable<float> { public static implicit operator FsmFloat(float value) { return new FsmFloat { m_Value = value }; } }
+	[Serializable] public class FsmInt : FsmVariable<int> { public static implicit operator FsmInt(int value) { return new FsmInt { m_Value = value }; } }
 	[Serializable]
-	public class FsmFloat : NamedVariable
+	public class FsmString : FsmVariable<string>
 	{
-		[SerializeField] float m_Value;
-		public FsmFloat() { }
-		public float Value { get { return m_Value; } set { m_Value = value; } }
-		public static implicit operator FsmFloat(float value) { return new FsmFloat { m_Value = value }; }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmInt : NamedVariable
-	{
-		[SerializeField] int m_Value;
-		public FsmInt() { }
-		public int Value { get { return m_Value; } set { m_Value = value; } }
-		public static implicit operator FsmInt(int value) { return new FsmInt { m_Value = value }; }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmString : NamedVariable
-	{
-		[SerializeField] string m_Value = "";
-		public FsmString() { }
-		public string Value { get { return m_Value; } set { m_Value = value; } }
+		public FsmString() { m_Value = ""; }
 		public static implicit operator FsmString(string value) { return new FsmString { m_Value = value }; }
-		public override string ToString() { return Show(m_Value); }
 	}
-
-	[Serializable]
-	public class FsmGameObject : NamedVariable
-	{
-		[SerializeField] GameObject m_Value;
-		public FsmGameObject() { }
-		public GameObject Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmVector2 : NamedVariable
-	{
-		[SerializeField] Vector2 m_Value;
-		public FsmVector2() { }
-		public Vector2 Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmVector3 : NamedVariable
-	{
-		[SerializeField] Vector3 m_Value;
-		public FsmVector3() { }
-		public Vector3 Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmColor : NamedVariable
-	{
-		[SerializeField] Color m_Value;
-		public FsmColor() { }
-		public Color Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmRect : NamedVariable
-	{
-		[SerializeField] Rect m_Value;
-		public FsmRect() { }
-		public Rect Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmMaterial : NamedVariable
-	{
-		[SerializeField] Material m_Value;
-		public FsmMaterial() { }
-		public Material Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmTexture : NamedVariable
-	{
-		[SerializeField] Texture m_Value;
-		public FsmTexture() { }
-		public Texture Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmQuaternion : NamedVariable
-	{
-		[SerializeField] Quaternion m_Value = Quaternion.identity;
-		public FsmQuaternion() { }
-		public Quaternion Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
-
-	[Serializable]
-	public class FsmObject : NamedVariable
-	{
-		[SerializeField] Object m_Value;
-		public FsmObject() { }
-		public Object Value { get { return m_Value; } set { m_Value = value; } }
-		public override string ToString() { return Show(m_Value); }
-	}
+	[Serializable] public class FsmGameObject : FsmVariable<GameObject> { }
+	[Serializable] public class FsmVector2 : FsmVariable<Vector2> { }
+	[Serializable] public class FsmVector3 : FsmVariable<Vector3> { }
+	[Serializable] public class FsmColor : FsmVariable<Color> { }
+	[Serializable] public class FsmRect : FsmVariable<Rect> { }
+	[Serializable] public class FsmMaterial : FsmVariable<Material> { }
+	[Serializable] public class FsmTexture : FsmVariable<Texture> { }
+	[Serializable] public class FsmQuaternion : FsmVariable<Quaternion> { public FsmQuaternion() { m_Value = Quaternion.identity; } }
+	[Serializable] public class FsmObject : FsmVariable<Object> { }
 
 	// The variables of one FSM, found by name.
 	[Serializable]

@@ -12,7 +12,6 @@ public class PlayMakerFSM : MonoBehaviour
 {
 	// The host's reactions to an event: any FSM's, or this FSM's.
 	public static Action<PlayMakerFSM, string> onEvent;
-	public Action<string> OnEventSent;
 
 	[SerializeField] Fsm m_Fsm = new Fsm();
 	readonly List<FsmStateAction> m_Running = new List<FsmStateAction>();
@@ -33,7 +32,6 @@ public class PlayMakerFSM : MonoBehaviour
 		SentEvents.Add(eventName);
 		Debug.Log("[PlayMaker] " + PathOf(gameObject) + ": " + eventName);
 		if (onEvent != null) onEvent(this, eventName);
-		if (OnEventSent != null) OnEventSent(eventName);
 	}
 
 	// Sends the event to every active, enabled PlayMakerFSM in the scene.

@@ -16,7 +16,6 @@ namespace Prime31
 
 		static bool s_Supported;
 		static bool s_Logging;
-		static bool s_AutoVerifySignatures;
 		// Purchases made through TestPurchaseResult and not consumed yet, by SKU.
 		static readonly Dictionary<string, GooglePurchase> s_Owned = new Dictionary<string, GooglePurchase>();
 
@@ -30,7 +29,8 @@ namespace Prime31
 			else Engine.Post(() => GoogleIABManager.OnBillingNotSupported("no public key: billing not set up"));
 		}
 
-		public static void setAutoVerifySignatures(bool shouldVerify) { s_AutoVerifySignatures = shouldVerify; }
+		// Signatures are verified by the store's library; there is none here.
+		public static void setAutoVerifySignatures(bool shouldVerify) { }
 
 		public static void enableLogging(bool shouldEnable) { s_Logging = shouldEnable; }
 

@@ -59,11 +59,6 @@ public class JsonWrap
 	}
 
 	// Reads one JSON value; throws JsonException on malformed text.
-	internal static JsonWrap Parse(string json)
-	{
-		return new JsonWrap(ParseValue(json));
-	}
-
 	internal static object ParseValue(string json)
 	{
 		using (var reader = new JsonTextReader(new StringReader(json)))

@@ -119,7 +119,7 @@ namespace SocketIO
 			if (wasOpen)
 			{
 				Send(s, ws, "41");
-				Chain(s, () => ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(CloseTimeoutMs));
+				CloseOutput(s, ws);
 				// A server that does not answer the close is cut off.
 				Task.Delay(CloseTimeoutMs).ContinueWith(_ => Abort(ws));
 			}
@@ -384,7 +384,7 @@ namespace SocketIO
 							if (serverDisconnect)
 							{
 								// The server ended the session: close the websocket cleanly.
-								Chain(s, () => ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(CloseTimeoutMs));
+								CloseOutput(s, ws);
 							}
 							return err;
 						}
@@ -486,7 +486,7 @@ namespace SocketIO
 						Trace("recv: (websocket close " + r.CloseStatus + ")");
 						if (ws.State == WebSocketState.CloseReceived)
 						{
-							Chain(s, () => ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(CloseTimeoutMs));
+							CloseOutput(s, ws);
 						}
 						return null;
 					}
@@ -511,6 +511,12 @@ namespace SocketIO
 			Trace("send: " + text);
 			byte[] bytes = Encoding.UTF8.GetBytes(text);
 			Chain(s, () => ws.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None).Wait());
+		}
+
+		// Queues a clean websocket close after the sends already queued.
+		void CloseOutput(Session s, ClientWebSocket ws)
+		{
+			Chain(s, () => ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(CloseTimeoutMs));
 		}
 
 		void Chain(Session s, Action step)

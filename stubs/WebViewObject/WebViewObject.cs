@@ -1,4 +1,4 @@
-// Stand-in for unity-webview's WebViewObject (written fresh from the plug-in's documented behaviour): no browser is rebuilt and nothing is fetched; it keeps the URL, margins and visibility, logs the URL, and calls the "loaded" callback with the URL on the next frame.
+// Stand-in for unity-webview's WebViewObject (written fresh from the plug-in's documented behaviour): no browser is rebuilt and nothing is fetched; it keeps the URL and visibility, logs the URL, and calls the "loaded" callback with the URL on the next frame.
 using System;
 using UnityEngine;
 
@@ -6,13 +6,9 @@ public class WebViewObject : MonoBehaviour
 {
 	Action<string> m_OnLoaded;
 
-	// What the page would show (kept for the host and tests; the plug-in itself has no getters but
+	// The page it would show (kept for the host and tests; the plug-in itself has no getters but
 	// GetVisibility).
 	public string Url { get; private set; }
-	public int MarginLeft { get; private set; }
-	public int MarginTop { get; private set; }
-	public int MarginRight { get; private set; }
-	public int MarginBottom { get; private set; }
 	bool m_Visible;
 
 	// cb: messages from the page's JavaScript (none here); err: load errors (none here); ld: a page
@@ -22,11 +18,8 @@ public class WebViewObject : MonoBehaviour
 		m_OnLoaded = ld;
 	}
 
-	// Margins of the view inside the screen, in pixels.
-	public void SetMargins(int left, int top, int right, int bottom)
-	{
-		MarginLeft = left; MarginTop = top; MarginRight = right; MarginBottom = bottom;
-	}
+	// Margins of the view inside the screen, in pixels: they only place the browser (none here).
+	public void SetMargins(int left, int top, int right, int bottom) { }
 
 	public void SetVisibility(bool visible) { m_Visible = visible; }
 
