@@ -22,19 +22,17 @@ namespace UnityEngine.Audio
 		[SerializeField] List<string> snapshots = new List<string>();
 
 		// Built from the data on first use, for this instance (a copy builds its own).
-		int m_BuiltFor;
-		Dictionary<string, float> m_Defaults;
-		Dictionary<string, float> m_Values;
-		AudioMixerGroup[] m_Groups;
-		AudioMixerSnapshot[] m_Snapshots;
-		AudioMixerSnapshot m_Snapshot;
+		[NonSerialized] Dictionary<string, float> m_Defaults;
+		[NonSerialized] Dictionary<string, float> m_Values;
+		[NonSerialized] AudioMixerGroup[] m_Groups;
+		[NonSerialized] AudioMixerSnapshot[] m_Snapshots;
+		[NonSerialized] AudioMixerSnapshot m_Snapshot;
 
 		internal AudioMixer() { }
 
 		void Build()
 		{
-			if (m_BuiltFor == GetInstanceID()) return;
-			m_BuiltFor = GetInstanceID();
+			if (m_Defaults != null) return;
 			m_Defaults = new Dictionary<string, float>();
 			m_Values = new Dictionary<string, float>();
 			if (exposedParameters != null)

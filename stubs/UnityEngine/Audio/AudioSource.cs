@@ -1,4 +1,5 @@
 // Stand-in for Unity's AudioSource (written fresh from Unity's documented behaviour): keeps the clip and settings, and a play position that runs in unscaled time while playing; nothing is heard.
+using System;
 using UnityEngine.Audio;
 
 namespace UnityEngine
@@ -17,11 +18,10 @@ namespace UnityEngine
 		// m_Clock is a pending delay); while paused, m_Clock is the delay still left. Instantiate
 		// copies every field of engine types, so the state belongs to the instance m_Owner names and
 		// a copy starts stopped.
-		int m_Owner;
-		bool m_Active;     // started and not yet ended or stopped (paused or not)
-		bool m_Paused;
-		float m_Position;  // seconds into the clip (the start position while stopped)
-		float m_Clock;
+		[NonSerialized] bool m_Active;     // started and not yet ended or stopped (paused or not)
+		[NonSerialized] bool m_Paused;
+		[NonSerialized] float m_Position;  // seconds into the clip (the start position while stopped)
+		[NonSerialized] float m_Clock;
 
 		AudioSource() { }
 
@@ -104,12 +104,6 @@ namespace UnityEngine
 		// clip's end the sound stops (position back to 0) unless it loops, where it wraps.
 		void Settle()
 		{
-			if (m_Owner != GetInstanceID())
-			{
-				m_Owner = GetInstanceID();
-				m_Active = m_Paused = false;
-				m_Position = m_Clock = 0f;
-			}
 			if (!m_Active || m_Paused) return;
 			float now = Time.unscaledTime;
 			if (now <= m_Clock) return;

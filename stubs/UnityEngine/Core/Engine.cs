@@ -20,15 +20,13 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		static readonly Queue<Action> s_Posted = new Queue<Action>();
-		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
-		static int s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
+		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static bool s_InFixedUpdate;
 
 		class InvokeEntry { public MonoBehaviour Target; public string Method; public float Time; public float Repeat; }
 
 		// Seconds of game time one frame takes (the player runs about 60 frames a second).
 		public static float FrameTime = 1f / 60f;
-		public static bool IsMainThread { get { return Thread.CurrentThread.ManagedThreadId == s_MainThreadId; } }
 		public static bool InFixedUpdate { get { return s_InFixedUpdate; } }
 
 		// Runs an action on the main thread at the start of the next frame (used by stand-ins whose
@@ -47,7 +45,6 @@ namespace UnityEngine
 			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_Invokes.Clear();
 			AssetBundle.UnloadAll();
 			lock (s_Posted) s_Posted.Clear();
-			s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
 			Time.Reset();
 		}
 
@@ -66,7 +63,6 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
 			Time.BeginFrame(FrameTime);
 			while (true)
 			{
@@ -210,7 +206,7 @@ namespace UnityEngine
 
 		internal static MethodInfo FindMethod(Type type, string name, int args)
 		{
-			string key = type.FullName + ":" + name + ":" + args;
+			var key = (type, name, args);
 			lock (s_Methods)
 			{
 				if (s_Methods.TryGetValue(key, out MethodInfo found)) return found;

@@ -56,8 +56,8 @@ namespace UnityEngine
 				bool all = t.Assembly == s_Engine;
 				foreach (FieldInfo f in t.GetFields(Fields))
 				{
-					if (f.IsInitOnly && !all) continue;
-					if (!all && (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))) continue;
+					if (f.IsNotSerialized) continue;
+					if (!all && (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))) continue;
 					if (all && (f.DeclaringType == typeof(Object) || f.DeclaringType == typeof(Component) || f.DeclaringType == typeof(Transform)
 						|| f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour))) continue;
 					if (!all && !IsCopyable(f.FieldType)) continue;
@@ -114,7 +114,7 @@ namespace UnityEngine
 				if (worldStays) copy.transform.SetParent(parent, true);
 				else { copy.transform.m_Parent = parent; parent.m_Children.Add(copy.transform); }
 			}
-			if (copy.activeInHierarchy) Awaken(copy);
+			if (copy.activeInHierarchy) Engine.ActivationChanged(copy, true);
 			return copy;
 		}
 
@@ -153,13 +153,6 @@ namespace UnityEngine
 			}
 			Serialization.CopyFields(from, to, map);
 			if (from is Behaviour fb) ((Behaviour)to).m_Enabled = fb.m_Enabled;
-		}
-
-		static void Awaken(GameObject go)
-		{
-			foreach (Component c in go.m_Components.ToArray()) if (!(c is Transform)) Engine.ComponentAdded(c);
-			foreach (Transform child in go.transform.m_Children.ToArray())
-				if (child.gameObject.m_ActiveSelf) Awaken(child.gameObject);
 		}
 	}
 }

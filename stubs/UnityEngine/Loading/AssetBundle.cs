@@ -1,9 +1,9 @@
-// Stand-in for Unity's AssetBundle and AssetBundleRequest (written fresh from Unity's documented
+// Stand-in for Unity's AssetBundle (written fresh from Unity's documented
 // behaviour): a bundle is a zip whose entries are asset files in the formats AssetLoader.cs
 // describes (entry paths may have folders). An asset is found by its entry path or bare file name,
 // with or without the extension, ignoring case; a sprite of a sprite sheet also by its own name.
-// As in Unity, a bundle cannot be loaded while another with the same files (here: the same name,
-// or for a bundle read from memory the same entry list) is loaded, until that one is unloaded.
+// As in Unity, a bundle cannot be loaded while another with the same files (here: the same name)
+// is loaded, until that one is unloaded.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,16 +22,15 @@ namespace UnityEngine
 		AssetBundle() { }
 
 		// Opens the data as a bundle; null, with the error, when it is not one or the same bundle
-		// is loaded already. The name is the bundle file's name (null when read from memory).
+		// is loaded already. The name is the bundle file's name.
 		internal static AssetBundle Open(ZipSource source, string name, out string error)
 		{
-			string key = name != null ? "name:" + name.ToLowerInvariant()
-				: "files:" + string.Join("|", source.AllFiles().Select(f => f.ToLowerInvariant()).OrderBy(f => f, StringComparer.Ordinal));
+			string key = name.ToLowerInvariant();
 			lock (s_Loaded)
 			{
 				if (s_Loaded.TryGetValue(key, out AssetBundle other) && !other.m_Unloaded)
 				{
-					error = "The AssetBundle '" + (name ?? "") + "' can't be loaded because another AssetBundle with the same files is already loaded.";
+					error = "The AssetBundle '" + name + "' can't be loaded because another AssetBundle with the same files is already loaded.";
 					return null;
 				}
 				var bundle = new AssetBundle { m_Loader = new AssetLoader(source, true), m_Key = key };
@@ -53,22 +52,6 @@ namespace UnityEngine
 			}
 		}
 
-		static AssetBundle FromData(byte[] data, string name, string what)
-		{
-			string error = null;
-			ZipSource source = data == null ? null : Read(data, what, out error);
-			AssetBundle bundle = source == null ? null : Open(source, name, out error);
-			if (bundle == null) Debug.LogError(error ?? "The AssetBundle data is null.");
-			return bundle;
-		}
-
-		public static AssetBundle LoadFromMemory(byte[] binary) { return FromData(binary, null, "memory"); }
-		public static AssetBundle LoadFromFile(string path)
-		{
-			if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-			return FromData(File.ReadAllBytes(path), Path.GetFileName(path), path);
-		}
-
 		bool Usable(string name)
 		{
 			if (name == null) throw new NullReferenceException("The input asset name cannot be null.");
@@ -84,23 +67,12 @@ namespace UnityEngine
 
 		public bool Contains(string name) { return !m_Unloaded && name != null && m_Loader.Source.Find(name).Count > 0; }
 
-		// The assets' entry paths in lower case, as Unity lists them.
-		public string[] GetAllAssetNames() { return m_Unloaded ? new string[0] : m_Loader.Source.AllFiles().Select(f => f.ToLowerInvariant()).ToArray(); }
-
 		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 		public Object LoadAsset(string name, Type type)
 		{
 			if (type == null) throw new NullReferenceException("The input type cannot be null.");
 			return Usable(name) ? m_Loader.Load(name, type) : null;
-		}
-
-		// Loads at once; the request is done when it is returned.
-		public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type)
-		{
-			Object asset = LoadAsset(name, type);
-			return new AssetBundleRequest(asset, asset == null ? new Object[0] : new[] { asset });
 		}
 
 		// The asset and its sub-assets of the type (an image gives its Texture2D and sprites).
@@ -110,14 +82,6 @@ namespace UnityEngine
 		{
 			if (type == null) throw new NullReferenceException("The input type cannot be null.");
 			return Usable(name) ? m_Loader.LoadWithSubAssets(name, type) : new Object[0];
-		}
-
-		public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-		public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-		public Object[] LoadAllAssets(Type type)
-		{
-			if (type == null) throw new NullReferenceException("The input type cannot be null.");
-			return Usable() ? m_Loader.LoadEverything(type) : new Object[0];
 		}
 
 		// Frees the bundle (it then compares equal to null); with true, the assets loaded from it
@@ -142,19 +106,5 @@ namespace UnityEngine
 			lock (s_Loaded) loaded = s_Loaded.Values.ToArray();
 			foreach (AssetBundle b in loaded) b.Unload(false);
 		}
-	}
-
-	public class AssetBundleRequest : AsyncOperation
-	{
-		internal AssetBundleRequest(Object asset, Object[] allAssets)
-		{
-			this.asset = asset;
-			this.allAssets = allAssets;
-			isDone = true;
-			progress = 1f;
-		}
-
-		public Object asset { get; }
-		public Object[] allAssets { get; }
 	}
 }

@@ -14,21 +14,6 @@ namespace UnityEngine
 		// The cache needs no start-up here.
 		public static bool ready { get { return true; } }
 
-		// Deletes every cached bundle; false when the cache could not be deleted.
-		public static bool CleanCache()
-		{
-			try
-			{
-				if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
-				return true;
-			}
-			catch (IOException) { return false; }
-			catch (UnauthorizedAccessException) { return false; }
-		}
-
-		public static bool IsVersionCached(string url, int version) { return IsVersionCached(url, VersionHash(version)); }
-		public static bool IsVersionCached(string url, Hash128 hash) { return File.Exists(EntryPath(url, hash)); }
-
 		internal static string Folder { get { return Path.Combine(Application.temporaryCachePath, "UnityCache"); } }
 		internal static Hash128 VersionHash(int version) { return new Hash128(0, 0, 0, (uint)version); }
 

@@ -16,7 +16,7 @@ namespace UnityEngine
 		// The file read as UTF-8 (a byte-order mark picks UTF-16 instead, and is left out).
 		public string text
 		{
-			get { using (var r = new StreamReader(new MemoryStream(m_Bytes), new UTF8Encoding(false), true)) return r.ReadToEnd(); }
+			get { return UnityJson.Text(m_Bytes); }
 		}
 		public override string ToString() { return text; }
 	}

@@ -70,8 +70,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_Done || m_Bytes == null) return "";
-				using (var r = new StreamReader(new MemoryStream(m_Bytes), m_Encoding ?? new UTF8Encoding(false), true)) return r.ReadToEnd();
+				return m_Done && m_Bytes != null ? UnityJson.Text(m_Bytes, m_Encoding) : "";
 			}
 		}
 

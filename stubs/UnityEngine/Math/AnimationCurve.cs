@@ -72,62 +72,12 @@ namespace UnityEngine
 				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
 		}
 
-		// Adds a key with smooth tangents (the mean slope to its neighbours); -1 if a key is already
-		// at that time.
-		public int AddKey(float time, float value)
-		{
-			int i = AddKey(new Keyframe(time, value));
-			if (i < 0) return i;
-			float left = i > 0 ? Slope(m_Keys[i - 1], m_Keys[i]) : float.NaN;
-			float right = i < m_Keys.Length - 1 ? Slope(m_Keys[i], m_Keys[i + 1]) : float.NaN;
-			float t = float.IsNaN(left) ? (float.IsNaN(right) ? 0f : right) : float.IsNaN(right) ? left : (left + right) * 0.5f;
-			m_Keys[i].inTangent = t;
-			m_Keys[i].outTangent = t;
-			return i;
-		}
-		static float Slope(Keyframe a, Keyframe b) { return (b.value - a.value) / (b.time - a.time); }
-
-		// Returns the new key's index, or -1 if a key is already at that time.
-		public int AddKey(Keyframe key)
-		{
-			foreach (Keyframe k in m_Keys) if (k.time == key.time) return -1;
-			return Insert(key);
-		}
-		int Insert(Keyframe key)
-		{
-			int i = 0;
-			while (i < m_Keys.Length && m_Keys[i].time < key.time) i++;
-			var list = new List<Keyframe>(m_Keys);
-			list.Insert(i, key);
-			m_Keys = list.ToArray();
-			return i;
-		}
-
-		// Replaces the key at index with key and returns where it ends up. If another key is already
-		// at key.time, the old key's time is kept.
-		public int MoveKey(int index, Keyframe key)
-		{
-			if (index < 0 || index >= m_Keys.Length) throw new ArgumentException("Index out of bounds.");
-			float oldTime = m_Keys[index].time;
-			var list = new List<Keyframe>(m_Keys);
-			list.RemoveAt(index);
-			m_Keys = list.ToArray();
-			foreach (Keyframe k in m_Keys) if (k.time == key.time) { key.time = oldTime; break; }
-			return Insert(key);
-		}
-
 		// A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			float t = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-		}
-		// Flat tangents at both ends, so the curve eases in and out.
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

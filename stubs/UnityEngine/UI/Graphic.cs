@@ -16,7 +16,6 @@ namespace UnityEngine.UI
 		[SerializeField] Color m_Color = Color.white;
 		[SerializeField] bool m_RaycastTarget = true;
 		int m_FadeId;
-		internal bool m_VerticesDirty = true;
 
 		// The material UI elements use when none is set.
 		public static Material defaultGraphicMaterial
@@ -27,7 +26,7 @@ namespace UnityEngine.UI
 		public virtual Color color
 		{
 			get { return m_Color; }
-			set { if (m_Color.r == value.r && m_Color.g == value.g && m_Color.b == value.b && m_Color.a == value.a) return; m_Color = value; SetVerticesDirty(); }
+			set { m_Color = value; }
 		}
 		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
@@ -41,7 +40,7 @@ namespace UnityEngine.UI
 		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
 
 		// Asks for the mesh to be built again (mesh effects read the new values then).
-		public virtual void SetVerticesDirty() { m_VerticesDirty = true; }
+		public virtual void SetVerticesDirty() { }
 
 		// Fades the CanvasRenderer's alpha to the target over the duration; at once when the
 		// duration is 0 or the object is inactive.

@@ -49,7 +49,6 @@ namespace UnityEngine.UI
 			var output = new List<UIVertex>();
 			vh.GetUIVertexStream(output);
 			ApplyShadow(output, effectColor, 0, output.Count, effectDistance.x, effectDistance.y);
-			vh.Clear();
 			vh.AddUIVertexTriangleStream(output);
 		}
 	}
@@ -69,7 +68,6 @@ namespace UnityEngine.UI
 			ApplyShadow(verts, effectColor, start, end, -effectDistance.x, effectDistance.y);
 			start = end; end = verts.Count;
 			ApplyShadow(verts, effectColor, start, end, -effectDistance.x, -effectDistance.y);
-			vh.Clear();
 			vh.AddUIVertexTriangleStream(verts);
 		}
 	}

@@ -47,26 +47,7 @@ namespace UnityEngine.UI
 		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
 		public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public Scrollbar horizontalScrollbar
-		{
-			get { return m_HorizontalScrollbar; }
-			set
-			{
-				if (m_HorizontalScrollbar) m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontalNormalizedPosition);
-				m_HorizontalScrollbar = value;
-				if (m_HorizontalScrollbar && IsActive()) m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontalNormalizedPosition);
-			}
-		}
-		public Scrollbar verticalScrollbar
-		{
-			get { return m_VerticalScrollbar; }
-			set
-			{
-				if (m_VerticalScrollbar) m_VerticalScrollbar.onValueChanged.RemoveListener(SetVerticalNormalizedPosition);
-				m_VerticalScrollbar = value;
-				if (m_VerticalScrollbar && IsActive()) m_VerticalScrollbar.onValueChanged.AddListener(SetVerticalNormalizedPosition);
-			}
-		}
+		public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
@@ -122,7 +103,6 @@ namespace UnityEngine.UI
 			Vector2 position = m_Content.anchoredPosition + delta * m_ScrollSensitivity;
 			if (m_MovementType == MovementType.Clamped) position += CalculateOffset(position - m_Content.anchoredPosition);
 			SetContentAnchoredPosition(position);
-			UpdateBounds();
 		}
 
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData)

@@ -30,12 +30,12 @@ namespace UnityEngine.UI
 				SetVerticesDirty();
 			}
 		}
-		public int fontSize { get { return m_FontSize; } set { if (m_FontSize != value) { m_FontSize = value; SetVerticesDirty(); } } }
-		public float lineSpacing { get { return m_LineSpacing; } set { if (m_LineSpacing != value) { m_LineSpacing = value; SetVerticesDirty(); } } }
-		public bool supportRichText { get { return m_RichText; } set { if (m_RichText != value) { m_RichText = value; SetVerticesDirty(); } } }
-		public bool resizeTextForBestFit { get { return m_BestFit; } set { if (m_BestFit != value) { m_BestFit = value; SetVerticesDirty(); } } }
-		public int resizeTextMaxSize { get { return m_MaxSize; } set { if (m_MaxSize != value) { m_MaxSize = value; SetVerticesDirty(); } } }
-		public int resizeTextMinSize { get { return m_MinSize; } set { if (m_MinSize != value) { m_MinSize = value; SetVerticesDirty(); } } }
+		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
+		public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; } }
+		public bool supportRichText { get { return m_RichText; } set { m_RichText = value; } }
+		public bool resizeTextForBestFit { get { return m_BestFit; } set { m_BestFit = value; } }
+		public int resizeTextMaxSize { get { return m_MaxSize; } set { m_MaxSize = value; } }
+		public int resizeTextMinSize { get { return m_MinSize; } set { m_MinSize = value; } }
 
 		// The width of the longest line, without wrapping.
 		public virtual float preferredWidth
