@@ -42,8 +42,7 @@ public class AdventureTests : GameHost
 		c.spriteController.objectPrefab = SceneData.Child<Image>(prefabs, "Object").gameObject;
 		c.spriteController.objectPrefab.AddComponent<cNovelSprite>();
 		c.backLog = SceneData.Child<cNovelBackLog>(c, "BackLog");
-		c.backLog.view = SceneData.Child<ScrollRect>(c.backLog, "View");
-		c.backLog.view.content = SceneData.Child<RectTransform>(c.backLog.view, "Content");
+		c.backLog.view = Parts.Scroll(c.backLog, "View");
 		c.backLog.textTemplate = SceneData.Child<HyphenationJpn>(prefabs, "Line");
 		return c;
 	}
@@ -93,7 +92,7 @@ public class AdventureTests : GameHost
 	/// A click on a choice, then the close the choice panel's graph runs (OnClosed).
 	static void Choose(cADVController c, int index)
 	{
-		c.novelSelect.transform.GetChild(index).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
+		Parts.Press(c.novelSelect.transform.GetChild(index).GetComponent<Button>());
 		c.novelSelect.OnClosed();
 	}
 
@@ -145,12 +144,7 @@ public class AdventureTests : GameHost
 			Assert.True(Until(() => cSystem.SceneCtrl.Scene is cSceneHome, 10));
 
 			// The server holds the script's variables and the step the prologue moved to.
-			var r = SceneData.Receiver.Make();
-			var get = new GetGameData();
-			get.requests.Add("variables");
-			cSystem.VIPServerMgr.Post(r, get, cVIPServerConnectManager.AutoIndicator.None);
-			Assert.True(Until(() => r.Notices.Any(n => n[0] is List<APIObject>), 3000, true));
-			var variables = r.Notices.Select(n => n[0] as List<APIObject>).First(l => l != null).GetAPI<ResGetGameData>().variables;
+			var variables = SceneData.Call(SceneData.GameData("variables")).GetAPI<ResGetGameData>().variables;
 			Assert.Equal(1, variables.Single(v => v.name == "@prologue_asakura_answer").intValue);
 			Assert.Equal(10, variables.Single(v => v.name == "@contactStep").intValue);
 		}

@@ -133,9 +133,8 @@ public class LibraryTests
 	// The list is what is serialized: a copy built from it alone reads the same table.
 	static Table JsonUtilityRoundTrip(Table t)
 	{
-		var f = typeof(TableBase<string, int, Pair>).GetField("list", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 		var copy = new Table();
-		f.SetValue(copy, new List<Pair>((List<Pair>)f.GetValue(t)));
+		SceneData.Set(copy, "list", new List<Pair>((List<Pair>)SceneData.Get(t, "list")));
 		return copy;
 	}
 }

@@ -16,7 +16,7 @@ public class NetworkTests : GameHost
 		return r.Notices.Select(n => n[0] as List<APIObject>).Where(l => l != null).Select(l => l.GetAPI<T>()).LastOrDefault(a => a != null);
 	}
 
-	static void Wait(SceneData.Receiver r, System.Func<bool> condition) { Assert.True(Until(condition, 3000, true)); }
+	static void Wait(System.Func<bool> condition) { Assert.True(Until(condition, 3000, true)); }
 
 	[Fact]
 	public void PostGetsTheDomainFirstThenRunsTheQueuedCallsWithTheSession()
@@ -27,18 +27,18 @@ public class NetworkTests : GameHost
 			var r = SceneData.Receiver.Make();
 			cSystem.VIPServerMgr.Post(r, new CheckVersion { platform = "android" }, cVIPServerConnectManager.AutoIndicator.None);
 			cSystem.VIPServerMgr.Post(r, new CreateMember(), cVIPServerConnectManager.AutoIndicator.None);
-			Wait(r, () => Response<ResCheckVersion>(r) != null && Response<ResCreateMember>(r) != null);
+			Wait(() => Response<ResCheckVersion>(r) != null && Response<ResCreateMember>(r) != null);
 			Assert.Equal(10000, Response<ResCheckVersion>(r).requiredAppVersion);
 			var member = Response<ResCreateMember>(r);
 
 			cSystem.VIPServerMgr.Post(r, new Login { memberId = member.memberId, randKey = member.randKey, platform = "android" }, cVIPServerConnectManager.AutoIndicator.None);
-			Wait(r, () => Response<ResLogin>(r) != null);
+			Wait(() => Response<ResLogin>(r) != null);
 			Assert.True(cSystem.VIPServerMgr.HasSessionId());
 
 			var getGameData = new GetGameData();
 			getGameData.requests.Add("lov");
 			cSystem.VIPServerMgr.Post(r, VIPNetworkHelper.APIs(getGameData, new GetGameMaster()), cVIPServerConnectManager.AutoIndicator.None);
-			Wait(r, () => Response<ResGetGameData>(r) != null);
+			Wait(() => Response<ResGetGameData>(r) != null);
 			var multi = (List<APIObject>)r.Notices.Last()[0];
 			Assert.Equal(100, multi.GetAPI<ResGetGameData>().lov.free);
 			Assert.NotNull(multi.GetAPI<ResGetGameMaster>());
@@ -46,7 +46,7 @@ public class NetworkTests : GameHost
 			// A server error reaches the observer, and its code picks the way back (to title here).
 			int before = r.Notices.Count;
 			cSystem.VIPServerMgr.Post(r, new Login { memberId = member.memberId, randKey = "wrong" }, cVIPServerConnectManager.AutoIndicator.None);
-			Wait(r, () => r.Notices.Count > before);
+			Wait(() => r.Notices.Count > before);
 			Assert.Equal(cnxDefine.eSendType.ServerError, r.Notices.Last().Command);
 			var error = (Error)r.Notices.Last()[0];
 			Assert.Equal(120, error.error);
@@ -64,7 +64,7 @@ public class NetworkTests : GameHost
 			// The listener answers getDomain with bytes that are not the body cipher.
 			cNetworkMasterSetting.Instance.Items[0].url = listener.Url;
 			cSystem.VIPServerMgr.Post(r, new CheckVersion(), cVIPServerConnectManager.AutoIndicator.None);
-			Wait(r, () => r.Notices.Count >= 1);
+			Wait(() => r.Notices.Count >= 1);
 			Assert.Equal(cnxDefine.eSendType.ServerError, r.Notices[0].Command);
 			Assert.Equal(ErrorCode.BadBytes, ((Error)r.Notices[0][0]).error);
 
@@ -86,9 +86,9 @@ public class NetworkTests : GameHost
 			Open<cSceneShop>("Shop");
 			var r = SceneData.Receiver.Make();
 			cSystem.VIPServerMgr.Post(r, new CheckVersion(), cVIPServerConnectManager.AutoIndicator.None);
-			Wait(r, () => Response<ResCheckVersion>(r) != null);
+			Wait(() => Response<ResCheckVersion>(r) != null);
 			cSystem.VIPServerMgr.GetResourceManifest(r, cVIPServerConnectManager.AutoIndicator.None);
-			Wait(r, () => r.Notices.Last()[0] is cDatabaseManager.cAssetBundleManifestInfo);
+			Wait(() => r.Notices.Last()[0] is cDatabaseManager.cAssetBundleManifestInfo);
 			cSystem.DatabaseMgr.SetAssetBundleInfo((cDatabaseManager.cAssetBundleManifestInfo)r.Notices.Last()[0]);
 			r.Notices.Clear();
 			var core = cSystem.DatabaseMgr.GetAssetBundleInfo("core");
@@ -96,7 +96,7 @@ public class NetworkTests : GameHost
 			var config = cAssetBundleManager.tagRequestConfig.Create(core.Hash, core.CRC);
 			cSystem.AssetBundleMgr.RequestLoad<cCoreMasterSetting>(r, "core", "CoreMasterSetting", config);
 			cSystem.AssetBundleMgr.RequestLoad<cCharMasterSetting>(r, "core", "CharMasterSetting", config);
-			Wait(r, () => r.Notices.Count >= 2);
+			Wait(() => r.Notices.Count >= 2);
 			Assert.Equal(1, ((cCoreMasterSetting)r.Notices[0][0]).ResourceVersion);
 			Assert.Equal(5, ((cCharMasterSetting)r.Notices[1][0]).Data.Count);
 			Assert.Equal(2, cSystem.AssetBundleMgr.GetReferenceCount("core"));
@@ -108,7 +108,7 @@ public class NetworkTests : GameHost
 			// A bundle the server does not hold fails with the asset's name for the retry count.
 			cSystem.ConnectMgr.AutoRetryCount = 0;
 			cSystem.AssetBundleMgr.RequestLoad<TextAsset>(r, "missing", "thing", config);
-			Wait(r, () => r.Notices.Count >= 3);
+			Wait(() => r.Notices.Count >= 3);
 			Assert.Equal(cnxDefine.eSendType.ConnectError, r.Notices[2].Command);
 			Assert.Equal("thing", r.Notices[2][1]);
 			Assert.Equal(0, cSystem.AssetBundleMgr.RequestCount);

@@ -212,12 +212,7 @@ public class ProfileTests : GameHost
 			Assert.Equal(new DateTime(2000, 12, 5), saved.birthday);
 
 			// The server holds it too.
-			var r = SceneData.Receiver.Make();
-			var get = new GetGameData();
-			get.requests.Add("profile");
-			cSystem.VIPServerMgr.Post(r, get, cVIPServerConnectManager.AutoIndicator.None);
-			Assert.True(Until(() => r.Notices.Count > 0, 3000, true));
-			var server = ((List<APIObject>)r.Notices[0][0]).GetAPI<ResGetGameData>().profile;
+			var server = SceneData.Call(SceneData.GameData("profile")).GetAPI<ResGetGameData>().profile;
 			Assert.Equal(new[] { "ゆうき", "大阪府", "読書" }, new[] { server.name, server.prefecture, server.hobby });
 
 			// Nothing changed: the tab switches at once.

@@ -74,9 +74,7 @@ public class PrologueTests : GameHost
 			Assert.Equal(new Color(1f, 0.5f, 0.5f, 1f), pane.nameInput.GetComponent<Image>().color);
 
 			// A name the server refuses (another one is set) leaves the form for another try.
-			var r = SceneData.Receiver.Make();
-			cSystem.VIPServerMgr.Post(r, new VIPNetworkAPI.UpdateProfile { name = "Mika" }, cVIPServerConnectManager.AutoIndicator.None);
-			Assert.True(Until(() => r.Notices.Count > 0, 3000, true));
+			SceneData.Call(new VIPNetworkAPI.UpdateProfile { name = "Mika" });
 			pane.nameInput.text = "Hana";
 			pane.personalityList.GetComponentsInChildren<Toggle>()[2].isOn = true;
 			scene.OnSubmit();
@@ -94,12 +92,7 @@ public class PrologueTests : GameHost
 			Assert.Equal(cVIPPrologue.eFirstStep.Finished, cSystem.PrefMgr.SaveData.FirstStep);
 
 			// The server holds what was sent.
-			r.Notices.Clear();
-			var get = new VIPNetworkAPI.GetGameData();
-			get.requests.Add("profile");
-			cSystem.VIPServerMgr.Post(r, get, cVIPServerConnectManager.AutoIndicator.None);
-			Assert.True(Until(() => r.Notices.Count > 0, 3000, true));
-			var profile = VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResGetGameData>((System.Collections.Generic.List<VIPNetworkAPI.APIObject>)r.Notices[0][0]).profile;
+			var profile = SceneData.Call(SceneData.GameData("profile")).GetAPI<VIPNetworkAPI.ResGetGameData>().profile;
 			Assert.Equal("Mika", profile.name);
 			Assert.Equal(VIP.PersonalityList[2], profile.personality);
 		}

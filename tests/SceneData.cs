@@ -12,25 +12,20 @@ public static class SceneData
 {
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-	public static void Set(object target, string field, object value)
+	/// The field of that name on the target's class or a base class, private ones included.
+	public static FieldInfo Field(object target, string field)
 	{
 		for (var t = target.GetType(); t != null; t = t.BaseType)
 		{
 			FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
+			if (f != null) return f;
 		}
 		throw new System.MissingFieldException(target.GetType().Name, field);
 	}
 
-	public static object Get(object target, string field)
-	{
-		for (var t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-			if (f != null) return f.GetValue(target);
-		}
-		throw new System.MissingFieldException(target.GetType().Name, field);
-	}
+	public static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
+
+	public static object Get(object target, string field) { return Field(target, field).GetValue(target); }
 
 	/// A child of the parent with the component.
 	public static T Child<T>(Component parent, string name) where T : Component
@@ -88,7 +83,7 @@ public static class SceneData
 	/// OnClosed (which runs the clicked button's action).
 	public static void Click(cPopup popup, string button)
 	{
-		popup.transform.Find(button).GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+		Parts.Press(popup.transform.Find(button).GetComponent<Button>());
 		popup.OnClose();
 		popup.OnClosed();
 	}
@@ -97,11 +92,11 @@ public static class SceneData
 	/// fields need.
 	public static cSceneLoading StartLoading()
 	{
-		Utils.FastLoadScene(cSystem.SceneCtrl, "Loading");
-		GameHost.Frames(1);
-		var loading = Object.FindObjectOfType<cSceneLoading>();
-		loading.progressBar = Child<RectTransform>(loading, "progressBar");
-		GeneralPurposePopup(loading);
+		var loading = GameHost.Load<cSceneLoading>("Loading", l =>
+		{
+			l.progressBar = Child<RectTransform>(l, "progressBar");
+			GeneralPurposePopup(l);
+		});
 		GameHost.Frames(2);
 		loading.StartLoading();
 		return loading;
@@ -115,6 +110,23 @@ public static class SceneData
 		if (!GameHost.Until(() => fsm.SentEvents.Contains("TO_NEXT"), 8000, true)) throw new System.TimeoutException("Loading did not finish");
 	}
 
+	/// The server's replies to the calls, posted outside any scene's own calls.
+	public static List<VIPNetworkAPI.APIObject> Call(params VIPNetworkAPI.APIObject[] apis)
+	{
+		var r = Receiver.Make();
+		cSystem.VIPServerMgr.Post(r, apis, cVIPServerConnectManager.AutoIndicator.None);
+		if (!GameHost.Until(() => r.Notices.Count > 0, 3000, true)) throw new System.TimeoutException("no reply");
+		return (List<VIPNetworkAPI.APIObject>)r.Notices[0][0];
+	}
+
+	/// A getGameData call for the keys.
+	public static VIPNetworkAPI.GetGameData GameData(params string[] keys)
+	{
+		var get = new VIPNetworkAPI.GetGameData();
+		get.requests.AddRange(keys);
+		return get;
+	}
+
 	/// Records every notice an observer gets.
 	public class Receiver : cMonoBehaviourEx
 	{
@@ -126,4 +138,53 @@ public static class SceneData
 		}
 		public static Receiver Make() { return new GameObject("receiver").AddComponent<Receiver>(); }
 	}
+}
+
+/// <summary>
+/// Scene parts the scene tests build again and again.
+/// </summary>
+static class Parts
+{
+	/// A badge: its number is the Text on the same object.
+	public static cBadge Badge(Component parent, string name) { return SceneData.Child<Text>(parent, name).gameObject.AddComponent<cBadge>(); }
+
+	/// A scroll view with its content.
+	public static ScrollRect Scroll(Component parent, string name)
+	{
+		var scroll = SceneData.Child<ScrollRect>(parent, name);
+		scroll.content = SceneData.Child<RectTransform>(scroll, "content");
+		return scroll;
+	}
+
+	/// The title bar: title, back button and the LOV count.
+	public static cTitleBar TitleBar(Component scene)
+	{
+		var bar = SceneData.Child<cTitleBar>(scene, "titleBar");
+		SceneData.Set(bar, "background", SceneData.Child<Image>(bar, "background"));
+		SceneData.Set(bar, "title", SceneData.Child<Text>(bar, "title"));
+		SceneData.Set(bar, "backButton", SceneData.Child<Button>(bar, "back"));
+		SceneData.Set(bar, "lovValue", SceneData.Child<cLiteNumber>(bar, "lov"));
+		return bar;
+	}
+
+	/// A large popup (frame, title, close button) with the content component.
+	public static T LargePopup<T>(Component parent, string name) where T : Component
+	{
+		var popup = SceneData.Child<cLargePopup>(parent, name);
+		popup.frame = SceneData.Child<RectTransform>(popup, "frame").gameObject.AddComponent<CanvasGroup>().gameObject;
+		popup.titleText = SceneData.Child<cText>(popup, "title");
+		popup.closeButton = SceneData.Child<Button>(popup, "close");
+		return popup.gameObject.AddComponent<T>();
+	}
+
+	/// A popup (cPopupCustom) whose text is in a cText under "Scroll".
+	public static cPopupCustom TextPopup(Component parent, string name)
+	{
+		var popup = SceneData.CustomPopup<cPopupCustom>(parent, name);
+		popup.scrollableText = SceneData.Child<cText>(SceneData.Child<RectTransform>(popup, "Scroll"), "Text");
+		return popup;
+	}
+
+	/// A tap on the button.
+	public static void Press(Button button) { button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); }
 }

@@ -15,8 +15,7 @@ public class ShopTests : GameHost
 		{
 			SceneData.GeneralPurposePopup(shop);
 			shop.titleBar = Parts.TitleBar(shop);
-			shop.legalPopup = SceneData.CustomPopup<cPopupCustom>(shop, "legalPopup");
-			shop.legalPopup.scrollableText = SceneData.Child<cText>(SceneData.Child<RectTransform>(shop.legalPopup, "Scroll"), "Text");
+			shop.legalPopup = Parts.TextPopup(shop, "legalPopup");
 			shop.lovPopup = SceneData.CustomPopup<cPopupCustom>(shop, "lovPopup");
 			shop.lovDetalPayed = SceneData.Child<cText>(shop.lovPopup, "payed");
 			shop.lovDetalFree = SceneData.Child<cText>(shop.lovPopup, "free");

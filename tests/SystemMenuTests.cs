@@ -17,8 +17,7 @@ public class SystemMenuTests : GameHost
 		{
 			SceneData.GeneralPurposePopup(menu);
 			menu.titleBar = Parts.TitleBar(menu);
-			menu.termPopup = SceneData.CustomPopup<cPopupCustom>(menu, "termPopup");
-			menu.termPopup.scrollableText = SceneData.Child<cText>(SceneData.Child<RectTransform>(menu.termPopup, "Scroll"), "Text");
+			menu.termPopup = Parts.TextPopup(menu, "termPopup");
 			menu.webViewPopup = Parts.LargePopup<cWebViewPopup>(SceneData.Child<Canvas>(menu, "canvas"), "webViewPopup");
 			var transfer = SceneData.CustomPopup<cTransferCodePopup>(menu, "transferCodePopup");
 			menu.transferCodePopup = transfer.GetComponent<cPopupCustom>();
@@ -48,8 +47,7 @@ public class SystemMenuTests : GameHost
 		body.gameObject.AddComponent<Image>();
 		SceneData.Set(form, "bodyInput", body);
 		SceneData.Set(form, "openButton", SceneData.Child<cButtonToggle>(form, "open"));
-		var confirm = SceneData.CustomPopup<cPopupCustom>(menu, "confirmPopup");
-		confirm.scrollableText = SceneData.Child<cText>(SceneData.Child<RectTransform>(confirm, "Scroll"), "Text");
+		var confirm = Parts.TextPopup(menu, "confirmPopup");
 		confirm.gameObject.SetActive(false);
 		SceneData.Set(form, "confirmPopup", confirm);
 		form.onSubmitted.AddListener(contact.OnSubmitted);

@@ -78,7 +78,7 @@ public class SystemTests : GameHost
 	public void TextsFollowTheChosenLanguage()
 	{
 		var label = new GameObject("label").AddComponent<cLocalizeItemText>();
-		typeof(cLocalizeItemText).GetField("m_Property", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(label, "button_retry");
+		SceneData.Set(label, "m_Property", "button_retry");
 		label.Localize();
 		Assert.Equal("再試行", label.GetComponent<Text>().text);
 
@@ -147,8 +147,8 @@ public class SystemTests : GameHost
 
 		var master = ScriptableObject.CreateInstance<cCharMasterSetting>();
 		var row = new cCharMasterSetting.CharMaster();
-		typeof(cCharMasterSetting.CharMaster).GetField("charId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(row, 3);
-		typeof(cCharMasterSetting.CharMaster).GetField("charMemberId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(row, 1003);
+		SceneData.Set(row, "charId", 3);
+		SceneData.Set(row, "charMemberId", 1003);
 		master.Data.Add(row);
 		cSystem.VIPGameMgr.SetCharacterMaster(master);
 

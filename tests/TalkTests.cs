@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using VIPNetworkAPI;
@@ -31,9 +30,7 @@ public class TalkTests : GameHost
 	{
 		foreach (string field in fields)
 		{
-			Type t = null;
-			for (Type o = owner.GetType(); t == null && o != null; o = o.BaseType)
-				t = o.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.FieldType;
+			Type t = SceneData.Field(owner, field).FieldType;
 			var rt = SceneData.Child<RectTransform>(owner, field);
 			SceneData.Set(owner, field, t == typeof(GameObject) ? (object)rt.gameObject : rt.GetComponent(t) ?? rt.gameObject.AddComponent(t));
 		}
@@ -51,8 +48,7 @@ public class TalkTests : GameHost
 	// A picker pane: a scroll list whose first item (with T and a Button) is the template.
 	static GameObject Picker<T>(Component parent, string name, params string[] itemFields) where T : Component
 	{
-		var pane = SceneData.Child<ScrollRect>(parent, name);
-		pane.content = SceneData.Child<RectTransform>(pane, "Content");
+		var pane = Parts.Scroll(parent, name);
 		Fill(SceneData.Child<Button>(pane.content, "Item").gameObject.AddComponent<T>(), itemFields);
 		return pane.gameObject;
 	}
@@ -157,7 +153,7 @@ public class TalkTests : GameHost
 		return false;
 	}
 
-	static int Unread(int charMemberId) { return Call(GameData("talkList")).GetAPI<ResGetGameData>().talkList.Single(t => t.charMemberId == charMemberId).unreadCount; }
+	static int Unread(int charMemberId) { return Call(SceneData.GameData("talkList")).GetAPI<ResGetGameData>().talkList.Single(t => t.charMemberId == charMemberId).unreadCount; }
 
 	void Type(string text)
 	{
@@ -168,7 +164,7 @@ public class TalkTests : GameHost
 	// A list's item clicked, as a person taps it.
 	static void Tap(GameObject picker, int index)
 	{
-		picker.GetComponent<ScrollRect>().content.GetChild(index).GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+		Parts.Press(picker.GetComponent<ScrollRect>().content.GetChild(index).GetComponent<Button>());
 	}
 
 	// The history pulled down past its top, then let go.
@@ -181,23 +177,14 @@ public class TalkTests : GameHost
 		Frames(1);
 	}
 
-	// The server's replies to calls made outside the Talk scene's own (the shop, the debug menu).
+	// The server's replies to calls made outside the Talk scene's own (the shop, the debug menu),
+	// with the game data they bring kept, as the scene that made them would keep it.
 	static List<APIObject> Call(params APIObject[] apis)
 	{
-		var r = SceneData.Receiver.Make();
-		cSystem.VIPServerMgr.Post(r, apis, cVIPServerConnectManager.AutoIndicator.None);
-		Assert.True(Soon(() => r.Notices.Count > 0));
-		var res = (List<APIObject>)r.Notices[0][0];
+		var res = SceneData.Call(apis);
 		var data = res.GetAPI<ResGetGameData>();
 		if (data != null) cSystem.VIPGameMgr.SetGameData(data);
 		return res;
-	}
-
-	static GetGameData GameData(params string[] keys)
-	{
-		var get = new GetGameData();
-		get.requests.AddRange(keys);
-		return get;
 	}
 
 	//=================================
@@ -256,7 +243,7 @@ public class TalkTests : GameHost
 			Assert.NotNull(((Image)SceneData.Get(Panes()[1], "imageNode")).sprite);
 
 			// A rose bought in the shop shows in the present picker; giving it spends it.
-			Call(new BuyItem { itemId = 1, requestPrice = 30 }, GameData("lov", "itemList"));
+			Call(new BuyItem { itemId = 1, requestPrice = 30 }, SceneData.GameData("lov", "itemList"));
 			scene.OpenPresentSelect();
 			Tap(scene.presentSelectPane, 0);
 			Assert.True(scene.presentConfirmPopup.popup.IsOpen);
@@ -321,7 +308,7 @@ public class TalkTests : GameHost
 		using (new ServerHost(Quick))
 		{
 			OpenTalk(Asakura);
-			Call(new DebugSetFreeLOV { freeLov = 1000 }, GameData("lov"));
+			Call(new DebugSetFreeLOV { freeLov = 1000 }, SceneData.GameData("lov"));
 			for (int i = 0; i < 11; i++) Type("message " + i);
 			Assert.True(Soon(() => Panes().Count == 22 && Stored(Asakura).Count == 22));
 
@@ -412,7 +399,7 @@ public class TalkTests : GameHost
 		using (new ServerHost("--reply-delay-ms", "1000", "--date-time-seconds", "1"))
 		{
 			OpenTalk(Asakura);
-			Call(new DebugSetFreeLOV { freeLov = 1000 }, GameData("lov"));
+			Call(new DebugSetFreeLOV { freeLov = 1000 }, SceneData.GameData("lov"));
 			RequestDate();
 			scene.DateRequestButtonClicked();
 			Assert.Equal(Localize.S("popup_cancel_request_date_caption"), Caption(DatePopup(agent)));
@@ -451,7 +438,7 @@ public class TalkTests : GameHost
 			Assert.Equal(1, DateState);
 
 			// Unanswered questions are withdrawn.
-			Call(new DebugSetFreeLOV { freeLov = 1000 }, GameData("lov"));
+			Call(new DebugSetFreeLOV { freeLov = 1000 }, SceneData.GameData("lov"));
 			RequestDate();
 			Assert.True(Soon(() => Shows("popup_cancel_authorize_play_date_body")));
 			Assert.Equal(1, DateState);
@@ -476,7 +463,7 @@ public class TalkTests : GameHost
 		using (new ServerHost(Quick))
 		{
 			OpenTalk(Asakura);
-			Call(new DebugSetFreeLOV { freeLov = 5 }, GameData("lov"));
+			Call(new DebugSetFreeLOV { freeLov = 5 }, SceneData.GameData("lov"));
 			Type("ねえ");
 			Assert.True(scene.lackLOVPopup.popup.IsOpen);
 			Assert.Empty(Panes());
@@ -484,7 +471,7 @@ public class TalkTests : GameHost
 
 			// A client still counting LOV the server no longer has: the server refuses, the socket
 			// is closed and the error popup leads Home.
-			Call(new DebugSetFreeLOV { freeLov = 50 }, GameData("lov"));
+			Call(new DebugSetFreeLOV { freeLov = 50 }, SceneData.GameData("lov"));
 			Call(new DebugSetFreeLOV { freeLov = 0 });
 			scene.SendText();
 			Assert.True(Soon(() => !agent.emitable));

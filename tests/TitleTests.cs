@@ -10,37 +10,35 @@ public class TitleTests : GameHost
 	// The Title scene with the objects its fields hold in the scene data.
 	static cSceneTitle OpenTitle()
 	{
-		Utils.FastLoadScene(cSystem.SceneCtrl, "Title");
-		Frames(1);
-		var title = Object.FindObjectOfType<cSceneTitle>();
-		SceneData.GeneralPurposePopup(title);
-		title.termPopup = SceneData.CustomPopup<cPopupCustom>(title, "termPopup");
-		title.termPopup.scrollableText = SceneData.Child<cText>(SceneData.Child<RectTransform>(title.termPopup, "Scroll"), "Text");
-		var news = SceneData.CustomPopup<cNewsPopup>(title, "newsPopup");
-		title.newsPopup = news.GetComponent<cPopupCustom>();
-		news.newsEntryPane = SceneData.Child<ScrollRect>(news, "entries");
-		news.newsEntryPane.content = SceneData.Child<RectTransform>(news.newsEntryPane, "content");
-		var row = SceneData.Child<cNewsPopupItem>(news.newsEntryPane.content, "row");
-		row.gameObject.AddComponent<LayoutElement>();
-		row.subjectText = SceneData.Child<cText>(row, "subject");
-		row.dateText = SceneData.Child<cText>(row, "date");
-		row.bodyText = SceneData.Child<cText>(row, "body");
-		row.openToggle = SceneData.Child<cButtonToggle>(row, "toggle");
-		news.moreButton = SceneData.Child<Button>(news, "more");
-		news.noNews = SceneData.Child<cText>(news, "noNews");
-		var transfer = SceneData.CustomPopup<cTransferMemberPopup>(title, "transferMemberPopup");
-		title.transferMemberPopup = transfer.GetComponent<cPopupCustom>();
-		transfer.inputPane = SceneData.Child<RectTransform>(transfer, "input").gameObject;
-		transfer.resultPane = SceneData.Child<RectTransform>(transfer, "result").gameObject;
-		transfer.codeInput = SceneData.Child<InputField>(transfer, "code");
-		transfer.codeInput.gameObject.AddComponent<Image>();
-		transfer.badText = SceneData.Child<cText>(transfer, "bad");
-		title.transferButton = SceneData.Child<Button>(title, "transferButton");
-		title.debugInfo = SceneData.Child<Text>(title, "debugInfo");
-		title.debugBtn = SceneData.Child<Button>(title, "debugBtn");
-		title.debugPopup = SceneData.Child<cLargePopup>(title, "debugPopup");
+		var opened = Load<cSceneTitle>("Title", title =>
+		{
+			SceneData.GeneralPurposePopup(title);
+			title.termPopup = Parts.TextPopup(title, "termPopup");
+			var news = SceneData.CustomPopup<cNewsPopup>(title, "newsPopup");
+			title.newsPopup = news.GetComponent<cPopupCustom>();
+			news.newsEntryPane = Parts.Scroll(news, "entries");
+			var row = SceneData.Child<cNewsPopupItem>(news.newsEntryPane.content, "row");
+			row.gameObject.AddComponent<LayoutElement>();
+			row.subjectText = SceneData.Child<cText>(row, "subject");
+			row.dateText = SceneData.Child<cText>(row, "date");
+			row.bodyText = SceneData.Child<cText>(row, "body");
+			row.openToggle = SceneData.Child<cButtonToggle>(row, "toggle");
+			news.moreButton = SceneData.Child<Button>(news, "more");
+			news.noNews = SceneData.Child<cText>(news, "noNews");
+			var transfer = SceneData.CustomPopup<cTransferMemberPopup>(title, "transferMemberPopup");
+			title.transferMemberPopup = transfer.GetComponent<cPopupCustom>();
+			transfer.inputPane = SceneData.Child<RectTransform>(transfer, "input").gameObject;
+			transfer.resultPane = SceneData.Child<RectTransform>(transfer, "result").gameObject;
+			transfer.codeInput = SceneData.Child<InputField>(transfer, "code");
+			transfer.codeInput.gameObject.AddComponent<Image>();
+			transfer.badText = SceneData.Child<cText>(transfer, "bad");
+			title.transferButton = SceneData.Child<Button>(title, "transferButton");
+			title.debugInfo = SceneData.Child<Text>(title, "debugInfo");
+			title.debugBtn = SceneData.Child<Button>(title, "debugBtn");
+			title.debugPopup = SceneData.Child<cLargePopup>(title, "debugPopup");
+		});
 		Frames(2);
-		return title;
+		return opened;
 	}
 
 	[Fact]
@@ -107,10 +105,7 @@ public class TitleTests : GameHost
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
 			int original = cSystem.PrefMgr.AccountData.MemberId;
-			var r = SceneData.Receiver.Make();
-			cSystem.VIPServerMgr.Post(r, new VIPNetworkAPI.GetTransferCode(), cVIPServerConnectManager.AutoIndicator.None);
-			Assert.True(Until(() => r.Notices.Count > 0, 3000, true));
-			string code = VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResGetTransferCode>((System.Collections.Generic.List<VIPNetworkAPI.APIObject>)r.Notices[0][0]).transferCode;
+			string code = SceneData.Call(new VIPNetworkAPI.GetTransferCode()).GetAPI<VIPNetworkAPI.ResGetTransferCode>().transferCode;
 
 			// Another install of the game: a new member, then the transfer.
 			cSystem.PrefMgr.ResetAllPreferenceFile();
