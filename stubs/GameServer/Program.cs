@@ -115,6 +115,9 @@ namespace GameServer
 			return 0;
 		}
 
+		// One line of the server's log, with the time.
+		internal static void Log(string line) { Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + line); }
+
 		static void Serve(HttpListenerContext ctx, Api api, ResourceStore resources)
 		{
 			HttpListenerRequest req = ctx.Request;
@@ -156,7 +159,7 @@ namespace GameServer
 				reply = null;
 				line += " failed: " + e;
 			}
-			Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + line);
+			Log(line);
 			try
 			{
 				HttpListenerResponse res = ctx.Response;

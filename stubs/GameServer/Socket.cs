@@ -37,7 +37,7 @@ namespace GameServer
 		// Sends an event; a failed send is a closed socket, which its receive loop reports.
 		public void Emit(string ev, object data)
 		{
-			Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " socket " + Sid + " (member " + Member?.Id + ") emit " + ev + " " + SocketServer.ToJson(data));
+			Program.Log("socket " + Sid + " (member " + Member?.Id + ") emit " + ev + " " + SocketServer.ToJson(data));
 			_ = SendAsync("42" + SocketServer.ToJson(new List<object> { ev, data }));
 		}
 
@@ -76,11 +76,11 @@ namespace GameServer
 			try { ws = (await ctx.AcceptWebSocketAsync(null)).WebSocket; }
 			catch (Exception e) when (e is WebSocketException || e is HttpListenerException || e is InvalidOperationException)
 			{
-				Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " socket: websocket not accepted: " + e.Message);
+				Program.Log("socket: websocket not accepted: " + e.Message);
 				return;
 			}
 			var conn = new SocketConnection(ws);
-			Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " socket " + conn.Sid + " opened (toMemberId " + query["toMemberId"] + ")");
+			Program.Log("socket " + conn.Sid + " opened (toMemberId " + query["toMemberId"] + ")");
 			bool connected = false;
 			string why = "closed by the client";
 			using var stop = new CancellationTokenSource();
@@ -110,14 +110,14 @@ namespace GameServer
 						}
 						connected = true;
 						await conn.SendAsync("40" + ToJson(new Dictionary<string, object> { ["sid"] = conn.Sid }));
-						Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " socket " + conn.Sid + " connected: member " + conn.Member.Id + " with " + conn.CharMemberId);
+						Program.Log("socket " + conn.Sid + " connected: member " + conn.Member.Id + " with " + conn.CharMemberId);
 						T.Opened(conn);
 						continue;
 					}
 					if (msg.StartsWith("42", StringComparison.Ordinal) && connected)
 					{
 						if (ParseEvent(msg.Substring(2), out string name, out object data)) T.OnEvent(conn, name, data);
-						else Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " socket " + conn.Sid + ": unreadable event " + msg);
+						else Program.Log("socket " + conn.Sid + ": unreadable event " + msg);
 					}
 				}
 			}
@@ -137,7 +137,7 @@ namespace GameServer
 				}
 				catch (Exception) { }
 				ws.Dispose();
-				Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " socket " + conn.Sid + " ended (" + why + ")");
+				Program.Log("socket " + conn.Sid + " ended (" + why + ")");
 			}
 		}
 

@@ -103,7 +103,7 @@ namespace GameServer
 		{
 			if (!m_Sockets.TryGetValue(m.Id, out List<SocketConnection> list) || list.Count == 0)
 			{
-				Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " talk: " + ev + " for member " + m.Id + " (no socket open)");
+				Program.Log("talk: " + ev + " for member " + m.Id + " (no socket open)");
 				return;
 			}
 			foreach (SocketConnection conn in list) conn.Emit(ev, data);
@@ -116,7 +116,7 @@ namespace GameServer
 		public void OnEvent(SocketConnection conn, string name, object data)
 		{
 			var d = data as Dictionary<string, object> ?? new Dictionary<string, object>();
-			Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " socket " + conn.Sid + " (member " + conn.Member.Id + ") got " + name + " " + SocketServer.ToJson(data));
+			Program.Log("socket " + conn.Sid + " (member " + conn.Member.Id + ") got " + name + " " + SocketServer.ToJson(data));
 			lock (S.Sync)
 			{
 				try
