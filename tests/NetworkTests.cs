@@ -116,10 +116,13 @@ public class NetworkTests : GameHost
 	}
 
 	[Fact]
-	public void LoadingRunsTheWholeChainAndASecondStartLogsInAgain()
+	public void LoadingRunsTheWholeChainAndARestartedServerLogsTheMemberInAgain()
 	{
-		using (new ServerHost())
+		string state = System.IO.Path.Combine(RunDirectory, "server-state.json");
+		int memberId, port;
+		using (var server = new ServerHost("--state", state))
 		{
+			port = server.Port;
 			Open<cSceneCaution>("Caution");
 			var loading = SceneData.StartLoading();
 			var fsm = loading.GetComponent<PlayMakerFSM>();
@@ -128,13 +131,20 @@ public class NetworkTests : GameHost
 			Assert.Equal(5, cSystem.VIPGameMgr.GetAllCharacterData().Count);
 			Assert.Equal(100, cSystem.VIPGameMgr.lovCount.freeCount);
 			Assert.Equal(cVIPPrologue.eFirstStep.RegisteredMember, cSystem.PrefMgr.SaveData.FirstStep);
-			int memberId = cSystem.PrefMgr.AccountData.MemberId;
+			memberId = cSystem.PrefMgr.AccountData.MemberId;
 			Assert.True(memberId > 0);
+			SceneData.Call(new DebugSetFreeLOV { freeLov = 42 }, new UpdateProfile { name = "湊" });
+		}
 
-			loading = SceneData.StartLoading();
-			fsm = loading.GetComponent<PlayMakerFSM>();
+		// The server starts again on its state file: the saved member logs in with what it had.
+		using (new ServerHost("--state", state, "--port", port.ToString()))
+		{
+			var loading = SceneData.StartLoading();
+			var fsm = loading.GetComponent<PlayMakerFSM>();
 			Assert.True(Until(() => fsm.SentEvents.Contains("TO_NEXT"), 3000, true));
 			Assert.Equal(memberId, cSystem.PrefMgr.AccountData.MemberId);
+			Assert.Equal(42, cSystem.VIPGameMgr.lovCount.freeCount);
+			Assert.Equal("湊", cSystem.VIPGameMgr.playerProfile.name);
 		}
 	}
 

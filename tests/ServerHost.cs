@@ -10,15 +10,19 @@ using System.Threading;
 public sealed class ServerHost : IDisposable
 {
 	readonly Process m_Process;
+	readonly string m_State = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N") + ".json");
 	public readonly int Port;
 	public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
 
+	/// The server's state file and port: a new one each, unless the options name them.
 	public ServerHost(params string[] options)
 	{
-		Port = Listener.FreePort();
+		int port = Array.IndexOf(options, "--port");
+		Port = port >= 0 ? int.Parse(options[port + 1]) : Listener.FreePort();
 		string dll = Path.Combine(Root(), "artifacts", "bin", "GameServer", "debug", "GameServer.dll");
 		if (!File.Exists(dll)) throw new FileNotFoundException("Build the solution first (dotnet test Game.slnx): " + dll);
-		var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + Port + " " + string.Join(" ", options))
+		Directory.CreateDirectory(Path.GetDirectoryName(m_State));
+		var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + Port + " --state \"" + m_State + "\" " + string.Join(" ", options))
 		{
 			UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Root(),
 		};
@@ -44,5 +48,6 @@ public sealed class ServerHost : IDisposable
 	public void Dispose()
 	{
 		try { if (!m_Process.HasExited) m_Process.Kill(); m_Process.WaitForExit(5000); } catch (InvalidOperationException) { }
+		File.Delete(m_State);
 	}
 }

@@ -98,6 +98,8 @@ public class TalkTests : GameHost
 		talk.GetComponent<cADVController>().spriteController = stage;
 		stage.backgroundPrefab = SceneData.Child<Image>(prefabs, "Background").gameObject;
 		stage.backgroundPrefab.AddComponent<cNovelSprite>();
+		stage.objectPrefab = SceneData.Child<Image>(prefabs, "Object").gameObject;
+		stage.objectPrefab.AddComponent<cNovelSprite>();
 
 		agent.logo = SceneData.Child<CanvasGroup>(talk, "Logo").gameObject.AddComponent<cCanvasFade>().gameObject.AddComponent<cTalkFirstLogo>();
 		// The date popup: the general-purpose popup's parts with the area dropdown.
@@ -390,6 +392,34 @@ public class TalkTests : GameHost
 			Assert.True(normal.gameObject.activeSelf);
 			Assert.False(date.gameObject.activeSelf);
 			Assert.Equal(128, input.textInputField.characterLimit);
+		}
+	}
+
+	[Fact]
+	public void TheCharactersStageActionsArePushedDuringADateAndReopeningTalkRestoresThem()
+	{
+		using (new ServerHost("--reply-delay-ms", "300"))
+		{
+			OpenTalk(Asakura);
+			RequestDate();
+			Assert.True(Soon(() => DateState == 3));
+			Answer("m_RightButton", 4);
+			// Her answer to a message in the date brings the stage's first step (an "actions" push).
+			input.textInputField.text = "楽しいね";
+			input.textInputField.onEndEdit.Invoke(input.textInputField.text);
+			Func<bool> shown = () =>
+			{
+				var stage = scene.GetComponent<cADVController>().spriteController;
+				return stage.GetAllObjects().Any(o => o.sourceName == "adv:object/heart")
+					&& UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == "bgm_date");
+			};
+			Assert.True(Soon(() => shown() && scene.GetComponent<cADVController>().spriteController.GetCharacter(ADV.StandPosition.Center, false)?.GetEffects().Contains(ADV.Effect.SplashHeart) == true));
+
+			// Talk opened again: the stage comes back from getEventTalkState (the effect is in it; the
+			// client puts effects only on a character already shown).
+			OpenTalk(Asakura, false);
+			Assert.True(Soon(shown));
+			Assert.Equal(new[] { "splashHeart" }, Call(new GetEventTalkState { charMemberId = AsakuraMember }).GetAPI<ResGetEventTalkState>().effects);
 		}
 	}
 

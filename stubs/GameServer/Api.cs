@@ -186,6 +186,7 @@ namespace GameServer
 				}
 				if (member != null) who = "member " + member.Id;
 				log = "(" + who + ") " + string.Join(", ", results);
+				S.Save(O.StateFile);
 				return reply;
 			}
 		}
@@ -301,22 +302,11 @@ namespace GameServer
 			return new Dictionary<string, object> { ["items"] = items };
 		}
 
-		// 1 paid, 2 refused, 3 receipt already used. Nothing is verified that cannot be: only a
-		// test receipt (see Data.TestReceiptSignature) with --accept-test-receipts is paid.
+		// 1 paid, 2 refused, 3 receipt already used. No receipt can be verified here, so every
+		// purchase is refused: nothing is ever paid.
 		Dictionary<string, object> Iap(Call c)
 		{
-			string receipt = Str(c.Req, "platform") + "|" + Str(c.Req, "receipt") + "|" + Str(c.Req, "originalJson");
-			Data.Product product = Array.Find(Data.Products, p => p.IapItemId == Str(c.Req, "iapItemId"));
-			int status;
-			if (S.UsedReceipts.Contains(receipt)) status = 3;
-			else if (product == null || !O.AcceptTestReceipts || Str(c.Req, "signature") != Data.TestReceiptSignature) status = 2;
-			else
-			{
-				S.UsedReceipts.Add(receipt);
-				c.M.Lov.Payed += product.LovCount;
-				status = 1;
-			}
-			return new Dictionary<string, object> { ["status"] = status };
+			return new Dictionary<string, object> { ["status"] = 2 };
 		}
 
 		//=================================
@@ -592,19 +582,17 @@ namespace GameServer
 		Dictionary<string, object> PlayDate(Call c)
 		{
 			CharState cs = CharOf(c, "charMemberId");
-			var actions = new List<object>();
+			var actions = new List<Dictionary<string, object>>();
 			bool ok = cs.DateState == 3 && c.M.Lov.Reduce(Data.DateLOV);
 			if (ok)
 			{
 				cs.DateState = 4;
 				cs.DateEndsAt = c.Now.AddSeconds(O.DateTimeSeconds);
-				cs.ClearStage();
-				cs.Background = cs.DateBackground.Length > 0 ? cs.DateBackground : Data.Backgrounds[0].ResourcePath;
-				cs.Character = cs.Info.StandPath;
-				cs.Face = 1;
+				cs.DateStep = 0;
 				actions.Add(Action(cs, "resetScene"));
-				actions.Add(Action(cs, "showBackground", "filename", cs.Background));
-				actions.Add(Action(cs, "showCharacter", "filename", cs.Character, "faceNumber", cs.Face));
+				actions.Add(Action(cs, "showBackground", "filename", cs.DateBackground.Length > 0 ? cs.DateBackground : Data.Backgrounds[0].ResourcePath));
+				actions.Add(Action(cs, "showCharacter", "filename", Array.Find(Data.Characters, n => n.MemberId == cs.CharMemberId).StandPath, "faceNumber", 1));
+				actions.ForEach(cs.Apply);
 			}
 			Dictionary<string, object> reply = DateReply(ok, cs);
 			reply["dateRemainTime"] = cs.DateRemainTime(c.Now);
@@ -613,7 +601,7 @@ namespace GameServer
 		}
 
 		// A stage action as the socket sends them: command, the character as sender, arguments.
-		static Dictionary<string, object> Action(CharState cs, string command, params object[] args)
+		internal static Dictionary<string, object> Action(CharState cs, string command, params object[] args)
 		{
 			var map = new Dictionary<string, object> { ["command"] = command, ["fromMemberId"] = cs.CharMemberId };
 			for (int i = 0; i + 1 < args.Length; i += 2) map[(string)args[i]] = args[i + 1];

@@ -1,4 +1,4 @@
-// Stand-in for the game server's data (made up for the stand-in, in the shapes the client reads): master data for the bundles, news, LOV products, gifts and game settings, all in this one file.
+// Stand-in for the game server's data (made up for the stand-in, in the shapes the client reads): master data for the bundles, news, LOV products, gifts, game settings and the stage actions of a date, all in this one file.
 using System;
 using System.Collections.Generic;
 
@@ -133,6 +133,44 @@ namespace GameServer
 			new Background { Name = "水族館", ResourcePath = "adv:background/bg_aquarium" },
 		};
 
+		// ---- a date's stage (pushed by Talk.cs) ----
+
+		// What the character does on the stage during a date: after each answer she gives to a
+		// message sent while the date runs, the next step goes to the client ("action" for one,
+		// "actions" for several), each action as the client's SocketActionCommand reads it: the
+		// command, then its arguments as name, value pairs (times in seconds). The last step's
+		// scenario (a script of the adv bundle) plays as an adventure that comes back to Talk.
+		const string DateObject = "adv:object/heart";
+
+		public static readonly object[][][] DateSteps =
+		{
+			new[]
+			{
+				new object[] { "playBgm", "filename", "adv:sound/bgm_date" },
+				new object[] { "showObject", "filename", DateObject, "x", 360, "y", 900, "rotation", 0, "scale", 1f, "priority", 5 },
+				new object[] { "showEffect", "type", "splashHeart" },
+				new object[] { "playSe", "filename", "adv:sound/se_chime" },
+			},
+			new[]
+			{
+				new object[] { "setFace", "faceNumber", 2 },
+				new object[] { "moveObjectTo", "filename", DateObject, "x", 360, "y", 700, "time", 0.5f },
+			},
+			new[]
+			{
+				new object[] { "rotateObjectTo", "filename", DateObject, "rotation", 30, "time", 0.5f },
+				new object[] { "scaleObjectTo", "filename", DateObject, "scale", 1.5f, "time", 0.5f },
+				new object[] { "removeEffect", "type", "splashHeart" },
+				new object[] { "showEffect", "type", "laughSign" },
+			},
+			new[]
+			{
+				new object[] { "removeObject", "filename", DateObject },
+				new object[] { "stopBgm" },
+			},
+			new[] { new object[] { "startScenario", "filename", "adv:date/date_memory.vipscript.bytes" } },
+		};
+
 		// ---- episodes (EpisodeMasterSetting; scripts come in the "adv" bundle) ----
 
 		public sealed class Episode
@@ -182,10 +220,6 @@ namespace GameServer
 			new Product { IapItemId = "lov_1400", LovCount = 1400, Title = "LOV 1,400", Price = "1,200" },
 			new Product { IapItemId = "lov_3800", LovCount = 3800, Title = "LOV 3,800", Price = "3,000" },
 		};
-
-		// A receipt is taken as paid only when the server was started with --accept-test-receipts
-		// and the receipt carries this signature (a test's own purchase); nothing else is verified.
-		public const string TestReceiptSignature = "test-signature";
 
 		// ---- news (getNews: type 1 public, 2 private to one member) ----
 

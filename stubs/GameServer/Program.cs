@@ -1,7 +1,7 @@
 // Stand-in for the game's server (written fresh from the client's code; the real server is not part of this project): start-up, options and routing of the HTTP requests on 127.0.0.1.
 //
 //   dotnet run --project stubs/GameServer [--port N] [--resources <dir>] [--settings <file>]
-//              [--required-app-version N] [--accept-test-receipts]
+//              [--state <file>] [--required-app-version N]
 //              [--reply-delay-ms N] [--date-time-seconds N] [--date-answer-seconds N]
 //
 // --port: default the port of the first url in the client's NetworkMasterSetting.asset.
@@ -10,11 +10,14 @@
 //   resource cipher's key and IV.
 // --resources: a folder whose subfolders <bundle>/ add files to the bundles (or make new ones);
 //   default stubs/GameServer/Bundles when it exists.
+// --state: the JSON file that keeps the members (LOV, items, profile, variables, messages,
+//   closeness, gifts, contacts, dates) and transfer codes across starts: read at start, written
+//   when they change; default run-server-state.json in the working directory (beside the log
+//   ./start writes). Delete it to start with no members.
 // --required-app-version: checkVersion's requiredAppVersion (default 10000 = 1.0.0, the client's);
 //   a higher value sends the client to the force-update path.
-// --accept-test-receipts: iap pays a receipt signed "test-signature" (a test's own purchase);
-//   without it every receipt is refused, as nothing can be verified.
-// --reply-delay-ms: how long the character takes to answer a message or a date request (1500).
+// --reply-delay-ms: how long the character takes to answer a message or a date request (1500);
+//   HTTP replies are not delayed.
 // --date-time-seconds: a date's length (default 600; getGameMaster's dateTime).
 // --date-answer-seconds: how long the character waits for the player's answer to a date start
 //   or continue question before she withdraws it (60).
@@ -40,9 +43,9 @@ namespace GameServer
 		// http://127.0.0.1:PORT/
 		public string BaseUrl;
 		public int RequiredAppVersion = Data.DefaultRequiredAppVersion;
-		public bool AcceptTestReceipts;
 		public string SettingsFile;
 		public string ResourcesDir;
+		public string StateFile = Path.GetFullPath("run-server-state.json");
 		public int ReplyDelayMs = 1500;
 		public int DateAnswerSeconds = 60;
 		public int DateTimeSeconds = 600;
@@ -57,6 +60,7 @@ namespace GameServer
 		{
 			Options o;
 			string key, iv;
+			var state = new GameState(DateTime.UtcNow);
 			try
 			{
 				o = ParseArgs(args);
@@ -68,6 +72,7 @@ namespace GameServer
 				Dictionary<string, string> global = ReadGlobalSetting(Path.Combine(Path.GetDirectoryName(o.SettingsFile), "GlobalSetting.asset"));
 				key = global["CRYPTOGRAPHY_KEY"];
 				iv = global["CRYPTOGRAPHY_IV"];
+				if (File.Exists(o.StateFile)) state.Load(o.StateFile);
 			}
 			catch (Exception e) when (e is ArgumentException || e is IOException || e is JsonException || e is KeyNotFoundException || e is FormatException || e is InvalidOperationException)
 			{
@@ -75,7 +80,6 @@ namespace GameServer
 				return 2;
 			}
 
-			var state = new GameState(DateTime.UtcNow);
 			var api = new Api(state, o);
 			var talk = new Talk(state, o);
 			var sockets = new SocketServer(state, talk);
@@ -99,8 +103,9 @@ namespace GameServer
 			_ = talk.Start(stop.Token);
 
 			Console.WriteLine("Game server stand-in on " + o.BaseUrl + " (settings " + o.SettingsFile + ")");
+			Console.WriteLine("  state: " + o.StateFile + (state.Members.Count > 0 ? " (" + state.Members.Count + " members)" : " (new)"));
 			Console.WriteLine("  bundles: " + string.Join(", ", resources.BundleNames) + (o.ResourcesDir != null ? " (extra files from " + o.ResourcesDir + ")" : ""));
-			Console.WriteLine("  required app version " + o.RequiredAppVersion + (o.AcceptTestReceipts ? "; test receipts are paid" : "; receipts are refused"));
+			Console.WriteLine("  required app version " + o.RequiredAppVersion + "; receipts are refused");
 			Console.WriteLine("  talk: answers after " + o.ReplyDelayMs + " ms; dates of " + o.DateTimeSeconds + " s; date questions wait " + o.DateAnswerSeconds + " s");
 
 			while (!stop.IsCancellationRequested)
@@ -194,8 +199,8 @@ namespace GameServer
 						o.SettingsFile = Directory.Exists(s) ? Path.Combine(s, "NetworkMasterSetting.asset") : s;
 						if (!File.Exists(o.SettingsFile)) throw new ArgumentException("no file " + o.SettingsFile);
 						break;
+					case "--state": o.StateFile = Path.GetFullPath(value()); break;
 					case "--required-app-version": o.RequiredAppVersion = int.Parse(value()); break;
-					case "--accept-test-receipts": o.AcceptTestReceipts = true; break;
 					case "--reply-delay-ms": o.ReplyDelayMs = int.Parse(value()); break;
 					case "--date-time-seconds": o.DateTimeSeconds = int.Parse(value()); break;
 					case "--date-answer-seconds": o.DateAnswerSeconds = int.Parse(value()); break;

@@ -28,7 +28,8 @@
 //
 // Placeholders for the "bundle:path" files the commands name: a character prefab (char), a blank
 // PNG (bg, object), a prefab with an AudioSource and a silent WAV (bgm, se); also the characters'
-// stand prefabs the server names for dates and stage actions (Data.Character.StandPath).
+// stand prefabs the server names for dates and stage actions (Data.Character.StandPath) and the
+// files of the date's stage steps (Data.DateSteps).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,6 +57,11 @@ namespace GameServer
 			var entries = new List<Entry>();
 			var named = new SortedDictionary<string, string>(StringComparer.Ordinal);
 			foreach (Data.Character c in Data.Characters) named[c.StandPath] = "char";
+			foreach (object[] a in Data.DateSteps.SelectMany(n => n))
+			{
+				string kind = (string)a[0] == "showObject" ? "image" : (string)a[0] == "playBgm" ? "bgm" : (string)a[0] == "playSe" ? "se" : null;
+				if (kind != null) named[(string)a[2]] = kind;
+			}
 			if (resourcesDir != null && Directory.Exists(resourcesDir))
 				foreach (string dir in Directory.GetDirectories(resourcesDir).OrderBy(d => d, StringComparer.Ordinal))
 					foreach (string file in Directory.GetFiles(dir, "*" + ListingExt, SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))

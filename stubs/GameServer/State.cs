@@ -1,7 +1,10 @@
-// Stand-in for the game server's store (written fresh for the stand-in): members, sessions, LOV, items, messages, gifts, news, contacts and each character's talk and date state, in memory; shared by the HTTP API and (later) the socket endpoint.
+// Stand-in for the game server's store (written fresh for the stand-in): members, sessions, LOV, items, messages, gifts, news, contacts and each character's talk and date state, in memory and kept in a JSON file (--state) across starts; shared by the HTTP API and the socket endpoint.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace GameServer
 {
@@ -77,7 +80,7 @@ namespace GameServer
 	// A member's talk with one character: messages, closeness, the event stage and the date.
 	public sealed class CharState
 	{
-		public readonly Data.Character Info;
+		public readonly int CharMemberId;
 		public readonly List<Message> Messages = new List<Message>();
 		// Closeness per UTC day.
 		public readonly SortedDictionary<DateTime, int> Closeness = new SortedDictionary<DateTime, int>();
@@ -94,10 +97,10 @@ namespace GameServer
 		public int DateInviteType;
 		public string DateBackground = "";
 		public DateTime DateEndsAt;
+		// The next of Data.DateSteps to push during the date.
+		public int DateStep;
 
-		public CharState(Data.Character info) { Info = info; }
-
-		public int CharMemberId { get { return Info.MemberId; } }
+		public CharState(int charMemberId) { CharMemberId = charMemberId; }
 
 		public int DateRemainTime(DateTime now)
 		{
@@ -111,6 +114,34 @@ namespace GameServer
 			Face = 0;
 			Effects.Clear();
 			Objects.Clear();
+		}
+
+		// Keeps a stage action the server sends (Api.Action) as the client's cTalkEventController
+		// shows it, for getEventTalkState.
+		public void Apply(Dictionary<string, object> action)
+		{
+			string file = Api.Str(action, "filename"), type = Api.Str(action, "type");
+			StageObject obj = Objects.Find(o => o.Filename == file) ?? new StageObject();
+			switch (Api.Str(action, "command"))
+			{
+				case "resetScene": ClearStage(); break;
+				case "showBackground": Background = file; break;
+				case "showCharacter": Character = file; Face = Api.Int(action, "faceNumber"); break;
+				case "setFace": Face = Api.Int(action, "faceNumber"); break;
+				case "playBgm": Bgm = file; break;
+				case "stopBgm": Bgm = ""; break;
+				case "showEffect": if (!Effects.Contains(type)) Effects.Add(type); break;
+				case "removeEffect": Effects.Remove(type); break;
+				case "showObject":
+					Objects.Remove(obj);
+					Objects.Add(new StageObject { Filename = file, X = Api.Int(action, "x"), Y = Api.Int(action, "y"), Rotation = Api.Int(action, "rotation"), Scale = Convert.ToSingle(action["scale"]), Priority = Api.Int(action, "priority") });
+					break;
+				case "removeObject": Objects.Remove(obj); break;
+				case "moveObjectTo": obj.X = Api.Int(action, "x"); obj.Y = Api.Int(action, "y"); break;
+				case "rotateObjectTo": obj.Rotation = Api.Int(action, "rotation"); break;
+				case "scaleObjectTo": obj.Scale = Convert.ToSingle(action["scale"]); break;
+				case "startScenario": Scenario = file; break;
+			}
 		}
 	}
 
@@ -197,13 +228,13 @@ namespace GameServer
 		public readonly Dictionary<int, Member> Members = new Dictionary<int, Member>();
 		readonly Dictionary<string, int> m_Sessions = new Dictionary<string, int>();
 		readonly Dictionary<string, int> m_TransferCodes = new Dictionary<string, int>();
-		// Receipts already credited.
-		public readonly HashSet<string> UsedReceipts = new HashSet<string>();
 		public readonly List<News> PublicNews = new List<News>();
 
 		int m_NextMemberId = Data.FirstPlayerMemberId;
 		long m_NextMessageId = 1, m_NextGiftId = 1, m_NextContactId = 1;
 		int m_NextPrivateNewsId = 1;
+		// The state file as last written.
+		string m_Saved;
 
 		public GameState(DateTime now)
 		{
@@ -214,13 +245,57 @@ namespace GameServer
 			}
 		}
 
+		// ---- the state file: the members (with their talks and dates), the transfer codes and the
+		// next ids; sessions end with the server ----
+
+		sealed class Saved
+		{
+			public Dictionary<int, Member> Members;
+			public Dictionary<string, int> TransferCodes;
+			public long[] NextIds;
+		}
+
+		static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions
+		{
+			IncludeFields = true, IgnoreReadOnlyProperties = true, WriteIndented = true,
+			PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate,
+			Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
+		};
+
+		public void Load(string file)
+		{
+			m_Saved = File.ReadAllText(file);
+			Saved s = JsonSerializer.Deserialize<Saved>(m_Saved, s_Json);
+			foreach (var m in s.Members) Members[m.Key] = m.Value;
+			foreach (var c in s.TransferCodes) m_TransferCodes[c.Key] = c.Value;
+			m_NextMemberId = (int)s.NextIds[0];
+			m_NextPrivateNewsId = (int)s.NextIds[1];
+			m_NextMessageId = s.NextIds[2];
+			m_NextGiftId = s.NextIds[3];
+			m_NextContactId = s.NextIds[4];
+		}
+
+		// Writes the file when the state changed since it was last written (the caller holds Sync).
+		public void Save(string file)
+		{
+			string json = JsonSerializer.Serialize(new Saved
+			{
+				Members = Members, TransferCodes = m_TransferCodes,
+				NextIds = new[] { m_NextMemberId, m_NextPrivateNewsId, m_NextMessageId, m_NextGiftId, m_NextContactId },
+			}, s_Json);
+			if (json == m_Saved) return;
+			File.WriteAllText(file + ".tmp", json);
+			File.Move(file + ".tmp", file, true);
+			m_Saved = json;
+		}
+
 		// ---- members and sessions ----
 
 		public Member CreateMember(DateTime now)
 		{
 			var m = new Member { Id = m_NextMemberId++, RandKey = Crypto.RandomHex(16), Created = now };
 			m.Lov.Free = Data.StartFreeLov;
-			foreach (Data.Character c in Data.Characters) m.Chars[c.MemberId] = new CharState(c);
+			foreach (Data.Character c in Data.Characters) m.Chars[c.MemberId] = new CharState(c.MemberId);
 			foreach (Data.NewsText n in Data.WelcomeNews)
 				m.PrivateNews.Add(new News { NewsId = m_NextPrivateNewsId++, Type = 2, Date = now, Subject = n.Subject, Body = n.Body });
 			foreach (Data.GiftTemplate g in Data.WelcomeGifts)

@@ -14,7 +14,9 @@
 // Every message is stored in the shared state (getMessage, getUnreadMessage, talkList) and adds 1
 // closeness. After --reply-delay-ms the character answers (messageTo, or stampTo for a stamp),
 // naming what she got; the answer is unread until resMessageTo / resStampTo or didReadMessage. An
-// answer made while the date state is 4 or 5 has mode 2.
+// answer made while the date state is 4 or 5 has mode 2. While the date state is 4, each answer is
+// followed by the next step of the date's stage (Data.DateSteps) as "action" or "actions", kept in
+// the character's state for getEventTalkState.
 // Date moves, checked every 50 ms for every member's characters (state 1 NoDate, 2 Requested,
 // 3 AskStart, 4 DateNow, 5 AskContinue):
 //   2 for --reply-delay-ms → 3 and authorizePlayDate {dateInviteType 1, fromMemberId} when the
@@ -218,6 +220,8 @@ namespace GameServer
 				foreach (Member m in S.Members.Values)
 					foreach (CharState cs in m.Chars.Values)
 						MoveDate(m, cs, now);
+				// The socket's events and the moves above reach the state file here.
+				S.Save(O.StateFile);
 			}
 		}
 
@@ -238,6 +242,13 @@ namespace GameServer
 			if (msg.Type == 3) push["stampId"] = msg.StampId;
 			else push["body"] = msg.Body;
 			Push(a.M, msg.Type == 3 ? "stampTo" : "messageTo", push);
+			// During a date each answer brings the stage's next step (Data.DateSteps), kept for
+			// getEventTalkState.
+			if (a.Cs.DateState != 4 || a.Cs.DateStep >= Data.DateSteps.Length) return;
+			List<Dictionary<string, object>> step = Data.DateSteps[a.Cs.DateStep++].Select(n => Action(a.Cs, (string)n[0], n.Skip(1).ToArray())).ToList();
+			step.ForEach(a.Cs.Apply);
+			if (step.Count == 1) Push(a.M, "action", step[0]);
+			else Push(a.M, "actions", step);
 		}
 
 		void MoveDate(Member m, CharState cs, DateTime now)

@@ -1,4 +1,4 @@
-// Stand-in for Prime31's GoogleIABManager (written fresh from the plug-in's documented behaviour): the static events through which GoogleIAB's results arrive (no billing service is rebuilt: GoogleIAB raises them).
+// Stand-in for Prime31's GoogleIABManager (written fresh from the plug-in's documented behaviour): the static events through which GoogleIAB's results arrive (no billing service is rebuilt: GoogleIAB raises them; the purchase and consume successes never come).
 using System;
 using System.Collections.Generic;
 
@@ -20,9 +20,7 @@ namespace Prime31
 		internal static void OnBillingNotSupported(string error) { billingNotSupportedEvent?.Invoke(error); }
 		internal static void OnQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { queryInventorySucceededEvent?.Invoke(purchases, skus); }
 		internal static void OnQueryInventoryFailed(string error) { queryInventoryFailedEvent?.Invoke(error); }
-		internal static void OnPurchaseSucceeded(GooglePurchase purchase) { purchaseSucceededEvent?.Invoke(purchase); }
 		internal static void OnPurchaseFailed(string error, int response) { purchaseFailedEvent?.Invoke(error, response); }
-		internal static void OnConsumePurchaseSucceeded(GooglePurchase purchase) { consumePurchaseSucceededEvent?.Invoke(purchase); }
 		internal static void OnConsumePurchaseFailed(string error) { consumePurchaseFailedEvent?.Invoke(error); }
 	}
 }

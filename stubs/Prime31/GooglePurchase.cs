@@ -1,7 +1,7 @@
-// Stand-in for Prime31's GooglePurchase and GoogleSkuInfo (written fresh from the plug-in's documented behaviour): plain data of a purchase and of a product (no billing service is rebuilt: a purchase is made only by a test).
+// Stand-in for Prime31's GooglePurchase and GoogleSkuInfo (written fresh from the plug-in's documented behaviour): plain data of a purchase and of a product (no billing service is rebuilt: no purchase is ever made).
 namespace Prime31
 {
-	// A purchase as the store reports it. Here made only by a test (GoogleIAB.TestPurchaseResult).
+	// A purchase as the store reports it (the game's handlers take it; the stand-in never makes one).
 	public class GooglePurchase
 	{
 		public string productId { get; set; }
