@@ -116,7 +116,6 @@ namespace UnityEngine
 				var c = (Component)Activator.CreateInstance(type, true);
 				c.m_GameObject = go;
 				Serialization.InitSerializedFields(c);
-				if (c is Behaviour && !go.m_IsAsset) s_Behaviours.Add(c);
 				return c;
 			}
 			catch (TargetInvocationException e) { throw e.InnerException; }
@@ -130,10 +129,13 @@ namespace UnityEngine
 			Awaken(b);
 			if (b.m_Enabled && !b.m_Destroyed) Call(b, "OnEnable");
 		}
+		// A script joins the frame loop when it wakes, so Start and Update run in the order the
+		// scripts woke.
 		static void Awaken(Behaviour b)
 		{
 			if (b.m_Awoken) return;
 			b.m_Awoken = true;
+			s_Behaviours.Add(b);
 			Call(b, "Awake");
 		}
 

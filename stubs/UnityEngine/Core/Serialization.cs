@@ -74,7 +74,14 @@ namespace UnityEngine
 		{
 			if (v == null || v is string || v.GetType().IsValueType || v is Delegate) return v;
 			if (v is Object o) return map != null && map.TryGetValue(o, out Object m) ? m : o;
-			if (v is UnityEventBase) return Activator.CreateInstance(v.GetType(), true);
+			if (v is UnityEventBase e)
+			{
+				// A copy keeps the persistent listeners, pointed at the copies of their targets.
+				var copy = (UnityEventBase)Activator.CreateInstance(v.GetType(), true);
+				foreach (Delegate d in e.m_Persistent)
+					copy.m_Persistent.Add(map != null && d.Target is Object target && map.TryGetValue(target, out Object copied) ? Delegate.CreateDelegate(d.GetType(), copied, d.Method) : d);
+				return copy;
+			}
 			if (depth > 7) return v;
 			if (v is Array a)
 			{

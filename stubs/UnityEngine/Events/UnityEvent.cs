@@ -1,8 +1,9 @@
 // Stand-in for Unity's UnityEngine.Events (written fresh from Unity's documented behaviour):
-// UnityAction delegates and UnityEvent with runtime listeners. Persistent (editor-set) listeners
-// live in scene data, which is not here, so their count is always 0.
+// UnityAction delegates and UnityEvent with runtime listeners and the persistent ones scene data
+// sets (the host adds them: the player's scene files).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -16,9 +17,10 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		internal readonly List<Delegate> m_Calls = new List<Delegate>();
-		public int GetPersistentEventCount() { return 0; }
-		public string GetPersistentMethodName(int index) { return ""; }
-		public Object GetPersistentTarget(int index) { return null; }
+		internal readonly List<Delegate> m_Persistent = new List<Delegate>();
+		public int GetPersistentEventCount() { return m_Persistent.Count; }
+		// For the host: a listener as scene data sets it; it stays through RemoveAllListeners.
+		public void AddPersistentListener(Delegate call) { m_Persistent.Add(call); }
 		public void RemoveAllListeners() { m_Calls.Clear(); }
 		protected void AddCall(Delegate d) { if (d != null) m_Calls.Add(d); }
 		protected void RemoveCall(Delegate d)
@@ -26,11 +28,11 @@ namespace UnityEngine.Events
 			int i = m_Calls.FindLastIndex(c => c.Equals(d));
 			if (i >= 0) m_Calls.RemoveAt(i);
 		}
-		// Listeners added or removed while invoking take effect on the next Invoke; a listener's
-		// exception reaches the caller.
+		// The persistent listeners first, then the others; listeners added or removed while invoking
+		// take effect on the next Invoke; a listener's exception reaches the caller.
 		protected void InvokeAll(params object[] args)
 		{
-			foreach (Delegate d in m_Calls.ToArray())
+			foreach (Delegate d in m_Persistent.Concat(m_Calls).ToArray())
 			{
 				try { d.DynamicInvoke(args); }
 				catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Vector3 (written fresh from Unity's documented behaviour).
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -52,5 +53,7 @@ namespace UnityEngine
 		public bool Equals(Vector3 other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z); }
 		public override bool Equals(object other) { return other is Vector3 v && Equals(v); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
+		// As Unity prints it: "(1.0, 2.0, 3.0)".
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 }
