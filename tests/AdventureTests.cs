@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using VIPNetworkAPI;
 using NovelEngine;
@@ -57,22 +56,6 @@ public class AdventureTests : GameHost
 		return w;
 	}
 
-	/// The Adventure scene built with its children, as the scene data would (Awake finds them).
-	static void AdventureSceneData()
-	{
-		var builder = SceneManager.sceneBuilder;
-		SceneManager.sceneBuilder = name =>
-		{
-			if (name != "Adventure") { builder(name); return; }
-			var root = new GameObject("SceneAdventure");
-			root.AddComponent<PlayMakerFSM>();
-			var c = BuildAdv(root);
-			var scene = root.AddComponent<cSceneAdventure>();
-			scene.backLog = c.backLog;
-			SceneData.GeneralPurposePopup(scene);
-		};
-	}
-
 	static string Shown(cADVController c) { return c.GetActivateMessageWindow().novelText.GetComponent<Text>().text; }
 	static bool WaitsForTouch(cADVController c) { return c.GetActivateMessageWindow() != null && c.GetActivateMessageWindow().touchSuggestion.activeSelf; }
 
@@ -104,7 +87,6 @@ public class AdventureTests : GameHost
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
 			cSystem.VIPGameMgr.playerProfile.name = "タロウ";
-			AdventureSceneData();
 			// The first voice-mail: prologue:prologue_asakura.vipscript.bytes from the "prologue" bundle.
 			Assert.True(cVIPPrologue.OnStartHome(null));
 			Assert.True(Until(() => Object.FindObjectOfType<cSceneAdventure>() != null, 10));
@@ -200,7 +182,6 @@ public class AdventureTests : GameHost
 
 			// startScenario plays an adventure that goes back to Talk (here the debug menu's sample:
 			// fades, effects, objects, shake, wipes, waits).
-			AdventureSceneData();
 			cSystem.VIPSystemMgr.talkCharId = 2;
 			Run(talk, "startScenario", "filename", "adv:adv_sample2");
 			Assert.True(Until(() => Object.FindObjectOfType<cSceneAdventure>() != null, 10));
@@ -272,9 +253,8 @@ public class AdventureTests : GameHost
 		finally { Application.platform = platform; }
 
 		// In the game, a script that is not there ends at the load error dialog.
-		AdventureSceneData();
 		cSystem.VIPSystemMgr.StartAdventure("missing");
 		Assert.True(Until(() => SceneData.OpenPopups().Count > 0, 30));
-		Assert.Equal(Localize.S("popup_adv_load_error_body"), SceneData.Text(SceneData.OpenPopups().Single(), "Message"));
+		Assert.Equal(Localize.S("popup_adv_load_error_body"), SceneData.Text(SceneData.OpenPopups().Single(), "m_Message"));
 	}
 }

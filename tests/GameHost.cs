@@ -9,7 +9,8 @@ using Xunit;
 
 /// <summary>
 /// Does the player's part for a test: a fresh engine and run folder, scenes built as the player
-/// builds them (the scene's root with its cScene class and a PlayMaker FSM), frames on demand.
+/// builds them (the scene's root with its cScene class and a PlayMaker FSM, wired from its scene
+/// file), frames on demand.
 /// </summary>
 public class GameHost : IDisposable
 {
@@ -19,28 +20,13 @@ public class GameHost : IDisposable
 	{
 		Engine.Reset();
 		Application.RunDirectory = RunDirectory;
-		// As the player builds a scene's root; the scene data's wiring (s_Wire) goes in before the
-		// root is activated, so Awake sees it as it sees Unity's serialized fields.
-		SceneManager.sceneBuilder = name =>
-		{
-			var root = new GameObject("Scene" + name);
-			root.SetActive(false);
-			root.AddComponent<PlayMakerFSM>();
-			var scene = (cScene)root.AddComponent(typeof(cScene).Assembly.GetType("cScene" + name));
-			var wire = s_Wire;
-			s_Wire = null;
-			if (wire != null) wire(scene);
-			root.SetActive(true);
-		};
+		// As the player builds a scene's root, wired from its scene file before it wakes.
+		SceneManager.sceneBuilder = name => { Commands.BuildScene(name); Commands.Wake(); };
 	}
 
-	static Action<cScene> s_Wire;
-
-	/// Loads the scene as the game does (LoadSceneImmediate), with the objects its fields hold in
-	/// the scene data made by wire before its Awake; returns it before its Start.
-	public static T Load<T>(string name, Action<T> wire) where T : cScene
+	/// Loads the scene as the game does (LoadSceneImmediate); returns it before its Start.
+	public static T Load<T>(string name) where T : cScene
 	{
-		s_Wire = scene => wire((T)scene);
 		Utils.FastLoadScene(cSystem.SceneCtrl, name);
 		Frames(1);
 		return UnityEngine.Object.FindObjectOfType<T>();

@@ -9,69 +9,12 @@ using Xunit;
 // Job 13: the Home scene against the game server stand-in.
 public class HomeTests : GameHost
 {
-	// The Home scene as the game opens it, with the objects its fields hold in the scene data.
+	// The Home scene as the game opens it, after its Start.
 	static cSceneHome OpenHome()
 	{
-		var opened = Load<cSceneHome>("Home", home =>
-		{
-			SceneData.GeneralPurposePopup(home);
-			home.entryContent = SceneData.Child<RectTransform>(home, "entries");
-			home.entryPrefab = EntryPrefab();
-			home.newsCount = Parts.Badge(home, "newsCount");
-			home.presentCount = Parts.Badge(home, "presentCount");
-			home.newsPopup = SceneData.CustomPopup<cPopupCustom>(home, "newsPopup");
-			var gift = SceneData.CustomPopup<cGiftPopup>(home, "giftPopup");
-			home.giftPopup = gift.GetComponent<cPopupCustom>();
-			gift.giftEntryPane = Parts.Scroll(gift, "entries");
-			var row = SceneData.Child<cGiftPopupItem>(gift.giftEntryPane.content, "row");
-			row.iconImage = SceneData.Child<Image>(row, "icon");
-			row.contentText = SceneData.Child<cText>(row, "content");
-			row.subjectText = SceneData.Child<cText>(row, "subject");
-			row.limitDateText = SceneData.Child<cText>(row, "limit");
-			row.receiveButton = SceneData.Child<Button>(row, "receive");
-			gift.moreButton = SceneData.Child<Button>(gift, "more");
-			gift.noGift = SceneData.Child<cText>(gift, "noGift");
-			gift.allReceiveButton = SceneData.Child<Button>(gift, "all");
-			home.startLogo = SceneData.Child<cStartLogo>(home, "startLogo");
-			SceneData.Set(home.startLogo, "logo", SceneData.Child<Image>(home.startLogo, "logo"));
-			home.tutorial = SceneData.Child<cHomeTutorial>(home, "tutorial");
-			var pages = new[] { SceneData.Child<RectTransform>(home.tutorial, "page1").gameObject, SceneData.Child<RectTransform>(home.tutorial, "page2").gameObject };
-			SceneData.Set(home.tutorial, "beforeTalk", pages);
-			SceneData.Set(home.tutorial, "afterTalk", pages);
-			home.charInfo = CharInfo(home);
-		});
+		var opened = Load<cSceneHome>("Home");
 		Frames(2);
 		return opened;
-	}
-
-	// The entry prefab: the whole pane is a button; icon, name, last message, time, unread badge
-	// and the info button.
-	static GameObject EntryPrefab()
-	{
-		var pane = new GameObject("entryPrefab").AddComponent<Button>().gameObject.AddComponent<cHomeEntryPane>();
-		pane.faceIcon = SceneData.Child<Image>(pane, "face");
-		pane.charName = SceneData.Child<Text>(pane, "name");
-		pane.lastMessage = SceneData.Child<cText>(pane, "message");
-		pane.lastTime = SceneData.Child<Text>(pane, "time");
-		pane.unreadCount = Parts.Badge(pane, "unread");
-		pane.showInfoBtn = SceneData.Child<Button>(pane, "info");
-		return pane.gameObject;
-	}
-
-	// The character card: a large popup (hidden until opened) with the scroll view that gets the
-	// profile, the Twitter button and the episode list (one template row).
-	static cHomeCharInfo CharInfo(cSceneHome home)
-	{
-		var info = Parts.LargePopup<cHomeCharInfo>(home, "charInfo");
-		info.titleBarBackground = SceneData.Child<Image>(info, "titleBar");
-		info.bodyBackground = SceneData.Child<Image>(info, "body");
-		info.scrollRect = Parts.Scroll(info, "scroll");
-		info.twitterButton = SceneData.Child<Button>(info, "twitter");
-		info.episodeList = SceneData.Child<RectTransform>(info.scrollRect.content, "episodes").gameObject;
-		var episode = SceneData.Child<Button>(info.episodeList.transform, "episode");
-		SceneData.Child<Text>(episode, "title");
-		info.gameObject.SetActive(false);
-		return info;
 	}
 
 	static List<cHomeEntryPane> Entries(cSceneHome home)
@@ -219,7 +162,7 @@ public class HomeTests : GameHost
 			GameData(new ResGetGameData { keys = { "itemList" }, itemList = { new ItemStock { itemId = 1, count = 97 } } });
 			Parts.Press(rows[1].receiveButton);
 			var dialog = SceneData.OpenPopups().Single(p => p != home.giftPopup.popup);
-			Assert.Equal(Localize.S("popup_had_many_body"), SceneData.Text(dialog, "Message"));
+			Assert.Equal(Localize.S("popup_had_many_body"), SceneData.Text(dialog, "m_Message"));
 			SceneData.Click(dialog, "m_RightButton");
 
 			GameData(new ResGetGameData { keys = { "itemList" } });
@@ -246,7 +189,7 @@ public class HomeTests : GameHost
 			Assert.Equal(new[] { "TRANSITION" }, fsm.SentEvents);
 			Assert.Empty(cSystem.VIPSystemMgr.GetGoogleAnalytics().DispatchedHits);
 			var dialog = SceneData.OpenPopups().Single();
-			Assert.Equal(Localize.S("popup_network_error_body"), SceneData.Text(dialog, "Message"));
+			Assert.Equal(Localize.S("popup_network_error_body"), SceneData.Text(dialog, "m_Message"));
 			SceneData.Click(dialog, "m_RightButton");
 			Assert.Equal("ERROR_TO_TITLE", fsm.SentEvents.Last());
 		}

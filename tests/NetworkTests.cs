@@ -157,7 +157,7 @@ public class NetworkTests : GameHost
 			var loading = SceneData.StartLoading();
 			Assert.True(Until(() => SceneData.OpenPopups().Count > 0, 3000, true));
 			var popup = SceneData.OpenPopups().Single();
-			Assert.Equal(Localize.S("popup_required_versionup_body"), SceneData.Text(popup, "Message"));
+			Assert.Equal(Localize.S("popup_required_versionup_body"), SceneData.Text(popup, "m_Message"));
 			Assert.Equal(Localize.S("button_store"), SceneData.Text(popup, "m_RightButton"));
 			Frames(30);
 			Assert.DoesNotContain("TO_NEXT", loading.GetComponent<PlayMakerFSM>().SentEvents);

@@ -314,14 +314,13 @@ public class PlayMakerActionTests : GameHost
 		Frames(1);
 		Assert.True(made == null);
 
-		SceneData.GeneralPurposePopup(cSystem.SceneCtrl.Scene);
 		var open = Made<DORRELOR_OpenPopup>();
 		open.caption = "Title";
 		open.body = "Body";
 		open.leftButtonEvent = Event("YES");
 		fsm.RunAction(open);
 		cPopup popup = SceneData.OpenPopups().Single();
-		Assert.Equal("Title", SceneData.Text(popup, "Caption"));
+		Assert.Equal("Title", SceneData.Text(popup, "m_Caption"));
 		Assert.Equal("Yes!", SceneData.Text(popup, "m_LeftButton"));
 		SceneData.Click(popup, "m_LeftButton");
 		Assert.Equal(1, Sent("YES"));

@@ -9,126 +9,12 @@ using Xunit;
 // Job 19: the Profile scene, its edit panels, the closeness graph and the item list.
 public class ProfileTests : GameHost
 {
-	// The Profile scene as the game opens it: the eight fields, the edit panels (hidden until the
-	// graph opens them; their onEditEnd wired to the scene), the closeness and item panels.
+	// The Profile scene as the game opens it, after its Start.
 	static cSceneProfile OpenProfile()
 	{
-		var opened = Load<cSceneProfile>("Profile", profile =>
-		{
-			SceneData.GeneralPurposePopup(profile);
-			profile.titleBar = Parts.TitleBar(profile);
-			profile.editName = TextItem(profile, "name");
-			profile.editBirthday = Item(profile, "birthday");
-			profile.editPrefecture = Item(profile, "prefecture");
-			profile.editPersonality = Item(profile, "personality");
-			profile.editFavoriteFood = TextItem(profile, "food");
-			profile.editHobby = TextItem(profile, "hobby");
-			profile.editFavoriteColor = TextItem(profile, "color");
-			profile.editTypeOfPreference = TextItem(profile, "preference");
-
-			var birthday = Panel<cBirthday>(profile, "editBirthday");
-			foreach (string field in new[] { "yearDropdown", "monthDropdown", "dayDropdown" })
-			{
-				var dropdown = SceneData.Child<Dropdown>(birthday, field);
-				dropdown.captionText = SceneData.Child<Text>(dropdown, "caption");
-				SceneData.Set(birthday, field, dropdown);
-			}
-			var editBirthday = birthday.gameObject.AddComponent<cEditBirthday>();
-			SceneData.Set(editBirthday, "titleBar", profile.titleBar);
-			editBirthday.onEditEnd.AddListener(profile.OnBirthdayEditEnd);
-			List<cEditPrefecture>(profile, "editPrefecture").onEditEnd.AddListener(profile.OnPrefectureEditEnd);
-			List<cEditPersonality>(profile, "editPersonality").onEditEnd.AddListener(profile.OnPersonalityEditEnd);
-
-			var closeness = Panel<cShowCloseness>(profile, "showCloseness");
-			var tabs = SceneData.Child<cTabBar>(closeness, "tabs");
-			var tab = SceneData.Child<Button>(tabs, "tab").gameObject.AddComponent<cShowClosenessTabItem>();
-			SceneData.Set(tab, "activeImage", SceneData.Child<Image>(tab, "active"));
-			SceneData.Set(tab, "charIcon", SceneData.Child<Image>(tab, "icon"));
-			SceneData.Set(closeness, "tabBar", tabs);
-			SceneData.Set(closeness, "graphView", Graph(closeness));
-
-			var items = Panel<cShowItems>(profile, "showItems");
-			items.entryPane = Parts.Scroll(items, "entries");
-			var pane = SceneData.Child<cShowItemsPane>(items.entryPane.content, "pane");
-			pane.buttonComp = pane.gameObject.AddComponent<Button>();
-			pane.iconComp = SceneData.Child<Image>(pane, "icon");
-			pane.countComp = SceneData.Child<cLiteNumber>(pane, "count");
-			items.noItem = SceneData.Child<cText>(items, "noItem");
-			items.popup = SceneData.CustomPopup<cShowItemsPopup>(profile, "itemPopup");
-			items.popup.iconComp = SceneData.Child<Image>(items.popup, "icon");
-			items.popup.descriptionComp = SceneData.Child<cText>(items.popup, "description");
-			items.popup.countComp = SceneData.Child<cLiteNumber>(items.popup, "count");
-			items.popup.gameObject.SetActive(false);
-
-			// The tab bar at the bottom: one tab per scene, named like it.
-			var tabBar = SceneData.Child<PlayMakerFSM>(profile, "tabBar");
-			foreach (string scene in new[] { "Home", "Profile" })
-			{
-				var sceneTab = SceneData.Child<Button>(tabBar, scene);
-				SceneData.Child<RectTransform>(sceneTab, "Active");
-				SceneData.Child<RectTransform>(sceneTab, "Inactive");
-				sceneTab.gameObject.AddComponent<cTabItem>();
-			}
-			tabBar.gameObject.AddComponent<cSceneTabBar>();
-		});
+		var opened = Load<cSceneProfile>("Profile");
 		Frames(2);
 		return opened;
-	}
-
-	static cProfileTextItem TextItem(Component parent, string name)
-	{
-		var item = SceneData.Child<cProfileTextItem>(parent, name);
-		SceneData.Child<InputField>(item, "input").gameObject.AddComponent<Image>();
-		return item;
-	}
-
-	static cProfileItem Item(Component parent, string name)
-	{
-		var item = SceneData.Child<cProfileItem>(parent, name);
-		SceneData.Set(item, "textComp", SceneData.Child<Text>(item, "text"));
-		return item;
-	}
-
-	// A sub-panel: it slides (RectTransform, CanvasGroup), shows its title in the scene's title bar.
-	static T Panel<T>(cSceneProfile profile, string name) where T : Component
-	{
-		var panel = SceneData.Child<RectTransform>(profile, name);
-		panel.gameObject.AddComponent<CanvasGroup>();
-		panel.gameObject.SetActive(false);
-		var component = panel.gameObject.AddComponent<T>();
-		if (component is cSubPanelBase) SceneData.Set(component, "titleBar", profile.titleBar);
-		return component;
-	}
-
-	// A list panel: a list box of toggles (one template row).
-	static T List<T>(cSceneProfile profile, string name) where T : cEditProfileList
-	{
-		var panel = Panel<T>(profile, name);
-		var listbox = SceneData.Child<cListbox>(panel, "list");
-		listbox.GetComponent<ScrollRect>().content = SceneData.Child<RectTransform>(listbox, "content");
-		SceneData.Child<Text>(SceneData.Child<Toggle>(listbox.GetComponent<ScrollRect>().content, "row"), "label");
-		return panel;
-	}
-
-	// The graph and its prefabs (each marked with cMark, as the graph finds what it placed).
-	static cGraphView Graph(Component parent)
-	{
-		var graph = SceneData.Child<RectTransform>(parent, "graph").gameObject.AddComponent<cGraphView>();
-		((RectTransform)graph.transform).sizeDelta = new Vector2(500, 840);
-		GameObject Prefab<TPart>(string name) where TPart : Component
-		{
-			var go = new GameObject(name);
-			go.AddComponent<RectTransform>();
-			go.AddComponent<TPart>();
-			go.AddComponent<cMark>();
-			return go;
-		}
-		SceneData.Set(graph, "datePrefab", Prefab<cText>("date"));
-		SceneData.Set(graph, "pointPrefab", Prefab<Image>("point"));
-		SceneData.Set(graph, "linePrefab", Prefab<cGraphLine>("line"));
-		SceneData.Set(graph, "referenceValue1", SceneData.Child<cLiteNumber>(graph, "top"));
-		SceneData.Set(graph, "referenceValue2", SceneData.Child<cLiteNumber>(graph, "middle"));
-		return graph;
 	}
 
 	// A panel's open and close as the scene's graph runs them (its slide takes 0.3 s).

@@ -6,22 +6,10 @@ using Xunit;
 // Job 12 (Prologue) and job 21 (the Debug scene).
 public class PrologueTests : GameHost
 {
-	// The Prologue scene with its profile pane as the scene data holds it.
+	// The Prologue scene as the game opens it, after its Start.
 	static cScenePrologue OpenPrologue()
 	{
-		var scene = Load<cScenePrologue>("Prologue", prologue =>
-		{
-			SceneData.GeneralPurposePopup(prologue);
-			var pane = prologue.profilePane = SceneData.Child<cPrologueProfilePane>(prologue, "profilePane");
-			pane.nameInput = SceneData.Child<InputField>(pane, "name");
-			pane.nameInput.gameObject.AddComponent<Image>();
-			pane.birthday = SceneData.Child<cBirthday>(pane, "birthday");
-			foreach (string dropdown in new[] { "yearDropdown", "monthDropdown", "dayDropdown" })
-				SceneData.Set(pane.birthday, dropdown, SceneData.Child<Dropdown>(pane.birthday, dropdown));
-			pane.personalityList = SceneData.Child<cProloguePersonalityList>(pane, "personality");
-			pane.personalityList.gameObject.AddComponent<Image>();
-			SceneData.Child<Text>(SceneData.Child<Toggle>(pane.personalityList, "row"), "label");
-		});
+		var scene = Load<cScenePrologue>("Prologue");
 		Frames(2);
 		return scene;
 	}
@@ -86,7 +74,7 @@ public class PrologueTests : GameHost
 			pane.nameInput.text = "Mika";
 			scene.OnSubmit();
 			var confirm = SceneData.Opened(SceneData.OpenPopups().Single());
-			Assert.Contains("Mika", SceneData.Text(confirm, "Message"));
+			Assert.Contains("Mika", SceneData.Text(confirm, "m_Message"));
 			SceneData.Click(confirm, "m_RightButton");
 			Assert.True(Until(() => scene.GetComponent<PlayMakerFSM>().SentEvents.Contains("TO_NEXT"), 3000, true));
 			Assert.Equal(cVIPPrologue.eFirstStep.Finished, cSystem.PrefMgr.SaveData.FirstStep);
@@ -105,16 +93,8 @@ public class PrologueTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			cDebugDataView view = null;
-			var debug = Load<cSceneDebug>("Debug", scene =>
-			{
-				SceneData.GeneralPurposePopup(scene);
-				SceneData.Set(scene, "environmentText", SceneData.Child<Text>(scene, "env"));
-				SceneData.Set(scene, "memberIdText", SceneData.Child<Text>(scene, "member"));
-				view = SceneData.Child<cDebugDataView>(SceneData.Child<RectTransform>(scene, "scroll"), "view");
-				SceneData.Set(view, "textComp", SceneData.Child<Text>(SceneData.Child<RectTransform>(view, "content"), "text"));
-				SceneData.Set(scene, "dataView", view);
-			});
+			var debug = Load<cSceneDebug>("Debug");
+			var view = (cDebugDataView)SceneData.Get(debug, "dataView");
 			Frames(2);
 			Assert.Equal(cSystem.PrefMgr.AccountData.MemberId.ToString(), ((Text)SceneData.Get(debug, "memberIdText")).text);
 

@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// What the scene data would hold for a test: objects wired into serialized fields, the scene's
-/// general-purpose popup, and an observer that records the notices it gets.
+/// Helpers for a test: serialized fields read and set, objects made, dialogs read and clicked,
+/// and an observer that records the notices it gets.
 /// </summary>
 public static class SceneData
 {
@@ -35,32 +35,6 @@ public static class SceneData
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
-	/// The popup prefab a scene's m_GeneralPurposePopup holds: caption, message and three buttons,
-	/// each with a cText, under a frame.
-	public static cPopup GeneralPurposePopup(cScene scene)
-	{
-		var popup = new GameObject("GeneralPurposePopup").AddComponent<PlayMakerFSM>().gameObject.AddComponent<cPopup>();
-		Set(popup, "m_Frame", Child<RectTransform>(popup, "Frame"));
-		Set(Get(popup, "m_Caption"), "m_Data", Child<cText>(popup, "Caption").gameObject);
-		Set(Get(popup, "m_Message"), "m_Data", Child<cText>(popup, "Message").gameObject);
-		foreach (string button in new[] { "m_LeftButton", "m_RightButton", "m_CloseButton" })
-		{
-			var go = Child<Button>(popup, button).gameObject;
-			Set(Get(popup, button), "m_Data", go);
-			Set(Get(popup, button), "m_ButtonObj", Child<cText>(go.transform, "Label"));
-		}
-		popup.ResetClickEventListener();
-		Set(scene, "m_GeneralPurposePopup", popup);
-		return popup;
-	}
-
-	/// A scene's own popup (cPopupCustom over a cPopup) under the parent, with the content component.
-	public static T CustomPopup<T>(Component parent, string name) where T : Component
-	{
-		var popup = Child<PlayMakerFSM>(parent, name).gameObject.AddComponent<cPopupCustom>();
-		return popup.GetComponent<T>() ?? popup.gameObject.AddComponent<T>();
-	}
-
 	/// The popups made from the scene's general-purpose popup that are open now.
 	public static List<cPopup> OpenPopups()
 	{
@@ -70,6 +44,16 @@ public static class SceneData
 	}
 
 	public static string Text(Component c, string child) { return c.transform.Find(child).GetComponentInChildren<Text>().text; }
+
+	/// A dialog's part ("m_Caption", "m_Message") or button ("m_RightButton"), as its fields hold it.
+	public static GameObject Part(cPopup popup, string part) { return (GameObject)Get(Get(popup, part), "m_Data"); }
+
+	/// The text of a dialog's part, or of a button's label.
+	public static string Text(cPopup popup, string part)
+	{
+		object info = Get(popup, part);
+		return (part.EndsWith("Button") ? ((cText)Get(info, "m_ButtonObj")).gameObject : Part(popup, part)).GetComponent<Text>().text;
+	}
 
 	/// A popup's opening as its PlayMaker graph runs it after the open animation.
 	public static cPopup Opened(cPopup popup)
@@ -83,20 +67,15 @@ public static class SceneData
 	/// OnClosed (which runs the clicked button's action).
 	public static void Click(cPopup popup, string button)
 	{
-		Parts.Press(popup.transform.Find(button).GetComponent<Button>());
+		Parts.Press(Part(popup, button).GetComponent<Button>());
 		popup.OnClose();
 		popup.OnClosed();
 	}
 
-	/// The Loading scene started as its graph starts it (after its TRANSITION), with the objects its
-	/// fields need.
+	/// The Loading scene started as its graph starts it (after its TRANSITION).
 	public static cSceneLoading StartLoading()
 	{
-		var loading = GameHost.Load<cSceneLoading>("Loading", l =>
-		{
-			l.progressBar = Child<RectTransform>(l, "progressBar");
-			GeneralPurposePopup(l);
-		});
+		var loading = GameHost.Load<cSceneLoading>("Loading");
 		GameHost.Frames(2);
 		loading.StartLoading();
 		return loading;
@@ -141,48 +120,16 @@ public static class SceneData
 }
 
 /// <summary>
-/// Scene parts the scene tests build again and again.
+/// Scene parts the tests use again and again.
 /// </summary>
 static class Parts
 {
-	/// A badge: its number is the Text on the same object.
-	public static cBadge Badge(Component parent, string name) { return SceneData.Child<Text>(parent, name).gameObject.AddComponent<cBadge>(); }
-
 	/// A scroll view with its content.
 	public static ScrollRect Scroll(Component parent, string name)
 	{
 		var scroll = SceneData.Child<ScrollRect>(parent, name);
 		scroll.content = SceneData.Child<RectTransform>(scroll, "content");
 		return scroll;
-	}
-
-	/// The title bar: title, back button and the LOV count.
-	public static cTitleBar TitleBar(Component scene)
-	{
-		var bar = SceneData.Child<cTitleBar>(scene, "titleBar");
-		SceneData.Set(bar, "background", SceneData.Child<Image>(bar, "background"));
-		SceneData.Set(bar, "title", SceneData.Child<Text>(bar, "title"));
-		SceneData.Set(bar, "backButton", SceneData.Child<Button>(bar, "back"));
-		SceneData.Set(bar, "lovValue", SceneData.Child<cLiteNumber>(bar, "lov"));
-		return bar;
-	}
-
-	/// A large popup (frame, title, close button) with the content component.
-	public static T LargePopup<T>(Component parent, string name) where T : Component
-	{
-		var popup = SceneData.Child<cLargePopup>(parent, name);
-		popup.frame = SceneData.Child<RectTransform>(popup, "frame").gameObject.AddComponent<CanvasGroup>().gameObject;
-		popup.titleText = SceneData.Child<cText>(popup, "title");
-		popup.closeButton = SceneData.Child<Button>(popup, "close");
-		return popup.gameObject.AddComponent<T>();
-	}
-
-	/// A popup (cPopupCustom) whose text is in a cText under "Scroll".
-	public static cPopupCustom TextPopup(Component parent, string name)
-	{
-		var popup = SceneData.CustomPopup<cPopupCustom>(parent, name);
-		popup.scrollableText = SceneData.Child<cText>(SceneData.Child<RectTransform>(popup, "Scroll"), "Text");
-		return popup;
 	}
 
 	/// A tap on the button.

@@ -7,37 +7,10 @@ using Xunit;
 // Job 18: the Shop scene against the game server stand-in and the billing stand-in.
 public class ShopTests : GameHost
 {
-	// The Shop scene as the game opens it, with the item list and the LOV product list the scene
-	// data holds (their clicks wired to BuyItem and BuyIAP).
+	// The Shop scene as the game opens it, after its Start.
 	static cSceneShop OpenShop()
 	{
-		var opened = Load<cSceneShop>("Shop", shop =>
-		{
-			SceneData.GeneralPurposePopup(shop);
-			shop.titleBar = Parts.TitleBar(shop);
-			shop.legalPopup = Parts.TextPopup(shop, "legalPopup");
-			shop.lovPopup = SceneData.CustomPopup<cPopupCustom>(shop, "lovPopup");
-			shop.lovDetalPayed = SceneData.Child<cText>(shop.lovPopup, "payed");
-			shop.lovDetalFree = SceneData.Child<cText>(shop.lovPopup, "free");
-
-			var items = SceneData.Child<cItemShopList>(shop, "items");
-			var row = SceneData.Child<Button>(Parts.Scroll(items, "scroll").content, "row").gameObject.AddComponent<cItemShopListItem>();
-			row.icon = SceneData.Child<Image>(row, "icon");
-			row.title = SceneData.Child<Text>(row, "title");
-			row.description = SceneData.Child<Text>(row, "description");
-			row.price = SceneData.Child<Text>(row, "price");
-			row.stock = SceneData.Child<Text>(row, "stock");
-			row.displayOnlyShadow = SceneData.Child<RectTransform>(row, "shadow").gameObject;
-			items.onClick.AddListener(shop.BuyItem);
-
-			var products = SceneData.Child<cIAPShopList>(shop, "products");
-			var scroll = products.gameObject.AddComponent<ScrollRect>();
-			scroll.content = SceneData.Child<RectTransform>(products, "content");
-			var product = SceneData.Child<Button>(scroll.content, "row").gameObject.AddComponent<cIAPShopListItem>();
-			product.title = SceneData.Child<Text>(product, "title");
-			product.price = SceneData.Child<Text>(product, "price");
-			products.onClick.AddListener(shop.BuyIAP);
-		});
+		var opened = Load<cSceneShop>("Shop");
 		Frames(2);
 		return opened;
 	}
@@ -64,10 +37,10 @@ public class ShopTests : GameHost
 
 			Parts.Press(rows[0].GetComponent<Button>());
 			var confirm = SceneData.OpenPopups().Single();
-			Assert.Equal("バラの花を購入しますか？", SceneData.Text(confirm, "Message"));
+			Assert.Equal("バラの花を購入しますか？", SceneData.Text(confirm, "m_Message"));
 			SceneData.Click(confirm, "m_RightButton");
 			Assert.True(Until(() => SceneData.OpenPopups().Count == 1, 3000, true));
-			Assert.Equal("バラの花を購入しました。", SceneData.Text(SceneData.OpenPopups().Single(), "Message"));
+			Assert.Equal("バラの花を購入しました。", SceneData.Text(SceneData.OpenPopups().Single(), "m_Message"));
 			Assert.Equal(70, cSystem.VIPGameMgr.lovCount.totalCount);
 			Assert.Equal("所持数 1", rows[0].stock.text);
 			Assert.Equal("70", Lov(shop));
@@ -86,14 +59,14 @@ public class ShopTests : GameHost
 			// 300 LOV for the necklace, with 100.
 			shop.BuyItem(3);
 			var dialog = SceneData.OpenPopups().Single();
-			Assert.Equal("LOVが足りません。", SceneData.Text(dialog, "Message"));
+			Assert.Equal("LOVが足りません。", SceneData.Text(dialog, "m_Message"));
 			SceneData.Click(dialog, "m_RightButton");
 
 			// 99 roses held already.
 			cSystem.VIPGameMgr.SetGameData(new ResGetGameData { keys = { "itemList" }, itemList = { new ItemStock { itemId = 1, count = 99 } } });
 			shop.BuyItem(1);
 			dialog = SceneData.OpenPopups().Single();
-			Assert.Equal("これ以上持つことができません。", SceneData.Text(dialog, "Message"));
+			Assert.Equal("これ以上持つことができません。", SceneData.Text(dialog, "m_Message"));
 			SceneData.Click(dialog, "m_RightButton");
 
 			// The server gone: the scene offers a retry.
@@ -104,7 +77,7 @@ public class ShopTests : GameHost
 			SceneData.Click(SceneData.OpenPopups().Single(), "m_RightButton");
 			Assert.True(Until(() => SceneData.OpenPopups().Count == 1, 3000, true));
 			dialog = SceneData.OpenPopups().Single();
-			Assert.Equal(Localize.S("popup_network_error_body"), SceneData.Text(dialog, "Message"));
+			Assert.Equal(Localize.S("popup_network_error_body"), SceneData.Text(dialog, "m_Message"));
 			Assert.Equal(Localize.S("button_retry"), SceneData.Text(dialog, "m_RightButton"));
 			Assert.Equal(100, cSystem.VIPGameMgr.lovCount.totalCount);
 		}
@@ -124,7 +97,7 @@ public class ShopTests : GameHost
 
 			Parts.Press(products[0].GetComponent<Button>());
 			Assert.True(Until(() => SceneData.OpenPopups().Count == 1, 600, true));
-			Assert.Equal(Localize.S("popup_purchase_unsupport_body"), SceneData.Text(SceneData.OpenPopups().Single(), "Message"));
+			Assert.Equal(Localize.S("popup_purchase_unsupport_body"), SceneData.Text(SceneData.OpenPopups().Single(), "m_Message"));
 			Assert.Equal(100, cSystem.VIPGameMgr.lovCount.totalCount);
 			Assert.False(cSystem.PrefMgr.ReceiptData.HasReceipt());
 		}

@@ -9,63 +9,12 @@ using Xunit;
 // Job 20: the system menu's popups against the game server stand-in.
 public class SystemMenuTests : GameHost
 {
-	// The SystemMenu scene as the game opens it, with its popups (the contact form's onSubmitted
-	// wired to the contact list, as in the scene data).
+	// The SystemMenu scene as the game opens it, after its Start.
 	static cSceneSystemMenu OpenMenu()
 	{
-		var opened = Load<cSceneSystemMenu>("SystemMenu", menu =>
-		{
-			SceneData.GeneralPurposePopup(menu);
-			menu.titleBar = Parts.TitleBar(menu);
-			menu.termPopup = Parts.TextPopup(menu, "termPopup");
-			menu.webViewPopup = Parts.LargePopup<cWebViewPopup>(SceneData.Child<Canvas>(menu, "canvas"), "webViewPopup");
-			var transfer = SceneData.CustomPopup<cTransferCodePopup>(menu, "transferCodePopup");
-			menu.transferCodePopup = transfer.GetComponent<cPopupCustom>();
-			transfer.refreshedComp = SceneData.Child<RectTransform>(transfer, "refreshed");
-			transfer.transferCodeText = SceneData.Child<cText>(transfer, "code");
-			var setting = SceneData.CustomPopup<cSystemSettingPopup>(menu, "systemSettingPopup");
-			menu.systemSettingPopup = setting.GetComponent<cPopupCustom>();
-			setting.soundToggle = SceneData.Child<Toggle>(setting, "sound");
-			setting.notificationToggle = SceneData.Child<Toggle>(setting, "notification");
-			menu.contactPopup = ContactPopup(menu);
-			menu.unreadCount = Parts.Badge(menu, "unreadCount");
-			menu.debugBtn = SceneData.Child<Button>(menu, "debugBtn");
-		});
+		var opened = Load<cSceneSystemMenu>("SystemMenu");
 		Frames(2);
 		return opened;
-	}
-
-	// The contact popup: a list whose first row is the new-message form and whose second is the
-	// template of a contact, and the "more" button.
-	static cLargePopup ContactPopup(cSceneSystemMenu menu)
-	{
-		var contact = Parts.LargePopup<cContactPopup>(menu, "contactPopup");
-		var entries = Parts.Scroll(contact, "entries");
-		var form = SceneData.Child<LayoutElement>(entries.content, "new").gameObject.AddComponent<cContactPopupNew>();
-		SceneData.Set(form, "inputField", SceneData.Child<RectTransform>(form, "input").gameObject);
-		var body = SceneData.Child<InputField>(form, "body");
-		body.gameObject.AddComponent<Image>();
-		SceneData.Set(form, "bodyInput", body);
-		SceneData.Set(form, "openButton", SceneData.Child<cButtonToggle>(form, "open"));
-		var confirm = Parts.TextPopup(menu, "confirmPopup");
-		confirm.gameObject.SetActive(false);
-		SceneData.Set(form, "confirmPopup", confirm);
-		form.onSubmitted.AddListener(contact.OnSubmitted);
-
-		var row = SceneData.Child<LayoutElement>(entries.content, "row").gameObject.AddComponent<cContactPopupItem>();
-		row.gameObject.AddComponent<Image>();
-		foreach (string field in new[] { "subjectText", "dateText", "bodyText" }) SceneData.Set(row, field, SceneData.Child<cText>(row, field));
-		SceneData.Set(row, "newItemMark", SceneData.Child<RectTransform>(row, "new").gameObject);
-		var toggle = SceneData.Child<cButtonToggle>(row, "open");
-		toggle.onValueChanged.AddListener(row.OnClick);
-		SceneData.Set(row, "openToggle", toggle);
-
-		var more = SceneData.Child<Button>(contact, "more");
-		SceneData.Child<Text>(more, "label").gameObject.AddComponent<cOutline>();
-		SceneData.Set(contact, "contactEntryPane", entries);
-		SceneData.Set(contact, "moreButton", more);
-		SceneData.Set(contact, "newContact", form);
-		return contact.GetComponent<cLargePopup>();
 	}
 
 	static List<cContactPopupItem> Rows(cContactPopup contact) { return contact.GetComponentsInChildren<cContactPopupItem>().ToList(); }
@@ -88,7 +37,7 @@ public class SystemMenuTests : GameHost
 
 			transfer.OnRenew();
 			var dialog = SceneData.OpenPopups().Single(p => p != menu.transferCodePopup.popup);
-			Assert.Equal("引き継ぎコードを再発行しますか？", SceneData.Text(dialog, "Message"));
+			Assert.Equal("引き継ぎコードを再発行しますか？", SceneData.Text(dialog, "m_Message"));
 			SceneData.Click(dialog, "m_RightButton");
 			Assert.True(Until(() => transfer.refreshedComp.gameObject.activeSelf, 3000, true));
 			Assert.NotEqual(code, transfer.transferCodeText.Data.text);

@@ -20,99 +20,6 @@ public class TalkTests : GameHost
 	cTalkViewDate date;
 	cTalkInputArea input;
 
-	//=================================
-	// The Talk scene's data, as its scene file would hold it
-	//=================================
-
-	// A child named after each field with the field's component (a RectTransform for a GameObject
-	// field), set in the field.
-	static void Fill(Component owner, params string[] fields)
-	{
-		foreach (string field in fields)
-		{
-			Type t = SceneData.Field(owner, field).FieldType;
-			var rt = SceneData.Child<RectTransform>(owner, field);
-			SceneData.Set(owner, field, t == typeof(GameObject) ? (object)rt.gameObject : rt.GetComponent(t) ?? rt.gameObject.AddComponent(t));
-		}
-	}
-
-	// A talk balloon (the view's prefab, or the date view's pane).
-	static cTalkPane Pane(Component parent, string name)
-	{
-		var pane = SceneData.Child<RectTransform>(parent, name).gameObject.AddComponent<cTalkPane>();
-		Fill(pane, "balloonNode", "textNode", "imageNode", "timeNode", "faceNode");
-		pane.visibleTime = true;
-		return pane;
-	}
-
-	// A picker pane: a scroll list whose first item (with T and a Button) is the template.
-	static GameObject Picker<T>(Component parent, string name, params string[] itemFields) where T : Component
-	{
-		var pane = Parts.Scroll(parent, name);
-		Fill(SceneData.Child<Button>(pane.content, "Item").gameObject.AddComponent<T>(), itemFields);
-		return pane.gameObject;
-	}
-
-	static void Wire(cSceneTalk talk)
-	{
-		GameObject root = talk.gameObject;
-		root.AddComponent<Canvas>();
-		root.AddComponent<cADVGameResourceLoader>();
-		var agent = talk.GetComponent<cTalkAgent>();
-
-		// The use-LOV hint is awake before the scene hides it in its Awake.
-		var lovInfo = new GameObject("textUseLovInfo").AddComponent<CanvasGroup>().gameObject.AddComponent<cCanvasFade>().gameObject.AddComponent<cTalkUseLovInfo>();
-		lovInfo.transform.SetParent(root.transform, false);
-		talk.textUseLovInfo = lovInfo;
-		Fill(lovInfo, "valueTextComp");
-		Fill(talk, "titleBar", "background", "tutorial");
-		Fill(talk.titleBar, "background", "title", "backButton", "lovStatus", "lovValue");
-		talk.stampSelectPane = Picker<cTalkSelectStampItem>(talk, "stampSelectPane", "image");
-		talk.presentSelectPane = Picker<cTalkSelectPresentItem>(talk, "presentSelectPane", "image", "count");
-		SceneData.Child<RectTransform>(talk.presentSelectPane.transform, "NoItem");
-		var confirm = SceneData.CustomPopup<cPresentConfirmPane>(talk, "presentConfirmPopup");
-		Fill(confirm, "image", "nameText", "statusText", "messageText");
-		talk.presentConfirmPopup = confirm.GetComponent<cPopupCustom>();
-		talk.lackLOVPopup = SceneData.CustomPopup<cPopupCustom>(talk, "lackLOVPopup");
-		talk.howToDatePopup = SceneData.CustomPopup<cPopupCustom>(talk, "howToDatePopup");
-
-		var input = SceneData.Child<cTalkInputArea>(talk, "InputArea");
-		Fill(input, "dateButton", "dateButtonImage", "presentButton", "stampButton", "submitButton", "textInputField");
-		SceneData.Child<Text>(input.textInputField, "TextCalc");
-		input.textInputField.gameObject.AddComponent<Image>().gameObject.AddComponent<cInputFieldAdjuster>();
-		Fill(SceneData.Child<cTimeStatus>(talk, "TimeStatus"), "valueText");
-
-		var normal = SceneData.Child<cTalkViewNormal>(talk, "NormalView");
-		var scroll = normal.gameObject.AddComponent<ScrollRect>();
-		scroll.content = SceneData.Child<RectTransform>(scroll, "Content");
-		var prefabs = SceneData.Child<RectTransform>(talk, "Prefabs");
-		SceneData.Set(normal, "playerTalkPrefab", Pane(prefabs, "PlayerTalk").gameObject);
-		SceneData.Set(normal, "characterTalkPrefab", Pane(prefabs, "CharacterTalk").gameObject);
-		normal.onRequestOld.AddListener(agent.LoadOldMessage);
-		var date = SceneData.Child<RectTransform>(talk, "DateView").gameObject.AddComponent<cTalkViewDate>();
-		SceneData.Set(date, "playerPane", Pane(date, "PlayerPane"));
-		SceneData.Set(date, "characterPane", Pane(date, "CharacterPane"));
-
-		// The talk stage (the ADV controller's sprites).
-		var stage = SceneData.Child<cNovelSpriteController>(talk, "Stage");
-		talk.GetComponent<cADVController>().spriteController = stage;
-		stage.backgroundPrefab = SceneData.Child<Image>(prefabs, "Background").gameObject;
-		stage.backgroundPrefab.AddComponent<cNovelSprite>();
-		stage.objectPrefab = SceneData.Child<Image>(prefabs, "Object").gameObject;
-		stage.objectPrefab.AddComponent<cNovelSprite>();
-
-		agent.logo = SceneData.Child<CanvasGroup>(talk, "Logo").gameObject.AddComponent<cCanvasFade>().gameObject.AddComponent<cTalkFirstLogo>();
-		// The date popup: the general-purpose popup's parts with the area dropdown.
-		cPopup datePopup = SceneData.GeneralPurposePopup(talk);
-		var dropdown = SceneData.Child<Dropdown>(datePopup, "Area");
-		dropdown.captionText = SceneData.Child<Text>(dropdown, "Label");
-		datePopup.gameObject.SetActive(false);
-		datePopup.transform.SetParent(root.transform, false);
-		agent.dateSelectPopup = datePopup.gameObject.AddComponent<cTalkDateSelectPopup>();
-		Fill(agent.dateSelectPopup, "areaSelect", "message", "subMessage");
-		SceneData.GeneralPurposePopup(talk);
-	}
-
 	// A member logged in by Loading; the Talk scene opened with the character as Home opens it,
 	// until its socket is open.
 	void OpenTalk(int charId, bool login = true)
@@ -123,7 +30,7 @@ public class TalkTests : GameHost
 			SceneData.LoggedIn();
 		}
 		cSystem.VIPSystemMgr.talkCharId = charId;
-		scene = Load<cSceneTalk>("Talk", Wire);
+		scene = Load<cSceneTalk>("Talk");
 		agent = scene.GetComponent<cTalkAgent>();
 		normal = scene.GetComponentInChildren<cTalkViewNormal>(true);
 		date = scene.GetComponentInChildren<cTalkViewDate>(true);
@@ -341,8 +248,8 @@ public class TalkTests : GameHost
 	//=================================
 
 	static cTalkPane DatePane(cTalkViewDate view, string field) { return (cTalkPane)SceneData.Get(view, field); }
-	static string Caption(cPopup popup) { return SceneData.Text(popup, "Caption"); }
-	static bool Shows(string messageKey) { return SceneData.OpenPopups().Any(p => SceneData.Text(p, "Message") == Localize.S(messageKey)); }
+	static string Caption(cPopup popup) { return SceneData.Text(popup, "m_Caption"); }
+	static bool Shows(string messageKey) { return SceneData.OpenPopups().Any(p => SceneData.Text(p, "m_Message") == Localize.S(messageKey)); }
 
 	// The date button, and the date popup's answer.
 	void RequestDate()
@@ -526,7 +433,7 @@ public class TalkTests : GameHost
 			server.Dispose();
 
 			Assert.True(Soon(() => !agent.emitable));
-			Assert.True(Soon(() => SceneData.OpenPopups().Any(p => SceneData.Text(p, "Message") == Localize.S("popup_network_error_body"))));
+			Assert.True(Soon(() => SceneData.OpenPopups().Any(p => SceneData.Text(p, "m_Message") == Localize.S("popup_network_error_body"))));
 			Type("もしもし");
 			Assert.Single(Panes());
 			// The variables' request failed too; closing the popups drops it (the save data keeps it

@@ -7,36 +7,10 @@ using Xunit;
 // Job 11 (Title) and the dialogs every scene uses (cPopup, cPopupCustom, Utils' common dialogs).
 public class TitleTests : GameHost
 {
-	// The Title scene with the objects its fields hold in the scene data.
+	// The Title scene as the game opens it, after its Start.
 	static cSceneTitle OpenTitle()
 	{
-		var opened = Load<cSceneTitle>("Title", title =>
-		{
-			SceneData.GeneralPurposePopup(title);
-			title.termPopup = Parts.TextPopup(title, "termPopup");
-			var news = SceneData.CustomPopup<cNewsPopup>(title, "newsPopup");
-			title.newsPopup = news.GetComponent<cPopupCustom>();
-			news.newsEntryPane = Parts.Scroll(news, "entries");
-			var row = SceneData.Child<cNewsPopupItem>(news.newsEntryPane.content, "row");
-			row.gameObject.AddComponent<LayoutElement>();
-			row.subjectText = SceneData.Child<cText>(row, "subject");
-			row.dateText = SceneData.Child<cText>(row, "date");
-			row.bodyText = SceneData.Child<cText>(row, "body");
-			row.openToggle = SceneData.Child<cButtonToggle>(row, "toggle");
-			news.moreButton = SceneData.Child<Button>(news, "more");
-			news.noNews = SceneData.Child<cText>(news, "noNews");
-			var transfer = SceneData.CustomPopup<cTransferMemberPopup>(title, "transferMemberPopup");
-			title.transferMemberPopup = transfer.GetComponent<cPopupCustom>();
-			transfer.inputPane = SceneData.Child<RectTransform>(transfer, "input").gameObject;
-			transfer.resultPane = SceneData.Child<RectTransform>(transfer, "result").gameObject;
-			transfer.codeInput = SceneData.Child<InputField>(transfer, "code");
-			transfer.codeInput.gameObject.AddComponent<Image>();
-			transfer.badText = SceneData.Child<cText>(transfer, "bad");
-			title.transferButton = SceneData.Child<Button>(title, "transferButton");
-			title.debugInfo = SceneData.Child<Text>(title, "debugInfo");
-			title.debugBtn = SceneData.Child<Button>(title, "debugBtn");
-			title.debugPopup = SceneData.Child<cLargePopup>(title, "debugPopup");
-		});
+		var opened = Load<cSceneTitle>("Title");
 		Frames(2);
 		return opened;
 	}
@@ -140,11 +114,11 @@ public class TitleTests : GameHost
 		var title = OpenTitle();
 		Utils.SaveAccountTransaction((save, account) => { account.MemberId = 5; account.MemberRandKey = "k"; });
 
-		var menu = title.debugPopup.gameObject.AddComponent<cTitleDebugMenuPopup>();
+		var menu = title.debugPopup.GetComponent<cTitleDebugMenuPopup>();
 		menu.ResetAll();
 		var dialog = SceneData.Opened(SceneData.OpenPopups().Single());
-		Assert.Equal("全てのデータをリセットします。よろしいですか？", SceneData.Text(dialog, "Message"));
-		Assert.False(dialog.transform.Find("m_CloseButton").gameObject.activeSelf);
+		Assert.Equal("全てのデータをリセットします。よろしいですか？", SceneData.Text(dialog, "m_Message"));
+		Assert.False(SceneData.Part(dialog, "m_CloseButton").activeSelf);
 		SceneData.Click(dialog, "m_LeftButton");
 		Frames(1);
 		Assert.True(dialog == null);
@@ -163,14 +137,13 @@ public class TitleTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			var shop = Open<cSceneShop>("Shop");
-			SceneData.GeneralPurposePopup(shop);
 			string url = cNetworkMasterSetting.Instance.Items[0].url;
 			cNetworkMasterSetting.Instance.Items[0].url = listener.Url + "fail/";
 			cSystem.ConnectMgr.AutoRetryCount = 0;
 			cSystem.VIPServerMgr.Post(shop, new VIPNetworkAPI.CheckVersion());
 			Assert.True(Until(() => SceneData.OpenPopups().Count > 0, 3000, true));
 			var popup = SceneData.Opened(SceneData.OpenPopups().Single());
-			Assert.Equal(Localize.S("popup_network_error_caption"), SceneData.Text(popup, "Caption"));
+			Assert.Equal(Localize.S("popup_network_error_caption"), SceneData.Text(popup, "m_Caption"));
 			Assert.Equal(Localize.S("button_retry"), SceneData.Text(popup, "m_RightButton"));
 			Assert.Equal(Localize.S("button_close"), SceneData.Text(popup, "m_LeftButton"));
 			int sent = listener.Count;
@@ -183,7 +156,7 @@ public class TitleTests : GameHost
 			cSystem.VIPServerMgr.Post(shop, new VIPNetworkAPI.Login { memberId = 1, randKey = "wrong" });
 			Assert.True(Until(() => SceneData.OpenPopups().Count > 0, 3000, true));
 			popup = SceneData.Opened(SceneData.OpenPopups().Single());
-			Assert.False(popup.transform.Find("m_LeftButton").gameObject.activeSelf);
+			Assert.False(SceneData.Part(popup, "m_LeftButton").activeSelf);
 			Assert.Equal(Localize.S("button_title"), SceneData.Text(popup, "m_RightButton"));
 			SceneData.Click(popup, "m_RightButton");
 			Assert.Contains(cnxDefine.cPlayMaker.ERROR_TO_TITLE, shop.GetComponent<PlayMakerFSM>().SentEvents);
