@@ -41,7 +41,7 @@ namespace UnityEngine.Audio
 			var gs = new List<AudioMixerGroup>();
 			if (groups != null)
 				foreach (string path in groups)
-					if (!string.IsNullOrEmpty(path)) gs.Add(new AudioMixerGroup(this, path));
+					if (!string.IsNullOrEmpty(path)) gs.Add(new AudioMixerGroup(path));
 			m_Groups = gs.ToArray();
 			var ss = new List<AudioMixerSnapshot>();
 			if (snapshots != null)
@@ -122,17 +122,13 @@ namespace UnityEngine.Audio
 
 	public class AudioMixerGroup : Object
 	{
-		internal readonly AudioMixer m_Mixer;
 		internal readonly string m_Path;
 
-		internal AudioMixerGroup(AudioMixer mixer, string path)
+		internal AudioMixerGroup(string path)
 		{
-			m_Mixer = mixer;
 			m_Path = path;
 			name = path.Substring(path.LastIndexOf('/') + 1);
 		}
-
-		public AudioMixer audioMixer { get { return m_Mixer; } }
 	}
 
 	public class AudioMixerSnapshot : Object
@@ -144,8 +140,6 @@ namespace UnityEngine.Audio
 			m_Mixer = mixer;
 			this.name = name;
 		}
-
-		public AudioMixer audioMixer { get { return m_Mixer; } }
 
 		// Moves the mixer to this snapshot (over timeToReach seconds in Unity; at once here).
 		public void TransitionTo(float timeToReach) { m_Mixer.SetSnapshot(this); }

@@ -25,18 +25,12 @@ namespace UnityEngine
 		public static string dataPath { get { return Dir("Data"); } }
 		public static string persistentDataPath { get { return Dir("Persistent"); } }
 		public static string temporaryCachePath { get { return Dir("Cache"); } }
-		public static string streamingAssetsPath { get { return Dir("StreamingAssets"); } }
 
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static string version { get; set; } = "1.0.0";
 		public static string identifier { get; set; } = "com.example.game";
-		public static string productName { get; set; } = "Game";
-		public static string unityVersion { get { return "5.6.0f3"; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool isQuitting { get; private set; }

@@ -23,7 +23,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static bool s_InFixedUpdate;
 
-		class InvokeEntry { public MonoBehaviour Target; public string Method; public float Time; public float Repeat; }
+		class InvokeEntry { public MonoBehaviour Target; public string Method; public float Time; }
 
 		// Seconds of game time one frame takes (the player runs about 60 frames a second).
 		public static float FrameTime = 1f / 60f;
@@ -76,7 +76,7 @@ namespace UnityEngine
 				{
 					mb.m_Started = true;
 					object r = Call(mb, "Start");
-					if (r is IEnumerator e) StartCoroutine(mb, e, "Start");
+					if (r is IEnumerator e) StartCoroutine(mb, e);
 				}
 			s_InFixedUpdate = true;
 			try { Each(list, "FixedUpdate"); } finally { s_InFixedUpdate = false; }
@@ -84,7 +84,7 @@ namespace UnityEngine
 			foreach (InvokeEntry inv in s_Invokes.ToArray())
 			{
 				if (inv.Time > Time.time) continue;
-				if (inv.Repeat < 0f) s_Invokes.Remove(inv); else inv.Time += Mathf.Max(inv.Repeat, 1e-5f);
+				s_Invokes.Remove(inv);
 				if (inv.Target) SendTo(inv.Target, inv.Method, null, false);
 			}
 			StepCoroutines(false);
@@ -187,7 +187,7 @@ namespace UnityEngine
 		internal static void RemoveComponent(Component c)
 		{
 			if (c.m_Destroyed) return;
-			if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); CancelInvoke(mb, null); }
+			if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); CancelInvoke(mb); }
 			c.m_Destroyed = true;
 			c.m_GameObject.m_Components.Remove(c);
 			s_Behaviours.Remove(c);
@@ -247,26 +247,19 @@ namespace UnityEngine
 			MethodInfo m = FindMethod(target.GetType(), name, value == null ? 0 : 1);
 			if (m == null) return false;
 			object r = Invoke(target, m, value);
-			if (r is IEnumerator e && target.isActiveAndEnabled) StartCoroutine(target, e, name);
+			if (r is IEnumerator e && target.isActiveAndEnabled) StartCoroutine(target, e);
 			return true;
 		}
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour target, string method, float time)
 		{
-			s_Invokes.Add(new InvokeEntry { Target = target, Method = method, Time = Time.time + time, Repeat = repeat });
+			s_Invokes.Add(new InvokeEntry { Target = target, Method = method, Time = Time.time + time });
 		}
-		internal static void CancelInvoke(MonoBehaviour target, string method)
-		{
-			s_Invokes.RemoveAll(i => ReferenceEquals(i.Target, target) && (method == null || i.Method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return s_Invokes.Any(i => ReferenceEquals(i.Target, target) && (method == null || i.Method == method));
-		}
+		internal static void CancelInvoke(MonoBehaviour target) { s_Invokes.RemoveAll(i => ReferenceEquals(i.Target, target)); }
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = methodName };
+			var c = new Coroutine { m_Owner = owner };
 			c.m_Stack.Push(routine);
 			owner.m_Coroutines.Add(c);
 			s_Coroutines.Add(c);

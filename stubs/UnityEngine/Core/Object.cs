@@ -17,9 +17,7 @@ namespace UnityEngine
 		public string name { get { return GetName(); } set { SetName(value); } }
 		internal virtual string GetName() { return m_Name; }
 		internal virtual void SetName(string value) { m_Name = value ?? ""; }
-		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return m_InstanceID; }
 		public override int GetHashCode() { return m_InstanceID; }
 		public override bool Equals(object other) { Object o = other as Object; return (other == null || !ReferenceEquals(o, null)) && this == o; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -56,12 +54,8 @@ namespace UnityEngine
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 		public static Object Instantiate(Object original) { return Instantiate(original, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
 		{
@@ -113,7 +107,4 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

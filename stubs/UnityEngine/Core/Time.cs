@@ -14,14 +14,9 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get { return Engine.InFixedUpdate ? fixedDeltaTime : s_Delta; } }
 		public static float unscaledDeltaTime { get { return s_Unscaled; } }
-		public static float smoothDeltaTime { get { return s_Delta; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-		public static float timeSinceLevelLoad { get { return time - s_LevelLoad; } }
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
-		static float s_LevelLoad;
 
 		internal static void BeginFrame(float dt)
 		{
@@ -31,7 +26,6 @@ namespace UnityEngine
 			time += s_Delta;
 			unscaledTime += dt;
 		}
-		internal static void LevelLoaded() { s_LevelLoad = time; }
 		internal static void Reset() { time = unscaledTime = s_Delta = s_Unscaled = 0f; timeScale = 1f; }
 	}
 }

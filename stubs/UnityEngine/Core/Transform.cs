@@ -92,23 +92,19 @@ namespace UnityEngine
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = Quaternion.Inverse(rotation) * (p - position);
 			Vector3 s = lossyScale;
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 		}
-		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 d = worldPosition - position;
 			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
 		}
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { LookAt(worldPosition); }
 
 		// Adding a RectTransform to an object swaps its Transform for one, keeping place and children.
 		internal Transform ReplaceWith(Type type)

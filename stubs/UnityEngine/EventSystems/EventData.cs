@@ -21,8 +21,6 @@ namespace UnityEngine.EventSystems
 		// Screen position of the pointer, its move since the last event, where it was pressed, and
 		// the scroll wheel's move.
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public Vector2 scrollDelta { get; set; }
 		public InputButton button { get; set; }
 	}

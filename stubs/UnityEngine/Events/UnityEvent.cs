@@ -10,8 +10,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -60,19 +58,5 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
 		public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
 		public void Invoke(T0 arg0, T1 arg1) { InvokeAll(arg0, arg1); }
-	}
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokeAll(arg0, arg1, arg2); }
-	}
-	[Serializable]
-	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { InvokeAll(arg0, arg1, arg2, arg3); }
 	}
 }

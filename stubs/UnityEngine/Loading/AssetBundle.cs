@@ -65,10 +65,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		public bool Contains(string name) { return !m_Unloaded && name != null && m_Loader.Source.Find(name).Count > 0; }
 
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 		public Object LoadAsset(string name, Type type)
 		{
 			if (type == null) throw new NullReferenceException("The input type cannot be null.");
@@ -76,8 +73,6 @@ namespace UnityEngine
 		}
 
 		// The asset and its sub-assets of the type (an image gives its Texture2D and sprites).
-		public Object[] LoadAssetWithSubAssets(string name) { return LoadAssetWithSubAssets(name, typeof(Object)); }
-		public T[] LoadAssetWithSubAssets<T>(string name) where T : Object { return LoadAssetWithSubAssets(name, typeof(T)).Cast<T>().ToArray(); }
 		public Object[] LoadAssetWithSubAssets(string name, Type type)
 		{
 			if (type == null) throw new NullReferenceException("The input type cannot be null.");

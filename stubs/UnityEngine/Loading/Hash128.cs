@@ -30,7 +30,5 @@ namespace UnityEngine
 		public bool Equals(Hash128 other) { return m_u32_0 == other.m_u32_0 && m_u32_1 == other.m_u32_1 && m_u32_2 == other.m_u32_2 && m_u32_3 == other.m_u32_3; }
 		public override bool Equals(object obj) { return obj is Hash128 h && Equals(h); }
 		public override int GetHashCode() { return (int)(m_u32_0 ^ (m_u32_1 * 31) ^ (m_u32_2 * 961) ^ (m_u32_3 * 29791)); }
-		public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-		public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
 	}
 }

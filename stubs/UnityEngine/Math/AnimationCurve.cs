@@ -43,8 +43,6 @@ namespace UnityEngine
 			set { m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
 		}
 
-		public int length { get { return m_Keys.Length; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
 
 		public float Evaluate(float time)
 		{

@@ -4,17 +4,12 @@ using System;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public sealed class Camera : Behaviour
 	{
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
-		public float depth { get; set; }
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-		public int cullingMask { get; set; } = -1;
 		// The viewport rectangle in normalized screen coordinates.
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 

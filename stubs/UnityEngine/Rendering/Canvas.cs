@@ -2,15 +2,10 @@
 // documented behaviour): their settings and values are kept; nothing is drawn.
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
 	[RequireComponent(typeof(RectTransform)), DisallowMultipleComponent]
 	public sealed class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
-		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
-		public Camera worldCamera { get; set; }
 		public float scaleFactor { get; set; } = 1f;
 	}
 
@@ -20,7 +15,6 @@ namespace UnityEngine
 		// Clamped to 0..1 as in Unity.
 		public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
 		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 		public bool ignoreParentGroups { get; set; }
 	}
 

@@ -1,18 +1,15 @@
 // Stand-in for Unity's Material (written fresh from Unity's documented behaviour): a shader and
-// named properties (floats, colours, vectors, textures with offset and scale) kept in memory.
+// named properties (colours, textures with offset and scale) kept in memory.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class Material : Object
 	{
-		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
 		Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 		Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
 		Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
-		int m_RenderQueue = -1;
 		// The renderer that made this material as its own copy (Renderer.material), if any.
 		internal Renderer m_Owner;
 
@@ -23,34 +20,23 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			name = source.name;
-			m_Floats = new Dictionary<string, float>(source.m_Floats);
 			m_Colors = new Dictionary<string, Color>(source.m_Colors);
-			m_Vectors = new Dictionary<string, Vector4>(source.m_Vectors);
 			m_Textures = new Dictionary<string, Texture>(source.m_Textures);
 			m_Offsets = new Dictionary<string, Vector2>(source.m_Offsets);
 			m_Scales = new Dictionary<string, Vector2>(source.m_Scales);
-			m_RenderQueue = source.m_RenderQueue;
 		}
 		internal override Object CloneAsset() { return new Material(this) { name = name + "(Clone)" }; }
 
 		public Shader shader { get; set; }
-		public int renderQueue { get { return m_RenderQueue; } set { m_RenderQueue = value; } }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { m_Offsets["_MainTex"] = value; } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { m_Scales["_MainTex"] = value; } }
 
-		public bool HasProperty(string propertyName)
-		{
-			return m_Floats.ContainsKey(propertyName) || m_Colors.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName) || m_Textures.ContainsKey(propertyName);
-		}
 
-		public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
-		public float GetFloat(string propertyName) { return m_Floats.TryGetValue(propertyName, out float v) ? v : 0f; }
 		public void SetColor(string propertyName, Color value) { m_Colors[propertyName] = value; }
 		public Color GetColor(string propertyName) { return m_Colors.TryGetValue(propertyName, out Color v) ? v : Color.clear; }
-		public void SetVector(string propertyName, Vector4 value) { m_Vectors[propertyName] = value; }
 		public void SetTexture(string propertyName, Texture value) { m_Textures[propertyName] = value; }
 		public Texture GetTexture(string propertyName) { return m_Textures.TryGetValue(propertyName, out Texture v) ? v : null; }
 		Vector2 GetTextureOffset(string propertyName) { return m_Offsets.TryGetValue(propertyName, out Vector2 v) ? v : Vector2.zero; }

@@ -9,10 +9,6 @@ namespace UnityEngine
 	{
 		Material[] m_Materials = new Material[0];
 
-		public bool enabled { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 
 		public Material sharedMaterial
 		{

@@ -5,8 +5,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
 	public class Texture : Object
 	{
@@ -14,8 +12,6 @@ namespace UnityEngine
 		protected Texture() { }
 		public virtual int width { get { return m_Width; } }
 		public virtual int height { get { return m_Height; } }
-		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 	}
 
 	public sealed class Texture2D : Texture

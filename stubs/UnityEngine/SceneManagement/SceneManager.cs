@@ -13,10 +13,7 @@ namespace UnityEngine.SceneManagement
 	{
 		readonly int m_Handle;
 		internal Scene(int handle) { m_Handle = handle; }
-		public int handle { get { return m_Handle; } }
 		public string name { get { return m_Handle == -1 ? "DontDestroyOnLoad" : m_Handle == SceneManager.s_ActiveHandle ? SceneManager.s_ActiveName : ""; } }
-		public bool isLoaded { get { return m_Handle == SceneManager.s_ActiveHandle; } }
-		public bool IsValid() { return m_Handle != 0; }
 	}
 
 	public static class SceneManager
@@ -28,7 +25,6 @@ namespace UnityEngine.SceneManagement
 
 		// Builds the named scene's root objects; set by the host.
 		public static Action<string> sceneBuilder;
-		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
 		public static Scene GetActiveScene() { return new Scene(s_ActiveHandle); }
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -58,11 +54,9 @@ namespace UnityEngine.SceneManagement
 				if (go.transform.m_Parent == null && !go.m_DontDestroy) go.DestroyNow();
 			s_ActiveHandle++;
 			s_ActiveName = name;
-			Time.LevelLoaded();
 			if (sceneBuilder != null) sceneBuilder(name);
 			else Debug.LogError("Scene '" + name + "' couldn't be loaded: no scene builder");
 			if (op != null) { op.progress = 1f; op.isDone = true; }
-			sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
 		}
 	}
 }

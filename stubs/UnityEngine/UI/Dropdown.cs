@@ -16,22 +16,17 @@ namespace UnityEngine.UI
 		public class OptionData
 		{
 			[SerializeField] string m_Text;
-			[SerializeField] Sprite m_Image;
 
 			public OptionData() { }
 			public OptionData(string text) { m_Text = text; }
-			public OptionData(Sprite image) { m_Image = image; }
-			public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
 
 			public string text { get { return m_Text; } set { m_Text = value; } }
-			public Sprite image { get { return m_Image; } set { m_Image = value; } }
 		}
 
 		[Serializable] public class DropdownEvent : UnityEvent<int> { }
 
 		[SerializeField] RectTransform m_Template;
 		[SerializeField] Text m_CaptionText;
-		[SerializeField] Text m_ItemText;
 		[SerializeField] int m_Value;
 		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
 		[SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
@@ -40,7 +35,6 @@ namespace UnityEngine.UI
 
 		public RectTransform template { get { return m_Template; } set { m_Template = value; } }
 		public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-		public Text itemText { get { return m_ItemText; } set { m_ItemText = value; } }
 		public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
 		public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 

@@ -39,7 +39,6 @@ namespace UnityEngine.UI
 		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public bool isFocused { get { return m_HasFocus; } }
 
 		public void ActivateInputField()
 		{

@@ -14,8 +14,6 @@ namespace UnityEngine.UI
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
-		[SerializeField] protected float m_Spacing;
-		public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
 	}
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }

@@ -25,7 +25,6 @@ namespace UnityEngine.UI
 
 		public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; if (graphic != null) graphic.SetVerticesDirty(); } }
 		public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; if (graphic != null) graphic.SetVerticesDirty(); } }
-		public bool useGraphicAlpha { get { return m_UseGraphicAlpha; } set { m_UseGraphicAlpha = value; if (graphic != null) graphic.SetVerticesDirty(); } }
 
 		// Copies verts[start..end) to the end of the list and turns the originals into the shadow,
 		// so the shadow comes first and is drawn beneath.

@@ -45,7 +45,6 @@ namespace UnityEngine.UI
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
 		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-		public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
 		public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }

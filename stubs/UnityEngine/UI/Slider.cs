@@ -1,5 +1,5 @@
 // Stand-in for Unity UI's Slider (written fresh from Unity's documented behaviour): a value
-// clamped to minValue..maxValue (whole when wholeNumbers), raising onValueChanged when it changes.
+// clamped to its minimum..maximum (whole when set so), raising its change event when it changes.
 using System;
 using UnityEngine.Events;
 
@@ -15,15 +15,11 @@ namespace UnityEngine.UI
 		[SerializeField] protected float m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
 		public virtual float value
 		{
 			get { return m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value; }
 			set { Set(value, true); }
 		}
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		void Set(float input, bool sendCallback)
 		{

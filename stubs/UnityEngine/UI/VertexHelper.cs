@@ -13,14 +13,10 @@ namespace UnityEngine.UI
 
 		public VertexHelper() { }
 
-		public int currentVertCount { get { return m_Verts.Count; } }
-		public int currentIndexCount { get { return m_Indices.Count; } }
 
 		public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
 		public void Dispose() { Clear(); }
 
-		public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
-		public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
 
 		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
 		{
@@ -28,7 +24,6 @@ namespace UnityEngine.UI
 			v.position = position; v.color = color; v.uv0 = uv0;
 			m_Verts.Add(v);
 		}
-		public void AddVert(UIVertex v) { m_Verts.Add(v); }
 		public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
 
 		public void GetUIVertexStream(List<UIVertex> stream)
