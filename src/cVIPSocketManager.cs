@@ -49,8 +49,8 @@ public class cVIPSocketManager : cSingleton<cVIPSocketManager>
 			}
 		}
 		// Skips handlers whose delegate has no target, such as instance handlers bound to an
-		// object that no longer exists.
-		if (runObj != null && runObj.block.Target != null) {
+		// object that no longer exists (Target is an object: only Equals sees a destroyed one as null).
+		if (runObj != null && runObj.block.Target != null && !runObj.block.Target.Equals(null)) {
 			runObj.block(runObj.evt);
 		}
 

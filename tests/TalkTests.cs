@@ -137,6 +137,29 @@ public class TalkTests : GameHost
 	}
 
 	[Fact]
+	public void LeavingAtOnceAfterASendThrowsNothingAndTheServerKeepsTheMessage()
+	{
+		using (new ServerHost(Quick))
+		{
+			OpenTalk(Asakura);
+			var errors = new List<string>();
+			Application.LogCallback record = (text, trace, type) => { if (type == LogType.Exception && text.Contains("cTalkAgent")) errors.Add(text); };
+			Application.logMessageReceived += record;
+			Type("さようなら");
+			// Its answer and the reply reach the socket in the frame that leaves the scene; they are
+			// handled after the agent is gone.
+			System.Threading.Thread.Sleep(1000);
+			scene.OnChangeToHomeScene();
+			Assert.True(Soon(() => cSystem.SceneCtrl.Scene is cSceneHome));
+			Frames(5);
+			Application.logMessageReceived -= record;
+			Assert.Empty(errors);
+			var kept = Call(new GetMessage { fromOrToMemberId = AsakuraMember, limit = 20 }).GetAPI<ResGetMessage>().messages;
+			Assert.Contains(kept, m => m.body == "さようなら");
+		}
+	}
+
+	[Fact]
 	public void AStampAndAPresentAreSentFromTheirPickersAndAnswered()
 	{
 		using (new ServerHost(Quick))
