@@ -11,6 +11,15 @@ using Library.Common;
 public abstract class cLocalizeItem : cMonoBehaviourEx, ILocazable
 {
     /// <summary>
+    /// Localizes once, when the component starts.
+    /// </summary>
+    protected override void Start()
+    {
+        base.Start();
+        Localize();
+    }
+
+    /// <summary>
     /// ローカライズ処理
     /// インターフェイスの実装
     /// ローカライズ対象のコンポーネントに、

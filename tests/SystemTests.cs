@@ -79,7 +79,8 @@ public class SystemTests : GameHost
 	{
 		var label = new GameObject("label").AddComponent<cLocalizeItemText>();
 		SceneData.Set(label, "m_Property", "button_retry");
-		label.Localize();
+		// The label localizes itself when it starts.
+		Frames(1);
 		Assert.Equal("再試行", label.GetComponent<Text>().text);
 
 		cSystem.LocalizeMgr.Language = SystemLanguage.English;
