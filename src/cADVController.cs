@@ -5,6 +5,8 @@ using UnityEngine.Events;
 
 [DisallowMultipleComponent]
 [RequireComponent(typeof(iADVResourceLoader))]
+// Starts before the scenes that use it, so their ReadyToStart changes the defaults Start sets.
+[DefaultExecutionOrder(-1)]
 public class cADVController : cMonoBehaviourEx
 {
 	/// <summary>

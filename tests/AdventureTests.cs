@@ -95,6 +95,8 @@ public class AdventureTests : GameHost
 			var c = scene.GetComponentInChildren<cADVController>();
 
 			Assert.True(Until(() => WaitsForTouch(c), 3000, true));
+			// In the window the setting names (the adventure one), with the profile's name.
+			Assert.Same(c.textWindows[0], c.GetActivateMessageWindow());
 			Assert.Equal("もしもし、タロウさん？　浅倉彩花です。", Shown(c));
 			Assert.Equal("浅倉彩花", SceneData.Text(c.GetActivateMessageWindow().namePane.transform, "Label"));
 			var chara = c.spriteController.GetCharacter(ADV.StandPosition.Center);

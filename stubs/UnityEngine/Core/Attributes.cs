@@ -1,5 +1,6 @@
 // Stand-in for the attributes of Unity's scripting API (written fresh from Unity's documented
-// behaviour). RequireComponent is honoured by AddComponent; the others only mark code.
+// behaviour). RequireComponent is honoured by AddComponent, DefaultExecutionOrder by the frame
+// loop; the others only mark code.
 using System;
 
 namespace UnityEngine
@@ -28,6 +29,9 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 	[AttributeUsage(AttributeTargets.Class, Inherited = false)] public sealed class DisallowMultipleComponent : Attribute { }
+	// The class's place in the script execution order (honoured by the frame loop); lower runs first.
+	[AttributeUsage(AttributeTargets.Class)]
+	public class DefaultExecutionOrder : Attribute { public DefaultExecutionOrder(int order) { this.order = order; } public int order { get; } }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class CreateAssetMenuAttribute : Attribute
 	{

@@ -21,6 +21,7 @@ namespace UnityEngine
 		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		static readonly Queue<Action> s_Posted = new Queue<Action>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
+		static readonly Dictionary<Type, int> s_Orders = new Dictionary<Type, int>();
 		static bool s_InFixedUpdate;
 
 		class InvokeEntry { public MonoBehaviour Target; public string Method; public float Time; }
@@ -122,6 +123,15 @@ namespace UnityEngine
 			finally { s_Constructing = prev; }
 		}
 
+		// Unity's script execution order: a class's DefaultExecutionOrder, 0 without one; the frame's
+		// messages (Start, Update, ...) go to lower ones first, then in creation order.
+		static int Order(Component c)
+		{
+			Type t = c.GetType();
+			if (!s_Orders.TryGetValue(t, out int order)) s_Orders[t] = order = t.GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
+			return order;
+		}
+
 		// A new component on an active object gets Awake and, when enabled, OnEnable at once.
 		internal static void ComponentAdded(Component c)
 		{
@@ -130,12 +140,12 @@ namespace UnityEngine
 			if (b.m_Enabled && !b.m_Destroyed) Call(b, "OnEnable");
 		}
 		// A script joins the frame loop when it wakes, so Start and Update run in the order the
-		// scripts woke.
+		// scripts woke (within their execution order).
 		static void Awaken(Behaviour b)
 		{
 			if (b.m_Awoken) return;
 			b.m_Awoken = true;
-			s_Behaviours.Add(b);
+			s_Behaviours.Insert(s_Behaviours.FindLastIndex(x => Order(x) <= Order(b)) + 1, b);
 			Call(b, "Awake");
 		}
 
