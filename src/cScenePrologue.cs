@@ -9,6 +9,9 @@ public class cScenePrologue : VIPSceneBase {
 	[Header("Home")]
 	public cPrologueProfilePane profilePane;
 
+	// The profile sent, kept in the game state once the server says yes.
+	VIP.PlayerProfile updatingProfile = null;
+
 
 	/// <summary>
 	/// A non-empty name means registration already happened, so FirstStep is pushed to Finished and
@@ -103,6 +106,7 @@ public class cScenePrologue : VIPSceneBase {
 			api.birthday = birthdayValue.date;
 			api.birthdayMask = birthdayValue.mask;
 			api.personality = personality;
+			this.updatingProfile = new VIP.PlayerProfile() { name = name, birthday = api.birthday, birthdayMask = api.birthdayMask, personality = personality };
 			cSystem.VIPServerMgr.Post(this, api, cVIPServerConnectManager.AutoIndicator.Full, true, false);
 		});
 		Utils.UseNegativeButton(pu, "button_no");
@@ -126,6 +130,7 @@ public class cScenePrologue : VIPSceneBase {
 			// Only the server's yes to updateProfile moves on; the form stays for another try.
 			var res = VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResUpdateProfile>(responses);
 			if (res == null || !res.status) return;
+			cSystem.VIPGameMgr.SetPlayerProfile(this.updatingProfile);
 			this.profilePane.SafeSetActivate(false);
 			// FirstStep is saved before Finish so that a crash between the two steps resumes
 			// without asking again.

@@ -78,6 +78,8 @@ public class PrologueTests : GameHost
 			SceneData.Click(confirm, "m_RightButton");
 			Assert.True(Until(() => scene.GetComponent<PlayMakerFSM>().SentEvents.Contains("TO_NEXT"), 3000, true));
 			Assert.Equal(cVIPPrologue.eFirstStep.Finished, cSystem.PrefMgr.SaveData.FirstStep);
+			// The game keeps it too (the first voice-mail calls the player by this name).
+			Assert.Equal("Mika", cSystem.VIPGameMgr.playerProfile.name);
 
 			// The server holds what was sent.
 			var profile = SceneData.Call(SceneData.GameData("profile")).GetAPI<VIPNetworkAPI.ResGetGameData>().profile;
