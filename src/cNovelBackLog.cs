@@ -54,6 +54,8 @@ public class cNovelBackLog : cMonoBehaviourEx
 
     public void AddName(string name)
     {
+        AddNewComponent();
+        current.text += name + "\n";
     }
 
     public void AddSelected(string value)

@@ -113,9 +113,9 @@ public class AdventureTests : GameHost
 			Assert.EndsWith("……また、かけるね。", Shown(c));
 			Assert.Equal(2, chara.faceNumber);
 			Assert.Equal(1, cSystem.VIPGameMgr.GetScriptVariable("@prologue_asakura_answer").IntValue);
-			// The backlog (hidden until opened) holds the pages as shown and the choice.
+			// The backlog (hidden until opened) holds the speaker, the pages as shown and the choice.
 			var log = string.Concat(c.backLog.view.content.GetComponentsInChildren<Text>(true).Select(t => t.text));
-			Assert.Contains("もしもし、タロウさん？", log);
+			Assert.Contains("浅倉彩花\nもしもし、タロウさん？", log);
 			Assert.Contains(">> また今度", log);
 			c.OnClick();
 
