@@ -96,6 +96,7 @@ public sealed class cDebugManager : cSingleton<cDebugManager>
     /// </summary>
     public void OnSaveSaveData_Clicked()
     {
+        cSystem.PrefMgr.SaveSystem();
     }
 
     /// <summary>
@@ -104,6 +105,8 @@ public sealed class cDebugManager : cSingleton<cDebugManager>
     /// <param name="value">変更結果</param>
     public void OnWindowShowAllocator_OnChanged(bool value)
     {
+        cSystem.PrefMgr.SaveData.IsShowAllocator = value;
+        m_WindowSetting.ShowAllocator(value);
     }
 
     /// <summary>
@@ -112,6 +115,8 @@ public sealed class cDebugManager : cSingleton<cDebugManager>
     /// <param name="value">変更結果</param>
     public void OnWindowShowDebugLog_OnChanged(bool value)
     {
+        cSystem.PrefMgr.SaveData.IsShowDebugLog = value;
+        m_WindowSetting.ShowDebugLog(value);
     }
 
     /// <summary>
@@ -120,6 +125,8 @@ public sealed class cDebugManager : cSingleton<cDebugManager>
     /// <param name="value">変更結果</param>
     public void OnWindowShowManagerInfo_OnChanged(bool value)
     {
+        cSystem.PrefMgr.SaveData.IsShowManagerInfo = value;
+        m_WindowSetting.ShowManagerInfo(value);
     }
 
     /// <summary>
@@ -428,6 +435,8 @@ public sealed class cDebugManager : cSingleton<cDebugManager>
             {
                 if (cSystem.PrefMgr)
                 {
+                    // Of the user's values the preferences hold the member id only.
+                    m_UserUserID.text = cSystem.PrefMgr.AccountData.MemberId.ToString();
                 }
 
                 if (cSystem.LobiMgr && cSystem.LobiMgr.IsSignUp)

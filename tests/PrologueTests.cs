@@ -117,4 +117,37 @@ public class PrologueTests : GameHost
 			Assert.False(cSystem.PrefMgr.AccountData.HasAccount());
 		}
 	}
+
+	[Fact]
+	public void TheDebugOverlaysTogglesHideAndShowItsPartsAndItsSaveKeepsThem()
+	{
+		Open<cSceneCaution>("Caution");
+		// The overlay's parts, as its prefab holds them.
+		var debug = cSystem.DebugMgr;
+		var window = SceneData.Get(debug, "m_WindowSetting");
+		var allocator = SceneData.Child<RectTransform>(debug, "allocator").gameObject;
+		var log = SceneData.Child<RectTransform>(debug, "log");
+		var info = SceneData.Child<RectTransform>(debug, "info").gameObject;
+		var id = SceneData.Child<Text>(debug, "id");
+		SceneData.Set(window, "m_Allocator", allocator);
+		SceneData.Set(window, "m_DebugLog", log);
+		SceneData.Set(window, "m_ManagerInfo", info);
+		SceneData.Set(window, "m_UserInfo", SceneData.Child<RectTransform>(debug, "user").gameObject);
+		SceneData.Set(window, "m_UserUserID", id);
+
+		debug.OnWindowShowAllocator_OnChanged(false);
+		debug.OnWindowShowDebugLog_OnChanged(false);
+		debug.OnWindowShowManagerInfo_OnChanged(false);
+		Assert.False(allocator.activeSelf || log.gameObject.activeSelf || info.activeSelf);
+		debug.OnWindowShowAllocator_OnChanged(true);
+		Assert.True(allocator.activeSelf);
+		Frames(1);
+		Assert.Equal(cSystem.PrefMgr.AccountData.MemberId.ToString(), id.text);
+
+		// The save button writes the choices to the preference file.
+		debug.OnSaveSaveData_Clicked();
+		cSystem.PrefMgr.SaveData.IsShowAllocator = false;
+		cSystem.PrefMgr.LoadSystem();
+		Assert.True(cSystem.PrefMgr.SaveData.IsShowAllocator);
+	}
 }
