@@ -18,8 +18,6 @@ public class cHomeCharInfo : cMonoBehaviourEx
 
 	cLargePopup popup;
 	GameObject profile;
-	// The bundle the profile was requested from, given back on close.
-	string profileBundle;
 
 	/// <summary>
 	/// Fills the card for one character and shows it. It may be called again while open, so every
@@ -49,7 +47,6 @@ public class cHomeCharInfo : cMonoBehaviourEx
 		// The profile prefab arrives asynchronously. Notify receives it and OnLoadProfile places
 		// it in the view.
 		var bundle = cSystem.DatabaseMgr.GetAssetBundleInfo(path.bundleName);
-		profileBundle = path.bundleName;
 
 		// 読み込みリクエスト作成
 		var request = cAssetBundleManager.tagRequestConfig.Create(bundle.Hash, bundle.CRC);
@@ -115,12 +112,12 @@ public class cHomeCharInfo : cMonoBehaviourEx
 
 		this.popup = GetComponent<cLargePopup>();
 
-		// On close, destroys the profile and gives back the reference on the bundle it came from
-		// (the one the character master names), so an unshared bundle is unloaded.
+		// On close, destroys the profile and releases the "charprof" bundle, so the next open
+		// loads it fresh.
 		this.popup.onClosed.AddListener(() =>
 		{
 			ClearProfile();
-			cSystem.AssetBundleMgr.Release(profileBundle, false);
+			cSystem.AssetBundleMgr.Release("charprof", true);
 		});
 	}
 

@@ -23,31 +23,31 @@ public class PoolTests : GameHost
 			int refs = bundles.GetReferenceCount("core");
 
 			var events = new List<string>();
-			Assert.True(pool.SetObjectPool("core", "profile/profile_sonozaki", typeof(GameObject), false,
+			Assert.True(pool.SetObjectPool("charprof", "profile/profile_sonozaki", typeof(GameObject), false,
 				d => events.Add("complete"), d => events.Add("error"), d => events.Add("timeout"),
 				d => events.Add("awake " + (d.CreateObj.GameObject != null)), d => events.Add("destroy")));
 			Assert.Equal(1, pool.LoadCount);
 			Assert.True(Until(() => events.Count > 0, 3000, true));
 			Assert.Equal(0, pool.LoadCount);
-			Assert.Equal(refs + 1, bundles.GetReferenceCount("core"));
+			Assert.Equal(1, bundles.GetReferenceCount("charprof"));
 			// A loaded entry is kept: the second call loads nothing and registers no callback.
-			Assert.True(pool.SetObjectPool("core", "profile/profile_sonozaki", typeof(GameObject), false, d => events.Add("again")));
+			Assert.True(pool.SetObjectPool("charprof", "profile/profile_sonozaki", typeof(GameObject), false, d => events.Add("again")));
 			Frames(2);
 			Assert.Equal(new[] { "complete" }, events);
-			Assert.Equal(refs + 1, bundles.GetReferenceCount("core"));
+			Assert.Equal(1, bundles.GetReferenceCount("charprof"));
 
 			// One inactive copy, made once, under a holder named after the entry.
-			GameObject copy = pool.GetReAttachShaderGameObject("core", "profile/profile_sonozaki");
-			Assert.Same(copy, pool.GetReAttachShaderGameObject("core", "profile/profile_sonozaki"));
+			GameObject copy = pool.GetReAttachShaderGameObject("charprof", "profile/profile_sonozaki");
+			Assert.Same(copy, pool.GetReAttachShaderGameObject("charprof", "profile/profile_sonozaki"));
 			Assert.False(copy.activeSelf);
 			Assert.Equal("profile_sonozaki", copy.name);
-			Assert.Equal("core_profile/profile_sonozaki", copy.transform.parent.name);
+			Assert.Equal("charprof_profile/profile_sonozaki", copy.transform.parent.name);
 
 			// DestoryAwake still sees the copy; Destory comes after; the bundle reference goes back.
-			pool.Release("core", "profile/profile_sonozaki");
+			pool.Release("charprof", "profile/profile_sonozaki");
 			Assert.Equal(new[] { "complete", "awake True", "destroy" }, events);
-			Assert.Equal(refs, bundles.GetReferenceCount("core"));
-			Assert.Null(pool.GetObjectPoolData("core", "profile/profile_sonozaki"));
+			Assert.Equal(0, bundles.GetReferenceCount("charprof"));
+			Assert.Null(pool.GetObjectPoolData("charprof", "profile/profile_sonozaki"));
 			Frames(1);
 			Assert.True(copy == null);
 

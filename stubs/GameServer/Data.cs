@@ -43,7 +43,7 @@ namespace GameServer
 			public float[] FrontColor;
 			public string HomeIconPath { get { return "core:icon/home_" + Key; } }
 			public string TalkIconPath { get { return "core:icon/talk_" + Key; } }
-			public string ProfilePrefabPath { get { return "core:profile/profile_" + Key; } }
+			public string ProfilePrefabPath { get { return "charprof:profile/profile_" + Key; } }
 			// The stand picture a date shows (an ADV character prefab, a placeholder from Scripts.cs).
 			public string StandPath { get { return "adv:character/" + Key; } }
 		}
