@@ -1,77 +1,61 @@
 using System.Collections.Generic;
+using System.Linq;
 using Library.Common;
-using UnityEngine;
+using VIPNetworkAPI;
 using Xunit;
 
-// Job 8: the HTTP queue (cConnectionManager and cConnectionItem) against a local HTTP listener.
+// Job 8: the HTTP queue (cConnectionManager and cConnectionItem) as the game joins it, through
+// cVIPServerConnectManager, against a local HTTP listener that answers in the body cipher. (The
+// timeout is met in NetworkTests.)
 public class HttpQueueTests : GameHost
 {
-	// Stands for a caller of the queue: adds its request on ConnectBegin and records the notices.
-	public class Requester : cMonoBehaviourEx
-	{
-		public string Url;
-		public readonly List<string> Notices = new List<string>();
-		public override bool Notify(cMonoBehaviourEx subject)
-		{
-			subject.EachSubject<cConnectionItem>(data =>
-			{
-				if (data.Command == cnxDefine.eSendType.ConnectBegin) ((cConnectionItem)subject).CreateWWW(Url);
-				else Notices.Add(data.Command + (data[0] is WWW www ? ":" + www.text : data[0] is string e ? ":" + e : ""));
-			});
-			return base.Notify(subject);
-		}
-	}
-
-	Requester Request(string url, float timeout = -1)
-	{
-		var r = new GameObject("requester").AddComponent<Requester>();
-		r.Url = url;
-		cSystem.ConnectMgr.ReserveRequest(r, false, timeout);
-		return r;
-	}
-
 	public HttpQueueTests() { Open<cSceneShop>("Shop"); }
 
-	[Fact]
-	public void RequestsRunOneAtATimeInOrderAndRetriesStayHidden()
-	{
-		using (var server = new Listener())
-		{
-			server.Failures = 2;
-			var first = Request(server.Url + "ok");
-			var flaky = Request(server.Url + "fail");
-			var last = Request(server.Url + "ok");
-			Assert.True(Until(() => last.Notices.Count > 0, 3000, true));
-			Assert.Equal(1, server.MostAtOnce);
-			Assert.Equal(new[] { "ConnectFinished:/ok" }, first.Notices);
-			// Two failures, then the third try (AutoRetryCount 2) succeeds without an error notice.
-			Assert.Equal(new[] { "ConnectFinished:/fail" }, flaky.Notices);
-			Assert.Equal(5, server.Count);
+	static void Post(SceneData.Receiver r, APIObject api) { cSystem.VIPServerMgr.Post(r, api, cVIPServerConnectManager.AutoIndicator.None); }
 
-			server.Failures = 10;
-			var broken = Request(server.Url + "fail");
-			Assert.True(Until(() => broken.Notices.Count > 0, 3000, true));
-			Assert.Equal("ConnectError:500 Internal Server Error", broken.Notices[0]);
-		}
+	// The calls whose replies reached the observer, in order.
+	static IEnumerable<string> Answered(SceneData.Receiver r)
+	{
+		return r.Notices.Where(n => n.Command == cnxDefine.eSendType.ConnectFinished).Select(n => ((List<APIObject>)n[cVIPServerConnectManager.NotifyArg_Finish_Request])[0].GetName());
 	}
 
 	[Fact]
-	public void ATimeoutIsReportedAndAPauseHoldsTheQueue()
+	public void CallsRunOneAtATimeInOrderRetriesStayHiddenAndAnErrorHoldsTheQueueUntilRetried()
 	{
 		using (var server = new Listener())
 		{
-			cSystem.ConnectMgr.AutoRetryCount = 0;
-			var slow = Request(server.Url + "hang", 0.2f);
-			Assert.True(Until(() => slow.Notices.Count > 0, 3000, true));
-			Assert.Equal(new[] { "ConnectTimeOut" }, slow.Notices);
+			// getDomain names the listener's "fail" folder as the API domain; other calls get an empty reply.
+			server.Body = path => VIPNetworkHelper.Encode(!path.EndsWith("/getDomain") ? new Dictionary<string, object>()
+				: new Dictionary<string, object> { ["resGetDomain"] = new Dictionary<string, object> { ["domain"] = server.Url + "fail/", ["resourceDomain"] = server.Url } });
+			cNetworkMasterSetting.Instance.Items[0].url = server.Url + "fail/";
+			server.Failures = 2;
+			var r = SceneData.Receiver.Make();
+			Post(r, new CheckVersion());
+			Post(r, new CreateMember());
+			Post(r, new GetNews());
+			Assert.True(Until(() => r.Notices.Count == 4, 3000, true));
+			// Two failures, then the third try (AutoRetryCount 2) of getDomain succeeds without an
+			// error notice; the calls it held follow one at a time, in the order their threads
+			// reserve them.
+			Assert.Equal("getDomain", Answered(r).First());
+			Assert.Equal(new[] { "checkVersion", "createMember", "getNews" }, Answered(r).Skip(1).OrderBy(n => n));
+			Assert.Equal(1, server.MostAtOnce);
+			Assert.Equal(6, server.Count);
 
-			cSystem.ConnectMgr.PauseNetwork = true;
-			var held = Request(server.Url + "ok");
+			// A call that fails past its retries is reported and the game holds the queue; its retry
+			// goes first.
+			server.Failures = 10;
+			Post(r, new GetNews());
+			Assert.True(Until(() => r.Notices.Count == 5, 3000, true));
+			Assert.Equal(cnxDefine.eSendType.ConnectError, r.Notices[4].Command);
+			Post(r, new CheckVersion());
 			Frames(30);
-			Assert.Empty(held.Notices);
+			Assert.Equal(5, r.Notices.Count);
 			Assert.Equal(1, cSystem.ConnectMgr.RequestCount);
-			cSystem.ConnectMgr.PauseNetwork = false;
-			Assert.True(Until(() => held.Notices.Count > 0, 3000, true));
+			server.Failures = 0;
+			cSystem.VIPServerMgr.RetryLastConnect();
+			Assert.True(Until(() => r.Notices.Count == 7, 3000, true));
+			Assert.Equal(new[] { "getNews", "checkVersion" }, Answered(r).Skip(4));
 			Assert.Equal(0, cSystem.ConnectMgr.RequestCount);
 		}
 	}

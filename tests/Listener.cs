@@ -3,13 +3,14 @@ using System.Net;
 using System.Threading;
 
 /// A plain HTTP listener on 127.0.0.1 for the tests of the HTTP layer. It answers each request by
-/// its path: "/fail..." 500 until `Failures` runs out, "/hang..." never, anything else (e.g. "/ok") 200 with the
-/// path itself as the body.
+/// its path: "/fail..." 500 until `Failures` runs out, "/hang..." never, anything else (e.g. "/ok") 200 with
+/// `Body` of the path (by default the path itself).
 public sealed class Listener : IDisposable
 {
 	readonly HttpListener m_Listener = new HttpListener();
 	public readonly string Url;
 	public int Failures;
+	public Func<string, byte[]> Body = path => System.Text.Encoding.UTF8.GetBytes(path);
 	public int Hang = 3000;
 	public int Running, MostAtOnce, Count;
 	public Listener()
@@ -40,7 +41,7 @@ public sealed class Listener : IDisposable
 			Thread.Sleep(30);
 			bool fail = path.StartsWith("/fail") && Interlocked.Decrement(ref Failures) >= 0;
 			c.Response.StatusCode = fail ? 500 : 200;
-			byte[] body = System.Text.Encoding.UTF8.GetBytes(path);
+			byte[] body = Body(path);
 			c.Response.OutputStream.Write(body, 0, body.Length);
 			c.Response.Close();
 		}
