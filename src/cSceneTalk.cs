@@ -219,7 +219,9 @@ public class cSceneTalk : VIPSceneBase
 	IEnumerator Exiting()
 	{
 		cTalkSerialNetwork sn = this.GetComponent<cTalkSerialNetwork>();
-		yield return new WaitWhile(() => sn.HasItem());
+		// A sent message is stored once its reply comes, so leaving waits for that too.
+		cTalkAgent agent = this.GetComponent<cTalkAgent>();
+		yield return new WaitWhile(() => sn.HasItem() || agent.IsSending);
 
 		Utils.FastLoadScene(cSystem.SceneCtrl, cSceneName.Home);
 	}

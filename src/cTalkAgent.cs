@@ -179,6 +179,11 @@ public class cTalkAgent : cMonoBehaviourEx
 	public bool emitable { get; private set; }
 
 	/// <summary>
+	/// 返信待ちの送信あり (a sent message waits for its reply on the open socket)
+	/// </summary>
+	public bool IsSending { get { return emitable && sendingMessages.Count > 0; } }
+
+	/// <summary>
 	/// インスタンス開始
 	/// </summary>
 	protected override void Awake()

@@ -137,25 +137,31 @@ public class TalkTests : GameHost
 	}
 
 	[Fact]
-	public void LeavingAtOnceAfterASendThrowsNothingAndTheServerKeepsTheMessage()
+	public void LeavingRightAfterASendStoresTheMessageAndALateReplyThrowsNothing()
 	{
 		using (new ServerHost(Quick))
 		{
 			OpenTalk(Asakura);
 			var errors = new List<string>();
-			Application.LogCallback record = (text, trace, type) => { if (type == LogType.Exception && text.Contains("cTalkAgent")) errors.Add(text); };
+			Application.LogCallback record = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text + trace); };
 			Application.logMessageReceived += record;
+			// Leaving for Home waits for the reply, which stores the message.
 			Type("さようなら");
-			// Its answer and the reply reach the socket in the frame that leaves the scene; they are
-			// handled after the agent is gone.
-			System.Threading.Thread.Sleep(1000);
 			scene.OnChangeToHomeScene();
 			Assert.True(Soon(() => cSystem.SceneCtrl.Scene is cSceneHome));
+			var database = new DatabaseService();
+			database.SetupDB(false);
+			Assert.Contains(database.GetMessages(Asakura, 20), m => m.body == "さようなら");
+			database.Close();
+
+			// A scene loaded at once leaves her answer queued for the agent that is gone: skipped.
+			OpenTalk(Asakura, false);
+			Type("またね");
+			System.Threading.Thread.Sleep(1000);
+			Utils.FastLoadScene(cSystem.SceneCtrl, "Home");
 			Frames(5);
 			Application.logMessageReceived -= record;
 			Assert.Empty(errors);
-			var kept = Call(new GetMessage { fromOrToMemberId = AsakuraMember, limit = 20 }).GetAPI<ResGetMessage>().messages;
-			Assert.Contains(kept, m => m.body == "さようなら");
 		}
 	}
 
