@@ -49,9 +49,10 @@ public class HttpQueueTests : GameHost
 			Assert.True(Until(() => r.Notices.Count == 5, 3000, true));
 			Assert.Equal(cnxDefine.eSendType.ConnectError, r.Notices[4].Command);
 			Post(r, new CheckVersion());
+			// Reserved from its thread, it waits behind the failed call.
+			Assert.True(Until(() => cSystem.ConnectMgr.RequestCount == 1, 30, true));
 			Frames(30);
 			Assert.Equal(5, r.Notices.Count);
-			Assert.Equal(1, cSystem.ConnectMgr.RequestCount);
 			server.Failures = 0;
 			cSystem.VIPServerMgr.RetryLastConnect();
 			Assert.True(Until(() => r.Notices.Count == 7, 3000, true));
