@@ -332,10 +332,19 @@ public class TalkTests : GameHost
 	}
 
 	[Fact]
-	public void TheCharactersStageActionsArePushedDuringADateAndReopeningTalkRestoresThem()
+	public void TheCharactersStageActionsArePushedDuringADateAndComeBackWithTalkAndTheServersRestart()
 	{
-		using (new ServerHost("--reply-delay-ms", "300"))
+		string state = System.IO.Path.Combine(RunDirectory, "server-state.json");
+		int port;
+		Func<bool> shown = () =>
 		{
+			var stage = scene.GetComponent<cADVController>().spriteController;
+			return stage.GetAllObjects().Any(o => o.sourceName == "adv:object/heart")
+				&& UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == "bgm_date");
+		};
+		using (var server = new ServerHost("--reply-delay-ms", "300", "--state", state))
+		{
+			port = server.Port;
 			OpenTalk(Asakura);
 			RequestDate();
 			Assert.True(Soon(() => DateState == 3));
@@ -343,12 +352,6 @@ public class TalkTests : GameHost
 			// Her answer to a message in the date brings the stage's first step (an "actions" push).
 			input.textInputField.text = "楽しいね";
 			input.textInputField.onEndEdit.Invoke(input.textInputField.text);
-			Func<bool> shown = () =>
-			{
-				var stage = scene.GetComponent<cADVController>().spriteController;
-				return stage.GetAllObjects().Any(o => o.sourceName == "adv:object/heart")
-					&& UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == "bgm_date");
-			};
 			Assert.True(Soon(() => shown() && scene.GetComponent<cADVController>().spriteController.GetCharacter(ADV.StandPosition.Center, false)?.GetEffects().Contains(ADV.Effect.SplashHeart) == true));
 
 			// Talk opened again: the stage comes back from getEventTalkState (the effect is in it; the
@@ -356,6 +359,13 @@ public class TalkTests : GameHost
 			OpenTalk(Asakura, false);
 			Assert.True(Soon(shown));
 			Assert.Equal(new[] { "splashHeart" }, Call(new GetEventTalkState { charMemberId = AsakuraMember }).GetAPI<ResGetEventTalkState>().effects);
+		}
+		// The server started again on its state file keeps the stage (and the date).
+		using (new ServerHost("--state", state, "--port", port.ToString()))
+		{
+			SceneData.LoggedIn();
+			OpenTalk(Asakura, false);
+			Assert.True(Soon(shown));
 		}
 	}
 

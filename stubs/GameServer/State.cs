@@ -80,7 +80,7 @@ namespace GameServer
 	// A member's talk with one character: messages, closeness, the event stage and the date.
 	public sealed class CharState
 	{
-		public readonly int CharMemberId;
+		public int CharMemberId;
 		public readonly List<Message> Messages = new List<Message>();
 		// Closeness per UTC day.
 		public readonly SortedDictionary<DateTime, int> Closeness = new SortedDictionary<DateTime, int>();
@@ -99,8 +99,6 @@ namespace GameServer
 		public DateTime DateEndsAt;
 		// The next of Data.DateSteps to push during the date.
 		public int DateStep;
-
-		public CharState(int charMemberId) { CharMemberId = charMemberId; }
 
 		public int DateRemainTime(DateTime now)
 		{
@@ -295,7 +293,7 @@ namespace GameServer
 		{
 			var m = new Member { Id = m_NextMemberId++, RandKey = Crypto.RandomHex(16), Created = now };
 			m.Lov.Free = Data.StartFreeLov;
-			foreach (Data.Character c in Data.Characters) m.Chars[c.MemberId] = new CharState(c.MemberId);
+			foreach (Data.Character c in Data.Characters) m.Chars[c.MemberId] = new CharState { CharMemberId = c.MemberId };
 			foreach (Data.NewsText n in Data.WelcomeNews)
 				m.PrivateNews.Add(new News { NewsId = m_NextPrivateNewsId++, Type = 2, Date = now, Subject = n.Subject, Body = n.Body });
 			foreach (Data.GiftTemplate g in Data.WelcomeGifts)
