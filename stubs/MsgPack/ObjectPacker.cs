@@ -193,21 +193,10 @@ namespace MsgPack
 		// An integer as long (ulong above long.MaxValue), a float as float or double.
 		static object ReadNumber(ref MessagePackReader reader)
 		{
-			switch (reader.NextMessagePackType)
-			{
-				case MessagePackType.Integer:
-					if (reader.NextCode == MessagePackCode.UInt64)
-					{
-						ulong u = reader.ReadUInt64();
-						return u > long.MaxValue ? (object)u : (long)u;
-					}
-					return reader.ReadInt64();
-				case MessagePackType.Float:
-					if (reader.NextCode == MessagePackCode.Float32) return reader.ReadSingle();
-					return reader.ReadDouble();
-				default:
-					throw new FormatException("ObjectPacker: expected a number, found MessagePack code 0x" + reader.NextCode.ToString("x2"));
-			}
+			MessagePackType next = reader.NextMessagePackType;
+			if (next != MessagePackType.Integer && next != MessagePackType.Float)
+				throw new FormatException("ObjectPacker: expected a number, found MessagePack code 0x" + reader.NextCode.ToString("x2"));
+			return PlainMessagePack.Read(ref reader);
 		}
 
 		//=================================
