@@ -24,12 +24,15 @@ public class GameHost : IDisposable
 		SceneManager.sceneBuilder = name => { Commands.BuildScene(name); Commands.Wake(); };
 	}
 
-	/// Loads the scene as the game does (LoadSceneImmediate); returns it before its Start.
-	public static T Load<T>(string name) where T : cScene
+	/// Loads the scene as the game does (LoadSceneImmediate); returns it before its Start, or with
+	/// more frames run (2: after its Start).
+	public static T Load<T>(string name, int frames = 0) where T : cScene
 	{
 		Utils.FastLoadScene(cSystem.SceneCtrl, name);
 		Frames(1);
-		return UnityEngine.Object.FindObjectOfType<T>();
+		T scene = UnityEngine.Object.FindObjectOfType<T>();
+		Frames(frames);
+		return scene;
 	}
 
 	/// Opens the scene as the first scene and runs frames until its Start has run.

@@ -9,14 +9,6 @@ using Xunit;
 // Job 13: the Home scene against the game server stand-in.
 public class HomeTests : GameHost
 {
-	// The Home scene as the game opens it, after its Start.
-	static cSceneHome OpenHome()
-	{
-		var opened = Load<cSceneHome>("Home");
-		Frames(2);
-		return opened;
-	}
-
 	static List<cHomeEntryPane> Entries(cSceneHome home)
 	{
 		return home.entryContent.GetComponentsInChildren<cHomeEntryPane>().ToList();
@@ -53,7 +45,7 @@ public class HomeTests : GameHost
 				giftCount = 0,
 			});
 
-			var home = OpenHome();
+			var home = Load<cSceneHome>("Home", 2);
 			var fsm = home.GetComponent<PlayMakerFSM>();
 			Assert.Contains("TRANSITION", fsm.SentEvents);
 			Assert.Contains("screen:home", cSystem.VIPSystemMgr.GetGoogleAnalytics().DispatchedHits);
@@ -100,7 +92,7 @@ public class HomeTests : GameHost
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
 			SetContactStep(cVIPPrologue.eContactStep.Finished);
-			var home = OpenHome();
+			var home = Load<cSceneHome>("Home", 2);
 			int coreRefs = cSystem.AssetBundleMgr.GetReferenceCount("core");
 			var info = home.charInfo;
 
@@ -151,7 +143,7 @@ public class HomeTests : GameHost
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
 			SetContactStep(cVIPPrologue.eContactStep.Finished);
-			var home = OpenHome();
+			var home = Load<cSceneHome>("Home", 2);
 			var gift = home.giftPopup.GetComponent<cGiftPopup>();
 			home.OpenGift();
 			Assert.True(Until(() => gift.giftEntryPane.gameObject.activeSelf, 3000, true));
@@ -184,7 +176,7 @@ public class HomeTests : GameHost
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
 			cSystem.PrefMgr.SaveData.AddUncompleteAPI(new EndOfScenario());
-			var home = OpenHome();
+			var home = Load<cSceneHome>("Home", 2);
 			var fsm = home.GetComponent<PlayMakerFSM>();
 			Assert.Equal(new[] { "TRANSITION" }, fsm.SentEvents);
 			Assert.Empty(cSystem.VIPSystemMgr.GetGoogleAnalytics().DispatchedHits);
@@ -204,7 +196,7 @@ public class HomeTests : GameHost
 			SceneData.LoggedIn();
 			// Back from Asakura's voice-mail: the tutorial runs before the first talk.
 			SetContactStep(cVIPPrologue.eContactStep.CompleteAsakura);
-			var home = OpenHome();
+			var home = Load<cSceneHome>("Home", 2);
 			var fsm = home.GetComponent<PlayMakerFSM>();
 			var pages = (GameObject[])SceneData.Get(home.tutorial, "beforeTalk");
 			Assert.True(home.tutorial.gameObject.activeSelf);

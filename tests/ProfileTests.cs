@@ -9,14 +9,6 @@ using Xunit;
 // Job 19: the Profile scene, its edit panels, the closeness graph and the item list.
 public class ProfileTests : GameHost
 {
-	// The Profile scene as the game opens it, after its Start.
-	static cSceneProfile OpenProfile()
-	{
-		var opened = Load<cSceneProfile>("Profile");
-		Frames(2);
-		return opened;
-	}
-
 	// A panel's open and close as the scene's graph runs them (its slide takes 0.3 s).
 	static void OpenPanel(cSubPanelBase panel) { panel.OnOpen(); Frames(30); panel.OnOpened(); }
 	static void ClosePanel(cSubPanelBase panel) { panel.OnClose(); Frames(30); }
@@ -37,7 +29,7 @@ public class ProfileTests : GameHost
 			SceneData.LoggedIn();
 			// As the prologue leaves it.
 			cSystem.VIPGameMgr.SetPlayerProfile(new VIP.PlayerProfile { name = "ゆう", birthday = new DateTime(2000, 4, 5), birthdayMask = "YMD", prefecture = "東京都", personality = "明るく活発" });
-			var profile = OpenProfile();
+			var profile = Load<cSceneProfile>("Profile", 2);
 			var fsm = profile.GetComponent<PlayMakerFSM>();
 			Assert.Equal("ゆう", profile.editName.text);
 			Assert.Equal("2000年4月5日", profile.editBirthday.text);
@@ -118,7 +110,7 @@ public class ProfileTests : GameHost
 			// Asakura and Mochizuki can be contacted; Mochizuki's last four days.
 			cSystem.VIPGameMgr.SetScriptVariable("@contactStep", new NovelEngine.VarEntry((int)cVIPPrologue.eContactStep.CompleteMochizuki));
 			cSystem.VIPGameMgr.SetGameData(new ResGetGameData { keys = { "closeness" }, closeness = { new Closeness { charMemberId = 10003, closeness = new List<int> { 50, 30, 10, 0 } } } });
-			var profile = OpenProfile();
+			var profile = Load<cSceneProfile>("Profile", 2);
 			profile.ShowCloseness();
 			Assert.Equal("TO_SHOW_CLOSENESS", profile.GetComponent<PlayMakerFSM>().SentEvents.Last());
 			var panel = profile.GetComponentInChildren<cShowCloseness>(true);
@@ -153,7 +145,7 @@ public class ProfileTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			var profile = OpenProfile();
+			var profile = Load<cSceneProfile>("Profile", 2);
 			var panel = profile.GetComponentInChildren<cShowCloseness>(true);
 			var errors = new List<string>();
 			Application.LogCallback record = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
@@ -173,7 +165,7 @@ public class ProfileTests : GameHost
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
 			cSystem.VIPGameMgr.SetGameData(new ResGetGameData { keys = { "itemList" }, itemList = { new ItemStock { itemId = 4, count = 1 }, new ItemStock { itemId = 1, count = 3 }, new ItemStock { itemId = 2, count = 0 } } });
-			var profile = OpenProfile();
+			var profile = Load<cSceneProfile>("Profile", 2);
 			profile.ShowItems();
 			Assert.Equal("TO_SHOW_ITEMS", profile.GetComponent<PlayMakerFSM>().SentEvents.Last());
 			var panel = profile.GetComponentInChildren<cShowItems>(true);

@@ -6,14 +6,6 @@ using Xunit;
 // Job 12 (Prologue) and job 21 (the Debug scene).
 public class PrologueTests : GameHost
 {
-	// The Prologue scene as the game opens it, after its Start.
-	static cScenePrologue OpenPrologue()
-	{
-		var scene = Load<cScenePrologue>("Prologue");
-		Frames(2);
-		return scene;
-	}
-
 	[Fact]
 	public void TheFirstStepChoosesTheAdventureThePrologueOrHome()
 	{
@@ -48,7 +40,7 @@ public class PrologueTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			var scene = OpenPrologue();
+			var scene = Load<cScenePrologue>("Prologue", 2);
 			var pane = scene.profilePane;
 			Assert.False(pane.gameObject.activeSelf);
 			// The graph reaches MainLoop after the entry transition; then the form is shown.

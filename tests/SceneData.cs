@@ -75,8 +75,7 @@ public static class SceneData
 	/// The Loading scene started as its graph starts it (after its TRANSITION).
 	public static cSceneLoading StartLoading()
 	{
-		var loading = GameHost.Load<cSceneLoading>("Loading");
-		GameHost.Frames(2);
+		var loading = GameHost.Load<cSceneLoading>("Loading", 2);
 		loading.StartLoading();
 		return loading;
 	}

@@ -7,14 +7,6 @@ using Xunit;
 // Job 18: the Shop scene against the game server stand-in and the billing stand-in.
 public class ShopTests : GameHost
 {
-	// The Shop scene as the game opens it, after its Start.
-	static cSceneShop OpenShop()
-	{
-		var opened = Load<cSceneShop>("Shop");
-		Frames(2);
-		return opened;
-	}
-
 	static cItemShopListItem[] ItemRows(cSceneShop shop) { return shop.GetComponentInChildren<cItemShopList>().GetComponentsInChildren<cItemShopListItem>(); }
 
 	static string Lov(cSceneShop shop) { return ((cLiteNumber)SceneData.Get(shop.titleBar, "lovValue")).GetComponent<Text>().text; }
@@ -26,7 +18,7 @@ public class ShopTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			var shop = OpenShop();
+			var shop = Load<cSceneShop>("Shop", 2);
 			Assert.Contains("TRANSITION", shop.GetComponent<PlayMakerFSM>().SentEvents);
 			Assert.Equal("100", Lov(shop));
 			var rows = ItemRows(shop);
@@ -54,7 +46,7 @@ public class ShopTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			var shop = OpenShop();
+			var shop = Load<cSceneShop>("Shop", 2);
 
 			// 300 LOV for the necklace, with 100.
 			shop.BuyItem(3);
@@ -90,7 +82,7 @@ public class ShopTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			var shop = OpenShop();
+			var shop = Load<cSceneShop>("Shop", 2);
 			var products = shop.GetComponentInChildren<cIAPShopList>().GetComponentsInChildren<cIAPShopListItem>();
 			Assert.Equal(new[] { "LOV 120", "LOV 650", "LOV 1,400", "LOV 3,800" }, products.Select(p => p.title.text));
 			Assert.Equal("1,200", products[2].price.text);
@@ -111,7 +103,7 @@ public class ShopTests : GameHost
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
 			cSystem.VIPGameMgr.SetGameData(new ResGetGameData { keys = { "lov" }, lov = { free = 1234, payed = 56 } });
-			var shop = OpenShop();
+			var shop = Load<cSceneShop>("Shop", 2);
 			shop.OpenLegal();
 			Assert.True(shop.legalPopup.popup.IsOpen);
 			Assert.Equal(cSystem.VIPGameMgr.GetLegalText(), shop.legalPopup.scrollableText.Data.text);

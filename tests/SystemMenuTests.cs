@@ -9,14 +9,6 @@ using Xunit;
 // Job 20: the system menu's popups against the game server stand-in.
 public class SystemMenuTests : GameHost
 {
-	// The SystemMenu scene as the game opens it, after its Start.
-	static cSceneSystemMenu OpenMenu()
-	{
-		var opened = Load<cSceneSystemMenu>("SystemMenu");
-		Frames(2);
-		return opened;
-	}
-
 	static List<cContactPopupItem> Rows(cContactPopup contact) { return contact.GetComponentsInChildren<cContactPopupItem>().ToList(); }
 
 	static string Subject(cContactPopupItem row) { return ((cText)SceneData.Get(row, "subjectText")).Data.text; }
@@ -28,7 +20,7 @@ public class SystemMenuTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			var menu = OpenMenu();
+			var menu = Load<cSceneSystemMenu>("SystemMenu", 2);
 			var transfer = menu.transferCodePopup.GetComponent<cTransferCodePopup>();
 			menu.OpenTransferSetting();
 			Assert.True(Until(() => transfer.transferCodeText.Data.text.Length == 10, 3000, true));
@@ -52,7 +44,7 @@ public class SystemMenuTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			var menu = OpenMenu();
+			var menu = Load<cSceneSystemMenu>("SystemMenu", 2);
 			var setting = menu.systemSettingPopup.GetComponent<cSystemSettingPopup>();
 			menu.OpenSystemSetting();
 			Assert.True(setting.soundToggle.isOn);
@@ -85,7 +77,7 @@ public class SystemMenuTests : GameHost
 			SceneData.LoggedIn();
 			// An earlier refresh saw two unread answers.
 			cSystem.VIPGameMgr.SetGameData(new ResGetGameData { keys = { "unreadContactCount" }, unreadContactCount = 2 });
-			var menu = OpenMenu();
+			var menu = Load<cSceneSystemMenu>("SystemMenu", 2);
 			Assert.Equal("2", menu.unreadCount.GetComponent<Text>().text);
 			var contact = menu.contactPopup.GetComponent<cContactPopup>();
 			var form = contact.GetComponentInChildren<cContactPopupNew>(true);
@@ -128,7 +120,7 @@ public class SystemMenuTests : GameHost
 			var r = SceneData.Receiver.Make();
 			for (int i = 1; i <= 11; i++) cSystem.VIPServerMgr.Post(r, new PostContact { subject = "件名" + i, body = "本文" + i }, cVIPServerConnectManager.AutoIndicator.None);
 			Assert.True(Until(() => r.Notices.Count == 11, 3000, true));
-			menu = OpenMenu();
+			menu = Load<cSceneSystemMenu>("SystemMenu", 2);
 			contact = menu.contactPopup.GetComponent<cContactPopup>();
 			menu.OpenContact();
 			Assert.True(Until(() => Rows(contact).Count == 10, 3000, true));
@@ -149,7 +141,7 @@ public class SystemMenuTests : GameHost
 		{
 			Open<cSceneCaution>("Caution");
 			SceneData.LoggedIn();
-			var menu = OpenMenu();
+			var menu = Load<cSceneSystemMenu>("SystemMenu", 2);
 			var fsm = menu.GetComponent<PlayMakerFSM>();
 			Assert.Contains("TRANSITION", fsm.SentEvents);
 

@@ -7,19 +7,11 @@ using Xunit;
 // Job 11 (Title) and the dialogs every scene uses (cPopup, cPopupCustom, Utils' common dialogs).
 public class TitleTests : GameHost
 {
-	// The Title scene as the game opens it, after its Start.
-	static cSceneTitle OpenTitle()
-	{
-		var opened = Load<cSceneTitle>("Title");
-		Frames(2);
-		return opened;
-	}
-
 	[Fact]
 	public void TermsAreShownUntilAgreedThenTheStartGoesOn()
 	{
 		Open<cSceneCaution>("Caution");
-		var title = OpenTitle();
+		var title = Load<cSceneTitle>("Title", 2);
 		Assert.StartsWith("app: com.example.game\nenv: Localhost\nversion: 1.0.0(10000)", title.debugInfo.text);
 		Assert.True(title.transferButton.gameObject.activeSelf);
 		var fsm = title.GetComponent<PlayMakerFSM>();
@@ -54,7 +46,7 @@ public class TitleTests : GameHost
 		using (new ServerHost())
 		{
 			Open<cSceneCaution>("Caution");
-			var title = OpenTitle();
+			var title = Load<cSceneTitle>("Title", 2);
 			var news = title.newsPopup.GetComponent<cNewsPopup>();
 			title.OpenNews();
 			Assert.True(Until(() => news.newsEntryPane.gameObject.activeSelf, 3000, true));
@@ -87,7 +79,7 @@ public class TitleTests : GameHost
 			SceneData.LoggedIn();
 			Assert.NotEqual(original, cSystem.PrefMgr.AccountData.MemberId);
 			new DatabaseService().SetupDB();
-			var title = OpenTitle();
+			var title = Load<cSceneTitle>("Title", 2);
 			Assert.False(title.transferButton.gameObject.activeSelf);
 			var transfer = title.transferMemberPopup.GetComponent<cTransferMemberPopup>();
 			title.OpenTransfer();
@@ -111,7 +103,7 @@ public class TitleTests : GameHost
 	public void ADialogsButtonRunsItsActionAfterClosingAndTheDebugMenuResets()
 	{
 		Open<cSceneCaution>("Caution");
-		var title = OpenTitle();
+		var title = Load<cSceneTitle>("Title", 2);
 		Utils.SaveAccountTransaction((save, account) => { account.MemberId = 5; account.MemberRandKey = "k"; });
 
 		var menu = title.debugPopup.GetComponent<cTitleDebugMenuPopup>();
