@@ -133,6 +133,8 @@ namespace GameServer
 						case "successfulDateAction": break;
 						default: Console.WriteLine("  (not an event of the talk)"); break;
 					}
+					// The event's changes reach the state file.
+					S.Save(O.StateFile);
 				}
 				catch (ApiError e)
 				{
@@ -212,16 +214,18 @@ namespace GameServer
 		{
 			lock (S.Sync)
 			{
-				foreach (Answer a in m_Answers.Where(n => n.Due <= now).ToList())
+				List<Answer> due = m_Answers.Where(n => n.Due <= now).ToList();
+				foreach (Answer a in due)
 				{
 					m_Answers.Remove(a);
 					AnswerTo(a, now);
 				}
+				bool moved = false;
 				foreach (Member m in S.Members.Values)
 					foreach (CharState cs in m.Chars.Values)
-						MoveDate(m, cs, now);
-				// The socket's events and the moves above reach the state file here.
-				S.Save(O.StateFile);
+						moved |= MoveDate(m, cs, now);
+				// The answers and the moves above reach the state file.
+				if (due.Count > 0 || moved) S.Save(O.StateFile);
 			}
 		}
 
@@ -251,7 +255,8 @@ namespace GameServer
 			else Push(a.M, "actions", step);
 		}
 
-		void MoveDate(Member m, CharState cs, DateTime now)
+		// True when the date moved.
+		bool MoveDate(Member m, CharState cs, DateTime now)
 		{
 			if (!m_Seen.TryGetValue(cs, out Seen seen)) m_Seen[cs] = seen = new Seen { State = cs.DateState, Since = now };
 			if (seen.State != cs.DateState)
@@ -264,7 +269,7 @@ namespace GameServer
 			switch (cs.DateState)
 			{
 				case 2:
-					if (held.TotalMilliseconds < O.ReplyDelayMs) return;
+					if (held.TotalMilliseconds < O.ReplyDelayMs) return false;
 					// The character accepts the player's request (→ 3) or turns it down (→ 1).
 					if (m.Lov.Total >= Data.DateLOV)
 					{
@@ -279,27 +284,28 @@ namespace GameServer
 					}
 					break;
 				case 3:
-					if (held.TotalSeconds < O.DateAnswerSeconds) return;
+					if (held.TotalSeconds < O.DateAnswerSeconds) return false;
 					GameState.ExitDate(cs);
 					Push(m, "cancelAuthorizePlayDate", from);
 					break;
 				case 4:
-					if (now < cs.DateEndsAt) return;
+					if (now < cs.DateEndsAt) return false;
 					bool continuable = m.Lov.Total >= Data.DateLOV;
 					if (continuable) cs.DateState = 5;
 					else GameState.ExitDate(cs);
 					Push(m, "endOfDate", new Dictionary<string, object> { ["continuable"] = continuable, ["fromMemberId"] = cs.CharMemberId });
 					break;
 				case 5:
-					if (held.TotalSeconds < O.DateAnswerSeconds) return;
+					if (held.TotalSeconds < O.DateAnswerSeconds) return false;
 					GameState.ExitDate(cs);
 					Push(m, "cancelContinuableDate", from);
 					break;
 				default:
-					return;
+					return false;
 			}
 			seen.State = cs.DateState;
 			seen.Since = now;
+			return true;
 		}
 	}
 }
