@@ -16,6 +16,7 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
     public sealed class cLocalizeCacheInfo
     {
         public string LocalizedData { get; set; }
+        public SystemLanguage Language { get; set; }
         public List<cLocalizeItem> Observers { get; set; }
     }
 
@@ -81,7 +82,7 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
     {
         string local_property = property;
 
-        if (!m_LocalizedCache.ContainsKey(property))
+        if (!m_LocalizedCache.ContainsKey(property) || m_LocalizedCache[property].Language != Language)
         {
             if (obs is cLocalizeItemGraphicBinder)
             {
@@ -111,6 +112,7 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
         else
         {
             local_property = m_LocalizedCache[property].LocalizedData;
+            RegisterObserver(obs, property, local_property);
         }
 
         this.m_pSubjectData.Clear();
@@ -124,8 +126,8 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
     /// <param name="property">プロパティ</param>
     public string Localize(string property)
     {
-        // キャッシュ内にデータがなければ
-        if (!m_LocalizedCache.ContainsKey(property))
+        // キャッシュ内にその言語のデータがなければ
+        if (!m_LocalizedCache.ContainsKey(property) || m_LocalizedCache[property].Language != Language)
         {
             // 言語定義データが存在しプロパティが存在し言語定義データが存在すれば
             if (m_DefineData != null && m_DefineData.ContainsKey(property) && m_DefineData[property].ContainsKey(Language))
@@ -197,6 +199,7 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
         }
 
         m_LocalizedCache[property].LocalizedData = localized;
+        m_LocalizedCache[property].Language = Language;
 
         if (!m_LocalizedCache[property].Observers.Contains(obs))
         {

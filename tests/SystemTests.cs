@@ -82,8 +82,16 @@ public class SystemTests : GameHost
 		// The label localizes itself when it starts.
 		Frames(1);
 		Assert.Equal("再試行", label.GetComponent<Text>().text);
+		// A second label of the same key takes the cached text.
+		var second = new GameObject("second").AddComponent<cLocalizeItemText>();
+		SceneData.Set(second, "m_Property", "button_retry");
+		Frames(1);
 
+		// A switch of language reaches both started labels through Reflesh, and the cached key too.
 		cSystem.LocalizeMgr.Language = SystemLanguage.English;
+		cSystem.LocalizeMgr.Reflesh();
+		Assert.True(Until(() => label.GetComponent<Text>().text == "Retry" && second.GetComponent<Text>().text == "Retry"));
+		Assert.Equal("Retry", Localize.S("button_retry"));
 		Assert.Equal("Buy Potion?", Localize.S("popup_buy_item_body_format", "Potion"));
 		// A key that the data does not hold gives an empty text; so does a language it lacks.
 		Assert.Equal("", Localize.S("no_such_key"));
