@@ -174,17 +174,19 @@ public static class Commands
 		return w == words.Length ? args : null;
 	}
 
-	// The text as a value of the type: an object by path, a vector "x,y[,z]", an array or list of
-	// comma-separated items, a PlayMaker event (by name), variable or owner, an enum or a plain value.
+	// The text as a value of the type: an object by path, a vector "x,y[,z]", a colour "r,g,b[,a]",
+	// an array or list of comma-separated items, a PlayMaker event (by name), variable or owner, an
+	// enum or a plain value.
 	static object Parse(string text, Type type)
 	{
 		if (type == typeof(string)) return text;
 		if (type.IsEnum) return Enum.Parse(type, text);
 		if (type == typeof(GameObject)) return Find(text);
 		if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type) ?? throw new ArgumentException("no " + type.Name + " on " + text);
-		if (type == typeof(Vector2) || type == typeof(Vector3))
+		if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color))
 		{
 			float[] v = text.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+			if (type == typeof(Color)) return new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1f);
 			var p = new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f);
 			return type == typeof(Vector2) ? (object)(Vector2)p : p;
 		}
