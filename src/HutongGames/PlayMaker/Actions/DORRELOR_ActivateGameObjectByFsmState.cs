@@ -63,9 +63,10 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			// When everyFrame is off, the action finishes without changing anything.
+			// When everyFrame is off, the action checks once and then finishes.
 			if (!everyFrame)
 			{
+				DoActivateGameObject();
 				Finish();
 				return;
 			}
