@@ -65,7 +65,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			for(int i = 0; i < activatedGameObject.Length; ++i)
 			{
-				if(resetOnExit)
+				if(resetOnExit && activatedGameObject[i] != null)
 				{
 					// Restores the opposite of activate using the same recursive choice that was
 					// used when the object was switched.
