@@ -69,7 +69,7 @@ namespace HutongGames.PlayMaker.Actions
 			for( int i = 0; i < variableName.Length; ++i )
 			{
 				var fb = GetBoolValue(i);
-				if( !fb.Value )
+				if( fb == null || !fb.Value )
 				{
 					v = false;
 					break;
