@@ -61,7 +61,7 @@ namespace HutongGames.PlayMaker.Actions
 			// isTrue, and the bool is flipped only after the invoke was scheduled. With isTrue and
 			// reverseValue both true, a true flag calls once and becomes false, so the next
 			// everyFrame tick does not call again.
-			if( fv.Value == isTrue && DoInvokeMethod( Fsm.GetOwnerDefaultTarget(target), behaviour.Value, methodName.Value ) && reverseValue ) {
+			if( fv != null && fv.Value == isTrue && DoInvokeMethod( Fsm.GetOwnerDefaultTarget(target), behaviour.Value, methodName.Value ) && reverseValue ) {
 				fv.Value = !fv.Value;
 			}
 
@@ -73,7 +73,7 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnUpdate()
 		{
 			var fv = GetBoolValue();
-			if( fv.Value == isTrue && DoInvokeMethod( Fsm.GetOwnerDefaultTarget(target), behaviour.Value, methodName.Value ) && reverseValue ) {
+			if( fv != null && fv.Value == isTrue && DoInvokeMethod( Fsm.GetOwnerDefaultTarget(target), behaviour.Value, methodName.Value ) && reverseValue ) {
 				fv.Value = !fv.Value;
 			}
 		}
