@@ -147,7 +147,7 @@ namespace HutongGames.PlayMaker.Actions
 			// read a constant false.
 			for (int i = 0; i < fsmTarget.Length; ++i) {
 				var fv = GetBoolValue(i);
-				if( fv.Value != variableName[i].isTrue ) {
+				if( fv == null || fv.Value != variableName[i].isTrue ) {
 					result = false;
 					break;
 				}
