@@ -178,19 +178,19 @@ namespace HutongGames.PlayMaker.Actions
             {
                 // The delegates capture this action and run after Finish, so the events go to
                 // whatever state the FSM is in when the button is pressed.
-                Fsm.Event(this.leftButtonEvent);
+                Fsm.Event(this.leftButtonEventTarget, this.leftButtonEvent);
             });
 
             // 右ボタン
             popup.SetRightButtonEvent(delegate
             {
-                Fsm.Event(this.rightButtonEvent);
+                Fsm.Event(this.rightButtonEventTarget, this.rightButtonEvent);
             });
 
             // ×ボタン
             popup.SetCloseButtonEvent(delegate
             {
-                Fsm.Event(this.closeButtonEvent);
+                Fsm.Event(this.closeButtonEventTarget, this.closeButtonEvent);
             });
             
             // Open is called only after every setting and handler is in place.
