@@ -292,6 +292,13 @@ public class PlayMakerActionTests : GameHost
 			Assert.False(panel.activeSelf);
 			Assert.True(tween.Finished);
 		}
+		// With no tweener on the target, no tween calls back: the event is sent at once, and once.
+		var none = Made<DORRELOR_PlayTween>();
+		none.targetObject = Object(new GameObject("bare", typeof(RectTransform)));
+		none.sendEvent = Event("NOTHING");
+		fsm.RunAction(none);
+		Frames(2);
+		Assert.Equal(1, Sent("NOTHING"));
 	}
 
 	[Fact]

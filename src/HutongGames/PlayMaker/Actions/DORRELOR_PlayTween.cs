@@ -176,6 +176,9 @@ namespace HutongGames.PlayMaker.Actions
             // Reverse direction flips this argument inside Play, so true here always means the
             // configured direction.
             this.Play(true);
+            // Releases the count Play starts with: with no counted tweener left running, the
+            // event is sent now for TweenFinished.
+            this.OnFinished();
             
             // With Moment, the tweens have already started; sending the event does not wait for
             // them.
@@ -239,9 +242,10 @@ namespace HutongGames.PlayMaker.Actions
         /// <param name="is_forward"></param>
         void Play(bool is_forward)
         {
-            // The counter is cleared first so that a replay does not carry over a count from the
-            // last run.
-            this.m_Active = 0;
+            // The counter starts at 1, held until OnEnter releases it, so that a replay does not
+            // carry over a count from the last run and a tweener finishing inside Play does not
+            // send the event early.
+            this.m_Active = 1;
             var go = this.targetObject.Value;
             if (go == null)
             {
@@ -270,7 +274,7 @@ namespace HutongGames.PlayMaker.Actions
             if (this.m_Tweens != null)
             {
                 // With no tweeners at all, the object is deactivated at once when a disable
-                // condition is set, and no event is ever sent for TweenFinished.
+                // condition is set, and OnEnter sends the event at once for TweenFinished.
                 if (this.m_Tweens.Length == 0)
                 {
                     if (this.disableWhenFinished != cnxDefine.eDisableCondition.DoNotDisable)
