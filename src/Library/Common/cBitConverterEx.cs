@@ -184,7 +184,7 @@ namespace Library.Common {
                             field.SetValue(instance, value2);
                         }
 
-                        offset += Marshal.SizeOf(fieldType);
+                        offset += fieldType.IsValueType ? Marshal.SizeOf(fieldType) : GetClassSize(fieldType);
                     }
 
                     return instance;
@@ -242,6 +242,13 @@ namespace Library.Common {
             }
         }
         #endregion
+
+        private static int GetClassSize(Type type) {
+            var size = 0;
+            foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                size += field.FieldType.IsValueType ? Marshal.SizeOf(field.FieldType) : GetClassSize(field.FieldType);
+            return size;
+        }
 
         #region 배열 처리
         /// <summary>
