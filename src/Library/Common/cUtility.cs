@@ -448,9 +448,9 @@ namespace Library.Common
 
         public static string ConvertEncoding(string src, Encoding dst_encording)
         {
-            // Any character outside ASCII turns into '?' before the conversion.
-            byte[] tSrcBytes = Encoding.ASCII.GetBytes(src);
-            byte[] tDstBytes = Encoding.Convert(Encoding.ASCII, dst_encording, tSrcBytes);
+            // The string's own UTF-16 bytes are the source, so every character reaches the conversion.
+            byte[] tSrcBytes = Encoding.Unicode.GetBytes(src);
+            byte[] tDstBytes = Encoding.Convert(Encoding.Unicode, dst_encording, tSrcBytes);
 
             string tDst = dst_encording.GetString(tDstBytes);
             return tDst;
