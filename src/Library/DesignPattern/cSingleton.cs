@@ -29,8 +29,9 @@ namespace Library.DesignPattern
         /// <summary>인스턴스의 중복을 방지하기 위해 호출. false를 반환하면 이 스크립트를 제거해야함.</summary>
         protected bool CheckInstance()
         {
-            // Reading Instance can create a new object when none is set, so the first caller to
-            // reach here becomes the instance.
+            // When no instance is set yet, the first caller to reach here becomes the instance.
+            if (m_pInstance == null)
+                m_pInstance = this as T;
             if (this == Instance)
                 return true;
             
