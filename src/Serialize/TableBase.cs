@@ -69,6 +69,8 @@ namespace Serialize
         /// </summary>
         public void Apply()
         {
+            if (this.table == null)
+                return;
             this.list = TableBase<TKey, TValue, TPair>.ConvertDictionaryToList(this.table);
         }
 
