@@ -230,10 +230,12 @@ public static class VIPConvert
 		msg.fromMemberId = fromMemberId;
 		msg.toMemberId = toMemberId;
 
-		// ToMessage can return null, for example for an unknown character, and then setting status
-		// throws.
+		// ToMessage can return null, for example for an unknown character, and then null is
+		// returned as is.
 		var message = ToMessage(msg);
-		message.status = StoredMessage.Status.Sending;
+		if (message != null) {
+			message.status = StoredMessage.Status.Sending;
+		}
 		return message;
 	}
 }
