@@ -219,7 +219,7 @@ public static class VIPNetworkHelper {
 	if (values.Count > count) {
 	  values.RemoveRange(count, values.Count - count);
 	} else if (values.Count < count) {
-	  values.AddRange(new List<int>(count - values.Count));
+	  values.AddRange(Enumerable.Repeat(0, count - values.Count));
 	}
 	return values.Aggregate((sum, n) => sum * unit + n); 
   }

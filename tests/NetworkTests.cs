@@ -163,5 +163,14 @@ public class NetworkTests : GameHost
 			Assert.DoesNotContain("TO_NEXT", loading.GetComponent<PlayMakerFSM>().SentEvents);
 			Assert.False(cSystem.VIPServerMgr.HasSessionId());
 		}
+
+		// A version name of two parts counts as x.y.0, so 1.1 is 10100, not below 10000.
+		string shown = Application.version;
+		try
+		{
+			Application.version = "1.1";
+			Assert.Equal(10100, VIPNetworkHelper.GetAppVersionValue(100, 3));
+		}
+		finally { Application.version = shown; }
 	}
 }
