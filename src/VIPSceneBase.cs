@@ -53,9 +53,9 @@ public abstract class VIPSceneBase : cScene
     {
         base.Update();
 
-        // GetKey is true on every frame the key is held, so OnBackKey can run repeatedly unless
-        // the state it moves to makes CanBackKey false.
-        if (Input.GetKey(KeyCode.Escape) && CanBackKey())
+        // GetKeyDown is true only on the frame the key is pressed, so OnBackKey runs once per
+        // press.
+        if (Input.GetKeyDown(KeyCode.Escape) && CanBackKey())
         {
             OnBackKey();
         }

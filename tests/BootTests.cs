@@ -21,6 +21,16 @@ public class BootTests : GameHost
 		// The default volumes (GlobalSetting) reach the mixer as dB: 0.8 * 80 - 80.
 		Assert.Equal(0.8f, cSystem.AudioMgr.GetVolume(cAudioManager.eSoundType.BGM), 3);
 		Assert.Contains("TRANSITION", caution.GetComponent<PlayMakerFSM>().SentEvents);
+
+		// The device's back key, held for some frames, sends BACK once.
+		int back = caution.GetComponent<PlayMakerFSM>().SentEvents.Count(e => e == "BACK");
+		try
+		{
+			Input.HeldKeys.Add(KeyCode.Escape);
+			Frames(3);
+		}
+		finally { Input.HeldKeys.Clear(); }
+		Assert.Equal(back + 1, caution.GetComponent<PlayMakerFSM>().SentEvents.Count(e => e == "BACK"));
 	}
 
 	[Fact]

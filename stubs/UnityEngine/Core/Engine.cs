@@ -65,6 +65,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.BeginFrame(FrameTime);
+			Input.BeginFrame();
 			while (true)
 			{
 				Action a;

@@ -22,7 +22,12 @@ namespace UnityEngine
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
-		public static bool GetKey(KeyCode key) { return HeldKeys.Contains(key); }
+
+		// The keys held at the start of this frame and of the one before: GetKeyDown is true on the
+		// first frame a key is held only.
+		static HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_HeldBefore = new HashSet<KeyCode>();
+		internal static void BeginFrame() { s_HeldBefore = s_Held; s_Held = new HashSet<KeyCode>(HeldKeys); }
+		public static bool GetKeyDown(KeyCode key) { return s_Held.Contains(key) && !s_HeldBefore.Contains(key); }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
 	}
