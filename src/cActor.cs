@@ -622,7 +622,16 @@ public partial class cActor : cMonoBehaviourEx {
 				{
                     // A function returns true when it is finished; it is then removed and never
                     // called again.
-                    if (m_CoObjectList[i].Function())
+                    cCoObject obj = m_CoObjectList[i];
+                    bool bFinished = obj.Function();
+                    int nIndex = m_CoObjectList.IndexOf(obj);
+                    if (nIndex < 0)
+                    {
+                        i = Math.Min(i, m_CoObjectList.Count);
+                        continue;
+                    }
+                    i = nIndex;
+                    if (bFinished)
                     {
 						m_CoObjectList.RemoveAt(i);
                     }
