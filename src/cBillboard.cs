@@ -34,11 +34,10 @@ public class cBillboard : cMonoBehaviourEx
         Vector3   direction = this.m_Target.position - this.m_pInfo.Transform.position;
         if( this.m_AxisOnlyY )
         {
-            // Only the vertical offset remains. Self at y=2 and target at (5,7,3) give direction
-            // (0,5,0) and target.position - direction = (5,2,3).
-            direction.x = direction.z = 0.0f;
+            // Only the horizontal offset remains, so the object turns about Y alone.
+            direction.y = 0.0f;
 
-            this.m_pInfo.Transform.forward = (this.m_Target.position - direction).normalized;
+            this.m_pInfo.Transform.forward = direction.normalized;
         }
         else
         {
