@@ -109,9 +109,10 @@ public class cCamera : cActor
     /// </summary>
     protected override void FixedUpdate()
     {
-        // m_vMove is not cleared after use, so the same offset is added on every physics step
-        // until LateUpdate recomputes it.
+        // m_vMove is cleared after use, so the offset is added once until LateUpdate
+        // recomputes it.
         m_pInfo.Transform.position += m_vMove;
+        m_vMove = Vector3.zero;
 
         base.FixedUpdate();
 
