@@ -216,7 +216,7 @@ public sealed class cCameraManager : Library.DesignPattern.cFlyweight<GameObject
             m_fTargetChangeDurationTime < m_fTargetChangeTime || m_fTargetChangeTime == -1)
         {
             // 時間なし
-            if (m_fTargetChangeTime == -1)
+            if (m_fTargetChangeTime == -1 && m_fTargetChangeDelayTime - Time.deltaTime <= 0f)
             {
                 // A time of -1 means an instant move. The smallest positive time keeps the check
                 // above true through any delay, and 0 + deltaTime reaches it on the first frame after.
@@ -402,7 +402,7 @@ public sealed class cCameraManager : Library.DesignPattern.cFlyweight<GameObject
             var obj_camera = obj.GetComponent<cCamera>();
             if (obj_camera == null)
             {
-                obj.AddComponent<cCamera>();
+                obj.AddComponent<cCamera>().Axis = m_pAxis;
             }
         }
         
