@@ -175,12 +175,13 @@ public class cConnectionManager : Library.DesignPattern.cSingleton<cConnectionMa
             else
             {
                 m_MoveNext = false;
-                StartCoroutine(m_ConnectInfo[0].Action_Connect(() =>
+                var item = m_ConnectInfo[0];
+                StartCoroutine(item.Action_Connect(() =>
                 {
                     // This destroys the cConnectionItem component only. The child object stays,
                     // and GetConnectItemObject reuses it by adding a fresh component.
-                    Destroy(m_ConnectInfo[0]);
-                    m_ConnectInfo.RemoveAt(0);
+                    if (item != null) Destroy(item);
+                    m_ConnectInfo.Remove(item);
                     m_MoveNext = true;
                 }));
                 yield return null;
