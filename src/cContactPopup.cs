@@ -24,6 +24,7 @@ public class cContactPopup : cMonoBehaviourEx, cPopupCustom.IOnOpenPopup
 	{
 		// Opening resets paging so the list starts from the first page again.
 		contactIds.Clear();
+		moreButton.interactable = true;
 		newContact.Init();
 		contactEntryPane.SafeSetActivate(false);
 		newContact.OpenInput(false);
@@ -41,6 +42,7 @@ public class cContactPopup : cMonoBehaviourEx, cPopupCustom.IOnOpenPopup
 		newContact.OpenInput(false);
 		newContact.Init();
 		contactIds.Clear();
+		moreButton.interactable = true;
 		StartListRequest();
 	}
 

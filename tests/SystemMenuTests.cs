@@ -131,6 +131,10 @@ public class SystemMenuTests : GameHost
 			contact.OnMore();
 			Assert.True(Until(() => !more.interactable, 3000, true));
 			Assert.Equal(12, Rows(contact).Select(Subject).Distinct().Count());
+			// Opened again, the list starts over and can page again.
+			contact.OnOpenPopup();
+			Assert.True(Until(() => Rows(contact).Count == 10, 3000, true));
+			Assert.True(more.interactable);
 		}
 	}
 
