@@ -161,9 +161,12 @@ public sealed class cDatabaseManager : Library.DesignPattern.cSingleton<cDatabas
 
         foreach( var info in manifest.Data )
         {
-            // The first entry for a file name is kept. Later manifests cannot replace a record
-            // that is already stored.
-            if( m_AssetBundleInfo.ContainsKey( info.FileName ) ) continue;
+            // A later entry for a file name replaces the record that is already stored.
+            if( m_AssetBundleInfo.ContainsKey( info.FileName ) )
+            {
+                m_AssetBundleInfo[info.FileName] = info;
+                continue;
+            }
 
             m_AssetBundleInfo.Add( info.FileName, info );
         }

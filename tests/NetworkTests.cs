@@ -105,6 +105,12 @@ public class NetworkTests : GameHost
 			cSystem.AssetBundleMgr.Release("core", false);
 			Assert.Equal(0, cSystem.AssetBundleMgr.GetReferenceCount("core"));
 
+			// A later manifest's record of a bundle replaces the one kept before.
+			var none = new cDatabaseManager.cAssetBundleManifestInfo.cSceneInfo[0];
+			cSystem.DatabaseMgr.SetAssetBundleInfo(new cDatabaseManager.cAssetBundleManifestInfo(
+				new[] { new cDatabaseManager.cAssetBundleDataInfo(new Hash128(5, 6, 7, 8), core.CRC + 1, "core") }, 2, new string[0], none));
+			Assert.Equal(core.CRC + 1, cSystem.DatabaseMgr.GetAssetBundleInfo("core").CRC);
+
 			// A bundle the server does not hold fails with the asset's name for the retry count.
 			cSystem.ConnectMgr.AutoRetryCount = 0;
 			cSystem.AssetBundleMgr.RequestLoad<TextAsset>(r, "missing", "thing", config);
