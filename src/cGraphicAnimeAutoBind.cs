@@ -263,7 +263,7 @@ public sealed class cGraphicAnimeAutoBind : cAutoBind
         {
             // Restore runs first so the alpha hidden by the old binder is not lost with it;
             // Destroy is deferred, so the old and new components overlap until the frame ends.
-            anim_bind.Restore();
+            if (anim_bind.IsLoad) anim_bind.Restore();
             GameObject.Destroy(anim_bind);
         }
 
@@ -321,13 +321,14 @@ public sealed class cGraphicAnimeAutoBind : cAutoBind
                             if (subject.SubjectData[i].Argument != null  && subject.SubjectData[i].Argument.Length > 0 &&
                                 subject.SubjectData[i].Argument[0] is Sprite)
                             {
-                                // A reply that is not a sprite adds no frame, so the count stays
-                                // the same and the same name is requested again.
+                                // A reply that is not a sprite adds an empty placeholder, so the
+                                // count still moves on to the next name.
                                 m_LoadedSprite.Add(subject.SubjectData[i].Argument[0] as Sprite);
                             }
                             else
                             {
                                 Log.Warn("[WARNING] " + m_AssetBundleName + "の" + m_AssetName + "がSprite情報を保持していません。");
+                                m_LoadedSprite.Add(null);
                             }
 
                             //! 読みきっていないなら、もう一度ロード
@@ -347,7 +348,7 @@ public sealed class cGraphicAnimeAutoBind : cAutoBind
                             {
                                 // The frames are handed to the tween in the order they were
                                 // requested.
-                                cTween.SetSpriteData(m_LoadedSprite.ToArray());
+                                cTween.SetSpriteData(m_LoadedSprite.FindAll(s => s != null).ToArray());
 
                                 IsLoadFinished = true;
                                 if (m_OnLoadFinished != null)

@@ -59,6 +59,11 @@ public class AutoBindTests : GameHost
 			Assert.Equal(0f, anime.color.a);
 			Assert.True(Until(() => frames.IsLoadFinished && anime.color.a == 1f, 3000, true));
 			Assert.Equal(new[] { "sheet_0", "sheet_2", "sheet_1" }, anime.GetComponent<cTweenAnime>().SpriteData.Select(s => s.name));
+			// A frame the bundle lacks is left out; the others still load and show.
+			var gap = new GameObject("gap").AddComponent<Image>();
+			cGraphicAnimeAutoBind holes = cGraphicAnimeAutoBind.Create(gap, "model", "anime/sheet", new[] { "sheet_0", "none", "sheet_1" });
+			Assert.True(Until(() => holes.IsLoadFinished && gap.color.a == 1f, 600, true));
+			Assert.Equal(new[] { "sheet_0", "sheet_1" }, gap.GetComponent<cTweenAnime>().SpriteData.Select(s => s.name));
 		}
 	}
 
