@@ -204,7 +204,7 @@ public sealed class cGraphicPoolAutoBind : cMonoBehaviourEx
             // The old binder may have hidden the graphic. Restoring first lets the new binder's
             // Initialize capture the visible alpha. Destroy only takes effect at the end of the
             // frame.
-            com.Restore();
+            if (com.IsInit) com.Restore();
             GameObject.Destroy(com);
         }
 
