@@ -337,7 +337,10 @@ public sealed class cIOManager : cSingleton<cIOManager>
                     //※復号化するときは、CryptoStreamMode.Read を指定
                     using (CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Read))
                     {
-                        cryptoStream.Read(decrypt, 0, decrypt.Length);
+                        int total = 0;
+                        int read;
+                        while ((read = cryptoStream.Read(decrypt, total, decrypt.Length - total)) > 0) total += read;
+                        System.Array.Resize(ref decrypt, total);
 
                         return decrypt;
                     }
@@ -372,7 +375,10 @@ public sealed class cIOManager : cSingleton<cIOManager>
                     //※復号化するときは、CryptoStreamMode.Read を指定
                     using (CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Read))
                     {
-                        cryptoStream.Read(decrypt, 0, decrypt.Length);
+                        int total = 0;
+                        int read;
+                        while ((read = cryptoStream.Read(decrypt, total, decrypt.Length - total)) > 0) total += read;
+                        System.Array.Resize(ref decrypt, total);
 
                         return decrypt;
                     }
