@@ -294,9 +294,10 @@ public class cInfiniteScroll : UIBehaviour
         }
 
 
-        // The centre reference is the parent's world position at enable time. The parent must be a
-        // RectTransform.
+        // The centre reference is the parent's world position at enable time, with y negated to match
+        // the item positions compared in Update. The parent must be a RectTransform.
         m_DefaultCenterPosition = (transform.parent as RectTransform).position;
+        m_DefaultCenterPosition.y = m_DefaultCenterPosition.y * -1;
     }
 
     /// <summary>
@@ -313,6 +314,8 @@ public class cInfiniteScroll : UIBehaviour
 
         // Cleared so the next OnEnable builds the items again.
         m_FirstEnable = true;
+        m_CurrentItemNo = 0;
+        m_DiffPreFramePosition = 0;
 
         //
         // item_base以外の削除.
@@ -552,7 +555,8 @@ public class cItemControllerLimited : UIBehaviour, IInfiniteScrollSetup
         //
         // ScrollRectのエリア取得.
         //
-        var area = Mathf.Abs((transform.parent as RectTransform).sizeDelta.y);
+        var isHorizontal = (InfiniteScroll.Direction == cInfiniteScroll.eDirection.Horizontal);
+        var area = Mathf.Abs(isHorizontal ? (transform.parent as RectTransform).sizeDelta.x : (transform.parent as RectTransform).sizeDelta.y);
 
         // 自動リサイズを切る.
         var sizeFitter = GetComponent<ContentSizeFitter>();
@@ -573,13 +577,22 @@ public class cItemControllerLimited : UIBehaviour, IInfiniteScrollSetup
         var rt = GetComponent<RectTransform>();
         var sd = rt.sizeDelta;
         // For example, ItemScale 110 and m_Max 30 give 3300.
-        sd.y = (InfiniteScroll.ItemScale * (float)m_Max);
+        var length = (InfiniteScroll.ItemScale * (float)m_Max);
 
         // rtの値が移動域以下ならサイズの指定を無効にする.
-        if (sd.y < area)
+        if (length < area)
         {
-            // Content shorter than the parent area gets height 0.
-            sd.y = 0;
+            // Content shorter than the parent area gets size 0 along the scroll axis.
+            length = 0;
+        }
+
+        if (isHorizontal)
+        {
+            sd.x = length;
+        }
+        else
+        {
+            sd.y = length;
         }
 
         // 更新をかける.
