@@ -16,12 +16,14 @@ public class cNewsPopupItem : cMonoBehaviourEx {
 
 	private VIPNetworkAPI.News news;
 	private VIPNetworkAPI.ResGetNewsDetail detail;
+	private VIPNetworkAPI.News requestedNews;
 
 	/// <summary>
 	/// Resets to collapsed and clears any cached detail, since rows are reused for other news.
 	/// </summary>
 	public void SetNews(VIPNetworkAPI.News news) {
 		detail = null;
+		requestedNews = null;
 		ShowDetail(false);
 
 		this.news = news;
@@ -46,6 +48,7 @@ public class cNewsPopupItem : cMonoBehaviourEx {
 		var req = new VIPNetworkAPI.GetNewsDetail();
 		req.newsId = news.newsId;
 		req.type = news.type;
+		requestedNews = news;
 		cSystem.VIPServerMgr.Post(this, req);
 	}
 
@@ -64,7 +67,8 @@ public class cNewsPopupItem : cMonoBehaviourEx {
 	public override bool Notify(cMonoBehaviourEx subject) {
 		subject.EachConnectFinishSubject(responses => {
 			var res = VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResGetNewsDetail>(responses);
-			if(res != null) {
+			if(res != null && requestedNews != null && requestedNews == news) {
+				requestedNews = null;
 				detail = res;
 				bodyText.SetMessage(res.body);
 				// Reading the detail clears the new mark locally.
