@@ -78,6 +78,7 @@ public class cNovelText : cMonoBehaviourEx
 					text = text.Substring(0, i);
 
 					added = text.Length > old.TrimEnd('\n').Length;
+					nextTime = Time.time + textSpeed;
 					return rsult;
 				}
 			}

@@ -132,6 +132,14 @@ public class AdventureTests : GameHost
 			Assert.Equal(1, variables.Single(v => v.name == "@prologue_asakura_answer").intValue);
 			Assert.Equal(10, variables.Single(v => v.name == "@contactStep").intValue);
 		}
+
+		// A page that overflows the window is typed out too, not shown at once.
+		var text = new GameObject("novel").AddComponent<cNovelText>();
+		Frames(1);
+		bool added;
+		Assert.Equal("e", text.AddText("aaaa\nbbbb\ncccc\ndddd\ne", out added));
+		Frames(1);
+		Assert.False(text.EndOfText());
 	}
 
 	static void Run(cTalkEventController talk, string command, params object[] pairs)
