@@ -16,7 +16,7 @@ using Library.Common;
  * @return	    -
  */
 [AddComponentMenu("UI/Scroll Rect Fixed")]
-public class cScrollRectFixed : ScrollRect, IPointerDownHandler
+public class cScrollRectFixed : ScrollRect, IPointerDownHandler, IPointerUpHandler
 {
     [SerializeField]
     private float       m_Smooth = 0.5f;                // ページング時間.
@@ -178,11 +178,11 @@ public class cScrollRectFixed : ScrollRect, IPointerDownHandler
                 var off = AnchoredPosition % InfinityScroll.ItemScale;
                 var to = AnchoredPosition;
 
-                to += (m_PagingDirection == cnxDefine.eDirection.Reverse) ? -(InfinityScroll.ItemScale - off) : InfinityScroll.ItemScale - off;
+                to += (m_PagingDirection == cnxDefine.eDirection.Reverse) ? -(InfinityScroll.ItemScale + off) : InfinityScroll.ItemScale - off;
                 // When already aligned or close to the boundary, the computed step can be shorter
-                // than one item; adding a full item makes every page at least one item long. This
-                // always adds forward, even in the reverse direction.
-                if (Mathf.Abs(to - AnchoredPosition) < InfinityScroll.ItemScale) { to += InfinityScroll.ItemScale; }
+                // than one item; adding a full item makes every page at least one item long. The
+                // item is added in the paging direction.
+                if (Mathf.Abs(to - AnchoredPosition) < InfinityScroll.ItemScale) { to += (m_PagingDirection == cnxDefine.eDirection.Reverse) ? -InfinityScroll.ItemScale : InfinityScroll.ItemScale; }
 
                 var viTween = new System.Collections.Hashtable();
                 viTween.Add("From", AnchoredPosition);
@@ -240,6 +240,28 @@ public class cScrollRectFixed : ScrollRect, IPointerDownHandler
         // the swipe timer.
         iTween.Stop(this.gameObject);
         m_SwipeDuration = cRealTime.Time;
+    }
+
+    // ポインタ解放時イベント.
+    public void OnPointerUp(PointerEventData e)
+    {
+        // A tap without a drag that stopped a paging tween snaps to the nearest item and lets
+        // that tween's completion re-enable paging requests.
+        if (IsDrag == true || m_PagingUpdating == false) { return; }
+
+        var off = AnchoredPosition % InfinityScroll.ItemScale;
+        var to  = AnchoredPosition - off;
+        if (Mathf.Abs(off) > InfinityScroll.ItemScale / 2f) { to += InfinityScroll.ItemScale * ((off > 0f) ? 1 : -1); }
+
+        var viTween = new System.Collections.Hashtable();
+        viTween.Add("From", AnchoredPosition);
+        viTween.Add("To", to);
+        viTween.Add("easetype", iTween.EaseType.easeOutCirc);
+        viTween.Add("time", m_Smooth);
+        viTween.Add("onupdate", "iTween_ValueToUpdate");
+        viTween.Add("oncomplete", "iTween_ValueToFinished");
+        iTween.Stop(this.gameObject);
+        iTween.ValueTo(this.gameObject, viTween);
     }
 
     // ドラッグビギン時のイベント.

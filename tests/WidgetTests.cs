@@ -315,6 +315,28 @@ public class WidgetTests : GameHost
 		Assert.Equal(new[] { -1, 4, 5 }, updated);
 		Assert.Equal(1, infinite.Index);
 		Assert.Equal(-250f, infinite.GetItem(4).anchoredPosition.y);
+
+		// A tap during a page stops it; the content snaps onto an item and paging goes on.
+		((RectTransform)list.transform).anchoredPosition = Vector2.zero;
+		scroll.PagingForward();
+		Frames(3);
+		scroll.OnPointerDown(null);
+		scroll.OnPointerUp(null);
+		Frames(40);
+		Assert.Equal(0f, ((RectTransform)list.transform).anchoredPosition.y % 50f);
+		scroll.PagingReverse();
+		float from = ((RectTransform)list.transform).anchoredPosition.y;
+		Frames(40);
+		Assert.Equal(from + 50f, ((RectTransform)list.transform).anchoredPosition.y);
+		// Reverse from between items goes back to an item boundary at least one item away.
+		((RectTransform)list.transform).anchoredPosition = new Vector2(0f, 220f);
+		scroll.PagingReverse();
+		Frames(40);
+		Assert.Equal(300f, ((RectTransform)list.transform).anchoredPosition.y);
+		((RectTransform)list.transform).anchoredPosition = new Vector2(0f, -220f);
+		scroll.PagingReverse();
+		Frames(40);
+		Assert.Equal(-150f, ((RectTransform)list.transform).anchoredPosition.y);
 	}
 
 	// The click sound of System (CommonResource.PlayClick) starts again on each click.
