@@ -1035,7 +1035,10 @@ public class cTalkAgent : cMonoBehaviourEx
 		msg.status = StoredMessage.Status.Complete;
 		// Outgoing messages reach the local database only here, once the server has given them an
 		// id and date, so pending entries are never stored.
-		database.AddMessage(msg);
+		if (msg.mode != MessageModeDate)
+		{
+			database.AddMessage(msg);
+		}
 		view.OnSentMessage(msg, token);
 	}
 

@@ -321,6 +321,8 @@ public class TalkTests : GameHost
 			Assert.True(Soon(() => Body(DatePane(date, "characterPane")) == "「楽しいね」って送ってくれたね。"));
 			// Its reply brings the LOV the date took.
 			Assert.Equal(0, Lov);
+			// Neither side of the date's talk is kept in the local store.
+			Assert.DoesNotContain(Stored(Asakura), m => m.body == "楽しいね");
 
 			// The date time runs out; with no LOV for another round the date ends.
 			Assert.True(Soon(() => DateState == 1));
