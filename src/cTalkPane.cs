@@ -34,6 +34,8 @@ public class cTalkPane : MonoBehaviour
 
     public DateTime sourceTime { get; private set; }
 
+    Color? originalBalloonColor;
+
     public void Clear()
     {
         textNode.text = string.Empty;
@@ -48,6 +50,10 @@ public class cTalkPane : MonoBehaviour
         messageId = 0;
         token = 0;
         sourceTime = new DateTime(0);
+        if (originalBalloonColor.HasValue)
+        {
+            balloonNode.color = originalBalloonColor.Value;
+        }
     }
 
     public bool IsDataSet()
@@ -121,6 +127,10 @@ public class cTalkPane : MonoBehaviour
         }
         UpdateSize(tf);
         // Image messages show with no visible balloon.
+        if (!originalBalloonColor.HasValue)
+        {
+            originalBalloonColor = balloonNode.color;
+        }
         balloonNode.color = Color.clear;
     }
 
