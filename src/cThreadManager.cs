@@ -82,6 +82,15 @@ public sealed class cThreadManager : Library.DesignPattern.cSingleton<cThreadMan
 			// Task is fetched, cancelled and stored back; the scheduler removes it on a later
 			// frame once its state is Cancelled.
 			Task t = m_ObjectList[i].Task;
+			if (t == null)
+			{
+				// Not started yet, so drop it before the scheduler starts it; its finish callback
+				// still runs, as for a cancelled task.
+				Action call = m_ObjectList[i].OnFinishEvent;
+				m_ObjectList.RemoveAt(i);
+				if (call != null) call.Invoke();
+				break;
+			}
 			t.Cancel();
 			m_ObjectList[i].Task = t;
 

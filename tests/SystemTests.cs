@@ -146,6 +146,12 @@ public class SystemTests : GameHost
 		Frames(2);
 		cSystem.ThreadMgr.Stop(id);
 		Assert.True(Until(() => stopped));
+
+		// Stopped before the scheduler has started it, a task is dropped and still calls back.
+		bool early = false;
+		cSystem.ThreadMgr.Stop(cSystem.ThreadMgr.Play(Forever(), () => early = true));
+		Assert.True(early);
+		Assert.True(Until(() => cSystem.ThreadMgr.Count == 0));
 	}
 
 	[Fact]
