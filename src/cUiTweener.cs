@@ -144,7 +144,7 @@ public abstract class cUiTweener : cMonoBehaviourEx
         {
             case iTween.LoopType.loop:
             {
-                if (m_fFactor > 1.0f)
+                if (m_fFactor > 1.0f || m_fFactor < 0.0f)
                 {
                     // Keeps only the fractional part. For example, 1.25 wraps to 0.25, so a large
                     // frame step does not skip loops.
