@@ -698,6 +698,10 @@ public class cVIPServerConnectManager : cSingleton<cVIPServerConnectManager>
                             this.AttachObserver(info.validObserver);
                             this.SendSubject();
                         }
+                        else
+                        {
+                            this.UnsetAutoIndicator(info.autoIndicator);
+                        }
 					break;
 					
 				case cnxDefine.eSendType.ConnectTimeOut:
@@ -708,6 +712,10 @@ public class cVIPServerConnectManager : cSingleton<cVIPServerConnectManager>
                         this.m_pSubjectData.Add(data.Command, null, info.requests);
                         this.AttachObserver(info.validObserver);
                         this.SendSubject();
+                    }
+                    else
+                    {
+                        this.UnsetAutoIndicator(info.autoIndicator);
                     }
 					break;
 
@@ -726,6 +734,10 @@ public class cVIPServerConnectManager : cSingleton<cVIPServerConnectManager>
                         this.m_pSubjectData.Add(data.Command, error, info.requests);
                         this.AttachObserver(info.validObserver);
                         this.SendSubject();
+                    }
+                    else
+                    {
+                        this.UnsetAutoIndicator(info.autoIndicator);
                     }
                     break;
 				}
