@@ -79,21 +79,6 @@ public class cWebViewPopup : cMonoBehaviourEx
         this.webViewObject.SetMargins((int)(webFrame.left * scale), (int)(webFrame.top * scale), (int)(webFrame.right * scale), (int)(webFrame.bottom * scale));
         this.webViewObject.SetVisibility(true);
         this.webViewObject.LoadURL( uri.AbsoluteUri );
-		// Injects a window.Unity.call helper that sends messages through a short-lived iframe with
-		// a "unity:" source; it is skipped in the Windows editor.
-		if (Application.platform != RuntimePlatform.WindowsEditor) {
-			this.webViewObject.EvaluateJS(
-                "window.addEventListener('load', function() {" +
-                "\twindow.Unity = {" +
-                "\t\tcall:function(msg) {" +
-                "\t\t\tvar iframe = document.createElement('IFRAME');" +
-                "\t\t\tiframe.setAttribute('src', 'unity:' + msg);" +
-                "\t\t\tdocument.documentElement.appendChild(iframe);" +
-                "\t\t\tiframe.parentNode.removeChild(iframe);" +
-                "\t\t\tiframe = null;" +
-                "\t\t}" +
-                "\t}}, false);");
-        }
 	}
 
 	/// <summary>
@@ -117,6 +102,20 @@ public class cWebViewPopup : cMonoBehaviourEx
 	{
 		Log.InfoFormat("CallOnLoaded[{0}]", msg);
 		cSystem.SceneCtrl.Scene.InvisibleConnect();
+		// Injects a window.Unity.call helper that sends messages through a short-lived iframe with
+		// a "unity:" source; it is skipped in the Windows editor.
+		if (Application.platform != RuntimePlatform.WindowsEditor) {
+			this.webViewObject.EvaluateJS(
+                "window.Unity = {" +
+                "\t\tcall:function(msg) {" +
+                "\t\t\tvar iframe = document.createElement('IFRAME');" +
+                "\t\t\tiframe.setAttribute('src', 'unity:' + msg);" +
+                "\t\t\tdocument.documentElement.appendChild(iframe);" +
+                "\t\t\tiframe.parentNode.removeChild(iframe);" +
+                "\t\t\tiframe = null;" +
+                "\t\t}" +
+                "\t};");
+        }
 	}
 
 }
