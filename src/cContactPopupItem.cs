@@ -92,7 +92,7 @@ public class cContactPopupItem : cMonoBehaviourEx
 		VIPNetworkHelper.EachConnectFinishSubject(subject, responses => {
 
 			var res = VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResGetContactDetail>(responses);
-			if (res != null) {
+			if (res != null && res.contactId == contact.contactId) {
 				detail = res;
 				bodyText.SetMessage(res.body);
 				ShowDetail(true);
