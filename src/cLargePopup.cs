@@ -40,7 +40,7 @@ public class cLargePopup : cMonoBehaviourEx {
 		base.Update();
 
 		// エスケープキーで閉じれるように調整
-		if(Input.GetKey(KeyCode.Escape) && status == State.Opened) {
+		if(Input.GetKeyDown(KeyCode.Escape) && status == State.Opened) {
 			Close();
 		}
 	}

@@ -35,7 +35,7 @@ public class cPopupCustom : cMonoBehaviourEx {
 		base.Update();
 
 		// エスケープキーで閉じれるように調整
-		if(Input.GetKey(KeyCode.Escape)) {
+		if(Input.GetKeyDown(KeyCode.Escape)) {
 			if(popup.IsVisibleCloseButton()) {
 				Close();
 			}

@@ -358,6 +358,8 @@ public class PlayMakerActionTests : GameHost
 			Frames(1);
 			Assert.Equal(1, Sent("BACK"));
 			Assert.True(back.storeResult.Value && keys.storeResultBack.Value);
+			Frames(1);
+			Assert.Equal(1, Sent("BACK"));
 			Input.HeldKeys.Clear();
 			Input.HeldKeys.Add(KeyCode.Menu);
 			Frames(1);

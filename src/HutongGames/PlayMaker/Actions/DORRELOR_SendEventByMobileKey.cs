@@ -81,9 +81,9 @@ namespace HutongGames.PlayMaker.Actions
                 return;
             }
 
-            // GetKey is true on every frame the key is held, not only on the press, so the event
-            // is sent repeatedly.
-            var bRet = Input.GetKey(this.key);
+            // GetKeyDown is true only on the frame the key is pressed, so the event is sent once
+            // per press.
+            var bRet = Input.GetKeyDown(this.key);
 
             if (bRet)
             {

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace HutongGames.PlayMaker.Actions
 {
     /// <summary>
-    /// Polls Back, Home and Menu in that order; the first key held stops the check, so at most one
-    /// event is sent per frame.
+    /// Polls Back, Home and Menu in that order; the first key pressed stops the check, so at most
+    /// one event is sent per frame.
     /// </summary>
     [ActionCategory("DORRELOR Unique")]
     public sealed class DORRELOR_SendEventByMobileKeys : FsmStateAction
@@ -76,34 +76,34 @@ namespace HutongGames.PlayMaker.Actions
         /// </summary>
         public override void OnUpdate()
         {
-            var b = Input.GetKey(KeyCode.Escape);
+            var b = Input.GetKeyDown(KeyCode.Escape);
             if (b)
             {
                 Fsm.Event(this.sendEventBack);
             }
             this.storeResultBack.Value = b;
 
-            // When Back is held, the Home and Menu results keep their previous values rather than
+            // When Back is pressed, the Home and Menu results keep their previous values rather than
             // being set to false.
             if (b)
             {
                 return;
             }
 
-            b = Input.GetKey(KeyCode.Home);
+            b = Input.GetKeyDown(KeyCode.Home);
             if (b)
             {
                 Fsm.Event(this.sendEventHome);
             }
             this.storeResultHome.Value = b;
 
-            // When Home is held, the Menu result likewise keeps its old value.
+            // When Home is pressed, the Menu result likewise keeps its old value.
             if (b)
             {
                 return;
             }
 
-            b = Input.GetKey(KeyCode.Menu);
+            b = Input.GetKeyDown(KeyCode.Menu);
             if (b)
             {
                 Fsm.Event(this.sendEventMenu);
