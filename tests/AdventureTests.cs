@@ -8,7 +8,7 @@ using VIPNetworkAPI;
 using NovelEngine;
 using Xunit;
 
-// Jobs 16 and 17: the novel engine on the ADV controller (scripts from the server stand-in's
+// The novel engine on the ADV controller (scripts from the server stand-in's
 // bundles), the Adventure scene, and the talk screen's stage actions.
 public class AdventureTests : GameHost
 {

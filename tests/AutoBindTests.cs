@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 29: the binders that set an asset from a bundle (cGraphicAutoBind, cGraphicAnimeAutoBind,
+// The binders that set an asset from a bundle (cGraphicAutoBind, cGraphicAnimeAutoBind,
 // cAnimatorAutoBind, cModelAutoBind, cObjectAutoBind) or from the pool (cGraphicPoolAutoBind,
 // cAnimatorPoolAutoBind, cShader*PoolAutoBind) on their component; cAutoDestroyMaterials.
 public class AutoBindTests : GameHost

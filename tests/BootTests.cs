@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
 
-// Jobs 1 and 2: the boot of System from the first scene, and scene changes.
+// The boot of System from the first scene, and scene changes.
 public class BootTests : GameHost
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Job 28: the camera (cCameraManager, cCameraMain with cTweenFOV / cTweenOrthoSize, cCamera,
+// The camera (cCameraManager, cCameraMain with cTweenFOV / cTweenOrthoSize, cCamera,
 // cBillboard), driven as the scene data drove it.
 public class CameraTests : GameHost
 {

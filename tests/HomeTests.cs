@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using VIPNetworkAPI;
 using Xunit;
 
-// Job 13: the Home scene against the game server stand-in.
+// The Home scene against the game server stand-in.
 public class HomeTests : GameHost
 {
 	static List<cHomeEntryPane> Entries(cSceneHome home)

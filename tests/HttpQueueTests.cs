@@ -4,7 +4,7 @@ using Library.Common;
 using VIPNetworkAPI;
 using Xunit;
 
-// Job 8: the HTTP queue (cConnectionManager and cConnectionItem) as the game joins it, through
+// The HTTP queue (cConnectionManager and cConnectionItem) as the game joins it, through
 // cVIPServerConnectManager, against a local HTTP listener that answers in the body cipher. (The
 // timeout is met in NetworkTests.)
 public class HttpQueueTests : GameHost

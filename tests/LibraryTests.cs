@@ -5,7 +5,7 @@ using Serialize;
 using UnityEngine;
 using Xunit;
 
-// Job 27: the pure library code (MersenneTwister, cMath, cBitConverterEx, ProgressValue, Tween, TableBase).
+// The pure library code (MersenneTwister, cMath, cBitConverterEx, ProgressValue, Tween, TableBase).
 public class LibraryTests
 {
 	[Fact]

@@ -5,7 +5,7 @@ using UnityEngine;
 using VIPNetworkAPI;
 using Xunit;
 
-// Jobs 8, 9, 10: the client's API calls, asset bundles and the Loading scene against the game
+// The client's API calls, asset bundles and the Loading scene against the game
 // server stand-in.
 public class NetworkTests : GameHost
 {

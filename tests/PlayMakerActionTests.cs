@@ -7,7 +7,7 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 26: the game's PlayMaker actions, run in an FSM as a state of a graph runs them (the fields a
+// The game's PlayMaker actions, run in an FSM as a state of a graph runs them (the fields a
 // graph would fill are filled here after Reset).
 public class PlayMakerActionTests : GameHost
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-// Job 7: the object pool (cObjectPoolManager, cObjectPoolData, cObjectInfo).
+// The object pool (cObjectPoolManager, cObjectPoolData, cObjectInfo).
 public class PoolTests : GameHost
 {
 	const string None = cObjectPoolManager.NONE_ASSET_BUNDLE;

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using VIPNetworkAPI;
 using Xunit;
 
-// Job 19: the Profile scene, its edit panels, the closeness graph and the item list.
+// The Profile scene, its edit panels, the closeness graph and the item list.
 public class ProfileTests : GameHost
 {
 	// A panel's open and close as the scene's graph runs them (its slide takes 0.3 s).

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 12 (Prologue) and job 21 (the Debug scene).
+// The Prologue scene and the Debug scene.
 public class PrologueTests : GameHost
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using VIPNetworkAPI;
 using Xunit;
 
-// Job 18: the Shop scene against the game server stand-in and the billing stand-in.
+// The Shop scene against the game server stand-in and the billing stand-in.
 public class ShopTests : GameHost
 {
 	static cItemShopListItem[] ItemRows(cSceneShop shop) { return shop.GetComponentInChildren<cItemShopList>().GetComponentsInChildren<cItemShopListItem>(); }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
 
-// Job 6: sounds through cAudioManager, cSystemSEManager and the sound components.
+// Sounds through cAudioManager, cSystemSEManager and the sound components.
 public class SoundTests : GameHost
 {
 	public SoundTests() { Open<cSceneCaution>("Caution"); }

@@ -6,7 +6,7 @@ using UTNotifications;
 using VIPNetworkAPI;
 using Xunit;
 
-// Job 20: the system menu's popups against the game server stand-in.
+// The system menu's popups against the game server stand-in.
 public class SystemMenuTests : GameHost
 {
 	static List<cContactPopupItem> Rows(cContactPopup contact) { return contact.GetComponentsInChildren<cContactPopupItem>().ToList(); }

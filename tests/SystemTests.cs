@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UTNotifications;
 using Xunit;
 
-// Jobs 3, 4, 5, 22, 23, 24 and the chat store: what System's managers do once booted.
+// What System's managers do once booted, and the chat store.
 public class SystemTests : GameHost
 {
 	public SystemTests() { Open<cSceneCaution>("Caution"); }

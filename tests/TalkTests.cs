@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using VIPNetworkAPI;
 using Xunit;
 
-// Jobs 14 and 15: the Talk scene against the game server stand-in: chat over socket.io, history,
+// The Talk scene against the game server stand-in: chat over socket.io, history,
 // unread messages, dates.
 public class TalkTests : GameHost
 {
@@ -97,7 +97,7 @@ public class TalkTests : GameHost
 	}
 
 	//=================================
-	// Job 14: talk
+	// Talk
 	//=================================
 
 	[Fact]
@@ -273,7 +273,7 @@ public class TalkTests : GameHost
 	}
 
 	//=================================
-	// Job 15: dates
+	// Dates
 	//=================================
 
 	static cTalkPane DatePane(cTalkViewDate view, string field) { return (cTalkPane)SceneData.Get(view, field); }

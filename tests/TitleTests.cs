@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Library.Common;
 using Xunit;
 
-// Job 11 (Title) and the dialogs every scene uses (cPopup, cPopupCustom, Utils' common dialogs).
+// The Title scene and the dialogs every scene uses (cPopup, cPopupCustom, Utils' common dialogs).
 public class TitleTests : GameHost
 {
 	[Fact]

@@ -7,7 +7,7 @@ using Library.Common;
 using Xunit;
 using static SceneData;
 
-// Job 25: the UI widgets, driven over frames as the game drives them.
+// The UI widgets, driven over frames as the game drives them.
 public class WidgetTests : GameHost
 {
 	public WidgetTests() { Open<cSceneCaution>("Caution"); }
