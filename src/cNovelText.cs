@@ -74,12 +74,12 @@ public class cNovelText : cMonoBehaviourEx
 				// Text past the MaxLine-th break is cut off and returned for the next page; added
 				// is false when nothing new fits.
 				if (lineCount >= MaxLine) {
-					var rsult = text.Substring(i + 1, text.Length - (i + 1));
+					var rest = text.Substring(i + 1, text.Length - (i + 1));
 					text = text.Substring(0, i);
 
 					added = text.Length > old.TrimEnd('\n').Length;
 					nextTime = Time.time + textSpeed;
-					return rsult;
+					return rest;
 				}
 			}
 		}
