@@ -184,17 +184,10 @@ public class cScrollRectFixed : ScrollRect, IPointerDownHandler, IPointerUpHandl
                 // item is added in the paging direction.
                 if (Mathf.Abs(to - AnchoredPosition) < InfinityScroll.ItemScale) { to += (m_PagingDirection == cnxDefine.eDirection.Reverse) ? -InfinityScroll.ItemScale : InfinityScroll.ItemScale; }
 
-                var viTween = new System.Collections.Hashtable();
-                viTween.Add("From", AnchoredPosition);
-                viTween.Add("To", to);
-                viTween.Add("easetype", iTween.EaseType.easeOutCirc);
-                viTween.Add("time", m_Smooth);
-                viTween.Add("onupdate", "iTween_ValueToUpdate");
-                viTween.Add("oncomplete", "iTween_ValueToFinished");
                 // Stops any running tween so that two ValueTo calls never drive the position at
                 // once.
                 iTween.Stop(this.gameObject);
-                iTween.ValueTo(this.gameObject, viTween);
+                TweenTo(to);
 
                 // A one-off direction from PagingReverse applies to a single page, then the
                 // configured auto direction returns.
@@ -253,15 +246,8 @@ public class cScrollRectFixed : ScrollRect, IPointerDownHandler, IPointerUpHandl
         var to  = AnchoredPosition - off;
         if (Mathf.Abs(off) > InfinityScroll.ItemScale / 2f) { to += InfinityScroll.ItemScale * ((off > 0f) ? 1 : -1); }
 
-        var viTween = new System.Collections.Hashtable();
-        viTween.Add("From", AnchoredPosition);
-        viTween.Add("To", to);
-        viTween.Add("easetype", iTween.EaseType.easeOutCirc);
-        viTween.Add("time", m_Smooth);
-        viTween.Add("onupdate", "iTween_ValueToUpdate");
-        viTween.Add("oncomplete", "iTween_ValueToFinished");
         iTween.Stop(this.gameObject);
-        iTween.ValueTo(this.gameObject, viTween);
+        TweenTo(to);
     }
 
     // ドラッグビギン時のイベント.
@@ -339,6 +325,13 @@ public class cScrollRectFixed : ScrollRect, IPointerDownHandler, IPointerUpHandl
             }
         }        
 
+        TweenTo(to);
+    }
+
+    // The position eases from where it is to the given one; iTween calls back by name each frame
+    // and at the end.
+    void TweenTo(float to)
+    {
         var viTween = new System.Collections.Hashtable();
         viTween.Add("From", AnchoredPosition);
         viTween.Add("To", to);
