@@ -16,14 +16,12 @@ public class cNewsPopupItem : cMonoBehaviourEx {
 
 	private VIPNetworkAPI.News news;
 	private VIPNetworkAPI.ResGetNewsDetail detail;
-	private VIPNetworkAPI.News requestedNews;
 
 	/// <summary>
 	/// Resets to collapsed and clears any cached detail, since rows are reused for other news.
 	/// </summary>
 	public void SetNews(VIPNetworkAPI.News news) {
 		detail = null;
-		requestedNews = null;
 		ShowDetail(false);
 
 		this.news = news;
@@ -48,7 +46,6 @@ public class cNewsPopupItem : cMonoBehaviourEx {
 		var req = new VIPNetworkAPI.GetNewsDetail();
 		req.newsId = news.newsId;
 		req.type = news.type;
-		requestedNews = news;
 		cSystem.VIPServerMgr.Post(this, req);
 	}
 
@@ -67,8 +64,7 @@ public class cNewsPopupItem : cMonoBehaviourEx {
 	public override bool Notify(cMonoBehaviourEx subject) {
 		subject.EachConnectFinishSubject(responses => {
 			var res = VIPNetworkHelper.GetAPI<VIPNetworkAPI.ResGetNewsDetail>(responses);
-			if(res != null && requestedNews != null && requestedNews == news) {
-				requestedNews = null;
+			if(res != null && res.newsId == news.newsId && res.type == news.type) {
 				detail = res;
 				bodyText.SetMessage(res.body);
 				// Reading the detail clears the new mark locally.
