@@ -73,7 +73,7 @@ public static class AccountKeeper
 
     private static string GetBackupFilePath()
     {
-        var directory = GetPublicDirectory();
+        var directory = GetPrivateDirectory();
         var filename = GetHash("tkmkkrs" + Utils.GetDeviceModelName() + ActiveNetwork.ENV.ToString().ToLower());
         return directory + "/" + filename;
     }
@@ -83,15 +83,19 @@ public static class AccountKeeper
         return cUtility.GetHashSHA256(System.Text.Encoding.UTF8.GetBytes(src));
     }
 
-    private static string GetPublicDirectory()
+    // The app's internal storage: no other app can read the account copy there.
+    private static string GetPrivateDirectory()
     {
         using (
-            var environment
-                = new AndroidJavaClass("android.os.Environment"))
+            var player
+                = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (
+            var activity
+                = player.GetStatic<AndroidJavaObject>("currentActivity"))
         {
             using (
                 var path
-                    = environment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
+                    = activity.Call<AndroidJavaObject>("getFilesDir"))
             {
                 return path.Call<string>("toString");
             }

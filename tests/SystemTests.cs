@@ -60,7 +60,10 @@ public class SystemTests : GameHost
 	public void AccountBackupSurvivesAWipedPreferenceFile()
 	{
 		Utils.SaveAccountTransaction((save, account) => { account.MemberId = 7; account.MemberRandKey = "kept"; });
+		// The copy stays in the game's own storage, beside the account file.
+		int files = Directory.GetFiles(Application.persistentDataPath).Length;
 		AccountKeeper.KeepAccount();
+		Assert.Equal(files + 1, Directory.GetFiles(Application.persistentDataPath).Length);
 		cSystem.PrefMgr.ResetAllPreferenceFile();
 		Assert.False(cSystem.PrefMgr.AccountData.HasAccount());
 

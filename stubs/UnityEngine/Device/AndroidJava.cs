@@ -1,11 +1,10 @@
 // Stand-in for Unity's AndroidJavaClass / AndroidJavaObject (written fresh from Unity's
 // documented behaviour). There is no Java VM here: the few Java calls the game makes answer as
-// this desktop would (the external storage is a folder of the run, the package is the
+// this desktop would (the app's files folder is its persistent data folder, the package is the
 // Application's identifier and version); any other call throws AndroidJavaException as a missing
 // Java method does.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -32,10 +31,7 @@ namespace UnityEngine
 		{
 			switch (member)
 			{
-				case "android.os.Environment.getExternalStorageDirectory":
-					string dir = Path.Combine(Application.RunDirectory, "ExternalStorage");
-					Directory.CreateDirectory(dir);
-					return new AndroidJavaObject("java.io.File", dir);
+				case "android.app.Activity.getFilesDir": return new AndroidJavaObject("java.io.File", Application.persistentDataPath);
 				case "java.io.File.toString": return m_Value;
 				case "com.unity3d.player.UnityPlayer#currentActivity": return new AndroidJavaObject("android.app.Activity", null);
 				case "android.app.Activity.getApplicationContext": return new AndroidJavaObject("android.content.Context", null);
