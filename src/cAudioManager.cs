@@ -809,9 +809,9 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
             // running ends. Stop ignores ID_NONE, so the first PlayBGM call passes through safely.
             Stop(m_BgmID[(byte)(((int)m_BgmGroup == 0) ? 1 : 0)]);
             m_CrossFadeValue = m_CrossFadeTime = 0.0f;
-            // If PlayCore returned ID_NONE (30 sounds already playing or a missing asset), the key
-            // "-1" is absent and this indexer throws.
-            mInfos[m_BgmID[(byte)(int)m_BgmGroup].ToString()].Object.volume = m_fBGMVolume * m_FadeNowVolume;
+            // PlayCore gives ID_NONE (30 sounds already playing or a missing asset): no volume to set.
+            if (mInfos.ContainsKey(m_BgmID[(byte)(int)m_BgmGroup].ToString()))
+                mInfos[m_BgmID[(byte)(int)m_BgmGroup].ToString()].Object.volume = m_fBGMVolume * m_FadeNowVolume;
         }
 
         return m_BgmID[(byte)(int)m_BgmGroup];
@@ -870,7 +870,8 @@ public class cAudioManager : Library.DesignPattern.cFlyweight<AudioSource, strin
         {
             Stop(m_BgmID[(byte)(((int)m_BgmGroup == 0) ? 1 : 0)]);
             m_CrossFadeValue = m_CrossFadeTime = 0.0f;
-            mInfos[m_BgmID[(byte)(int)m_BgmGroup].ToString()].Object.volume = m_fBGMVolume * m_FadeNowVolume;
+            if (mInfos.ContainsKey(m_BgmID[(byte)(int)m_BgmGroup].ToString()))
+                mInfos[m_BgmID[(byte)(int)m_BgmGroup].ToString()].Object.volume = m_fBGMVolume * m_FadeNowVolume;
         }
 
         return m_BgmID[(byte)(int)m_BgmGroup];

@@ -122,6 +122,10 @@ public class SoundTests : GameHost
 		Audio.StopBgm();
 		Frames(1);
 		Assert.False(Audio.IsPlaying(fourth));
+
+		// A BGM that can't be had, by name or as a source, plays nothing and throws nothing.
+		Assert.Equal(cAudioManager.ID_NONE, Audio.PlayBGM("Prefab/Audio/BGM/none"));
+		Assert.Equal(cAudioManager.ID_NONE, Audio.PlayBGM((AudioSource)null));
 	}
 
 	[Fact]
