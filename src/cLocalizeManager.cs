@@ -81,6 +81,7 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
     public void Localize(cLocalizeItem obs, string property)
     {
         string local_property = property;
+        var result = cnxDefine.eSendType.Success;
 
         if (!m_LocalizedCache.ContainsKey(property) || m_LocalizedCache[property].Language != Language)
         {
@@ -106,6 +107,11 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
                     local_property = m_DefineData[property][Language].ToString();
                     RegisterObserver(obs, property, local_property);
                 }
+                else
+                {
+                    // A key the definition data lacks: the item keeps its own text.
+                    result = cnxDefine.eSendType.Failed;
+                }
             }
 
         }
@@ -116,7 +122,7 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
         }
 
         this.m_pSubjectData.Clear();
-        this.m_pSubjectData.Add(cnxDefine.eSendType.Success, new object[] { local_property });
+        this.m_pSubjectData.Add(result, new object[] { local_property });
         obs.Notify(this);
     }
 
@@ -173,9 +179,10 @@ public class cLocalizeManager : cSingleton<cLocalizeManager>
     {
         if (m_LocalizedCache != null)
         {
-            foreach (var info in m_LocalizedCache)
+            // Copies are walked: items that start meanwhile on the main thread add to the cache.
+            foreach (var info in new List<KeyValuePair<string, cLocalizeCacheInfo>>(m_LocalizedCache))
             {
-                foreach (var obs in info.Value.Observers)
+                foreach (var obs in new List<cLocalizeItem>(info.Value.Observers))
                 {
                     yield return Ninja.JumpToUnity;
                     Localize(obs, info.Key);

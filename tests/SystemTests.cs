@@ -88,12 +88,23 @@ public class SystemTests : GameHost
 		// A second label of the same key takes the cached text.
 		var second = new GameObject("second").AddComponent<cLocalizeItemText>();
 		SceneData.Set(second, "m_Property", "button_retry");
+		var third = new GameObject("third").AddComponent<cLocalizeItemText>();
+		SceneData.Set(third, "m_Property", "button_close");
+		// A key that the data does not hold keeps the label's own text.
+		var own = new GameObject("own").AddComponent<cLocalizeItemText>();
+		own.GetComponent<Text>().text = "own";
+		SceneData.Set(own, "m_Property", "no_such_key");
 		Frames(1);
+		Assert.Equal("own", own.GetComponent<Text>().text);
 
-		// A switch of language reaches both started labels through Reflesh, and the cached key too.
+		// A switch of language reaches the started labels through Reflesh, and the cached key too;
+		// a label that starts while the refresh runs does not stop it.
 		cSystem.LocalizeMgr.Language = SystemLanguage.English;
 		cSystem.LocalizeMgr.Reflesh();
-		Assert.True(Until(() => label.GetComponent<Text>().text == "Retry" && second.GetComponent<Text>().text == "Retry"));
+		Assert.True(Until(() => label.GetComponent<Text>().text == "Retry"));
+		var late = new GameObject("late").AddComponent<cLocalizeItemText>();
+		SceneData.Set(late, "m_Property", "button_title");
+		Assert.True(Until(() => second.GetComponent<Text>().text == "Retry" && third.GetComponent<Text>().text == "Close" && late.GetComponent<Text>().text == "To title"));
 		Assert.Equal("Retry", Localize.S("button_retry"));
 		Assert.Equal("Buy Potion?", Localize.S("popup_buy_item_body_format", "Potion"));
 		// A key that the data does not hold gives an empty text; so does a language it lacks.
