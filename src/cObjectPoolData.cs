@@ -601,12 +601,11 @@ public class cObjectPoolData : cMonoBehaviourEx
                         // 読み込んだAseetBundleの例外チェック
                         if (subject.SubjectData[i].Argument == null || subject.SubjectData[i].Argument.Length <= 0)
                         {
-                            // An empty bundle result sets the error flag but fires no event,
-                            // unlike the connection failures below.
                             Log.Warn("AssetBundleの読み込みに失敗しました。 AssetBundleName:" + AssetBundleName + " AssetName:" + AssetName);
 
                             // 読み込み失敗
                             m_LoadError = true;
+                            Invoke(eEvntType.LoadError);
                         }
                         else
                         {

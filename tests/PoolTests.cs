@@ -67,6 +67,11 @@ public class PoolTests : GameHost
 			Assert.Null(pool.GetSprite("core", "home_sonozaki"));
 			Frames(1);
 			Assert.Empty(pool.GetComponents<cObjectPoolData>());
+
+			// A sheet that the bundle lacks comes back empty: loadError.
+			bool missing = false;
+			pool.SetObjectPool("model", "anime/none", typeof(Sprite), true, null, d => missing = d.IsLoadError);
+			Assert.True(Until(() => missing, 3000, true));
 		}
 	}
 
