@@ -189,7 +189,7 @@ public class cTalkEventController : cMonoBehaviourEx
         advController.RemoveCharacter(CharPosition);
         advController.RemoveAllObject();
         advController.RemoveEffect(Effect.All, CharPosition);
-        advController.StopBgm();
+        StopBgm();
     }
 
     public void ShowBackground(string filename)

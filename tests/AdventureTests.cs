@@ -190,6 +190,12 @@ public class AdventureTests : GameHost
 			Assert.Equal(30f, letter.transform.localEulerAngles.z, 3);
 			Assert.Empty(chara.GetEffects());
 
+			// A reset stage plays the same state's music again.
+			talk.ResetScene();
+			Assert.True(Until(() => !Playing("bgm_sample"), 60));
+			talk.SetState(state);
+			Assert.True(Until(() => Playing("bgm_sample"), 3000, true));
+
 			// startScenario plays an adventure that goes back to Talk (here the debug menu's sample:
 			// fades, effects, objects, shake, wipes, waits).
 			cSystem.VIPSystemMgr.talkCharId = 2;
