@@ -199,6 +199,8 @@ public class cImageNumber : cMonoBehaviourEx {
 		} else if (_val_digit < m_NumberData.Count) {
 			_removeNumber_act(_val_digit, m_NumberData.Count);
 		}
+		// The change is applied; a later update (a header, a finished count) leaves the digits as they are.
+		m_Digit[(int)Library.Common.cnxDefine.eStateON.OFF] = _val_digit;
 
 		if (m_NumberData != null) {
 			var _val = m_Now;
@@ -287,8 +289,9 @@ public class cImageNumber : cMonoBehaviourEx {
 
 	public void SetValue(int value, int from, float time, iTween.EaseType ease_type)
 	{
-		// A zero or negative time applies the value at once without any tween.
+		// A zero or negative time applies the value at once without any tween, and stops a running one.
 		if (time <= 0f) {
+			iTween.Stop(m_pInfo.GameObject);
 			m_Now = value;
 			Value_OnUpdate(value);
 		} else {

@@ -468,6 +468,21 @@ public class WidgetTests : GameHost
 		digits.SetValue(7, 0f);
 		Frames(2);
 		Assert.Equal("7%", shown());
+		// A count that ends on one more digit adds that one digit only, also when the footer is set
+		// after it.
+		digits.SetValue(12, 0.01f);
+		Frames(4);
+		digits.Footer = Sprites(1)[0];
+		Frames(1);
+		Assert.Equal("12%", shown());
+		Assert.Equal(3, number.transform.childCount);
+		// A value set at once stops a count still running.
+		digits.SetValue(900, 0.5f);
+		Frames(3);
+		digits.SetValue(5, 0f);
+		Frames(40);
+		Assert.Equal(5, digits.Value);
+		Assert.Equal("5%", shown());
 
 		var master = ScriptableObject.CreateInstance<cCharMasterSetting>();
 		var character = new cCharMasterSetting.CharMaster();
