@@ -71,7 +71,12 @@ public class LibraryTests
 		// A read past the end is zero-padded, as GetSubArray says.
 		Assert.Equal(new byte[] { 0x78, 0x9A, 0, 0 }, cBitConverterEx.GetSubArray(bytes, 3, 4));
 		Assert.Equal(0x789A0000u, cBitConverterEx.ToUInt32(bytes, 3, cBitConverterEx.Endian.Big));
+		// A struct's fields are read back to back: a bool takes one byte, a char two.
+		var flags = cBitConverterEx.ToStruct<Flags>(new byte[] { 1, 0x41, 0, 5, 0 }, 0, cBitConverterEx.Endian.Little);
+		Assert.Equal((true, 'A', (short)5), (flags.on, flags.letter, flags.count));
 	}
+
+	struct Flags { public bool on; public char letter; public short count; }
 
 	[Fact]
 	public void ProgressValueAdvancesBySections()

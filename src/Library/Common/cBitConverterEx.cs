@@ -184,7 +184,7 @@ namespace Library.Common {
                             field.SetValue(instance, value2);
                         }
 
-                        offset += fieldType.IsValueType ? Marshal.SizeOf(fieldType) : GetClassSize(fieldType);
+                        offset += fieldType.IsValueType ? GetValueSize(fieldType) : GetClassSize(fieldType);
                     }
 
                     return instance;
@@ -221,9 +221,9 @@ namespace Library.Common {
                         var offset = 0;
 
                         // Fields are read back to back in the order GetFields returns them. Each
-                        // field's offset is the sum of Marshal.SizeOf of the earlier fields, with
-                        // no alignment padding added. For example, an int followed by a short
-                        // reads the short at startIndex + 4.
+                        // field's offset is the sum of the bytes read for the earlier fields (a
+                        // bool 1, a char 2), with no alignment padding added. For example, an int
+                        // followed by a short reads the short at startIndex + 4.
                         foreach (var field in fields) {
                             var fieldType = field.FieldType;
 
@@ -234,7 +234,7 @@ namespace Library.Common {
 
                             var value1 = ToStruct(value, startIndex + offset, endian, fieldType);
                             field.SetValue(instance, value1);
-                            offset += Marshal.SizeOf(fieldType);
+                            offset += GetValueSize(fieldType);
                         }
 
                         return instance;
@@ -246,8 +246,16 @@ namespace Library.Common {
         private static int GetClassSize(Type type) {
             var size = 0;
             foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-                size += field.FieldType.IsValueType ? Marshal.SizeOf(field.FieldType) : GetClassSize(field.FieldType);
+                size += field.FieldType.IsValueType ? GetValueSize(field.FieldType) : GetClassSize(field.FieldType);
             return size;
+        }
+
+        // The bytes ToStruct reads for a value: a bool takes 1 and a char 2 (not their marshaled
+        // 4 and 1), and a struct its fields back to back.
+        private static int GetValueSize(Type type) {
+            if (type == typeof(bool)) return 1;
+            if (type == typeof(char)) return 2;
+            return type.IsPrimitive ? Marshal.SizeOf(type) : GetClassSize(type);
         }
 
         #region 배열 처리
