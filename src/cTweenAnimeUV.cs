@@ -206,9 +206,9 @@ public class cTweenAnimeUV : cUiTweener
 	/// </summary>
 	protected override void OnUpdate (float factor, bool is_finished)
 	{
-		// The factor 0..1 spans every frame; truncation keeps the result at or below the last
-		// index, for example 7 on a 4x2 sheet.
-		value = (int)(((m_Partition.x * m_Partition.y - 1) + 0.9999f) * factor);
+		// The factor 0..1 spans the frames from the start frame to the last; truncation keeps the
+		// result at or below the last index, for example 7 on a 4x2 sheet.
+		value = m_nFrom + (int)(((m_Partition.x * m_Partition.y - 1 - m_nFrom) + 0.9999f) * factor);
 	}
 
 	/// <summary>

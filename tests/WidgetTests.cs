@@ -105,6 +105,15 @@ public class WidgetTests : GameHost
 		// The last cell of a 2x2 sheet: column 1 counted from the right, row 1 from the top (uv origin
 		// at the bottom left).
 		Assert.Equal(new Rect(0f, 0f, 0.5f, 0.5f), raw.uvRect);
+
+		// Begin goes on from the cell shown to the last one.
+		var strip = Ui("strip").AddComponent<cTweenAnimeUV>();
+		Set(strip, "m_Partition", new Point(2, 2));
+		strip.value = 2;
+		cells.Clear();
+		cTweenAnimeUV.Begin(strip.gameObject, 0.2f, 0);
+		Assert.True(Wait(() => { cells.Add(strip.value); return !strip.enabled; }));
+		Assert.Equal(new[] { 2, 3 }, cells.OrderBy(n => n));
 	}
 
 	[Fact]
