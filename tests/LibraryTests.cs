@@ -58,6 +58,10 @@ public class LibraryTests
 		Assert.Equal(7, ip);
 		Assert.Equal(-0.5f, cMath.Modf(-0.5f, out ip), 4);
 		Assert.Equal(0, ip);
+		Assert.Equal(new[] { 3, 2, -3, -2 }, new[] { cMath.Round(2.5f), cMath.Round(2.4f), cMath.Round(-2.7f), cMath.Round(-2.2f) });
+		// Slerp keeps to the arc; vectors almost parallel blend linearly.
+		Assert.Equal(0.7071f, cMath.SlerpVector3(Vector3.right, Vector3.up, 0.5f).x, 4);
+		Assert.True(new Vector3(1f, 5e-5f, 0f) == cMath.SlerpVector3(Vector3.right, new Vector3(1f, 1e-4f, 0f), 0.5f));
 	}
 
 	[Fact]

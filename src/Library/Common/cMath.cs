@@ -101,10 +101,11 @@ namespace Library.Common
 			if (start == end) return copy_start;
 
 			// The dot product of two unit vectors gives the angle between them. Float error can
-			// push it just past ±1, where Acos returns NaN.
-			float t1 = (float)Math.Acos(Vector3.Dot(start, end));
-			// For opposite vectors t1 is π, so this is near zero and the division below blows up.
+			// push it just past ±1, so it is clamped for Acos.
+			float t1 = (float)Math.Acos(Mathf.Clamp(Vector3.Dot(start, end), -1f, 1f));
 			float base_t = (float)Math.Sin(t1);
+			// Nearly parallel or opposite vectors give a sine near zero: they are blended linearly.
+			if (Math.Abs(base_t) < 1e-5f) return copy_start + (copy_end - copy_start) * t;
 			float beta1 = (float)Math.Sin(t1 * (1 - t));
 			float beta2 = (float)Math.Sin(t1 * t);
 
@@ -517,10 +518,8 @@ namespace Library.Common
 		/// <returns></returns>
 		public static int Round(float value)
 		{
-			// Rounds half up only for positive values. For negatives, value - (int)value is
-			// negative, so the result is truncation toward zero. Example: 2.5 gives 3, and -2.7
-			// gives -2.
-			return (int)((value - ((int)value) >= 0.5f) ? value + 1 : value);
+			// Rounds half away from zero. Example: 2.5 gives 3, and -2.7 gives -3.
+			return (int)((value - ((int)value) >= 0.5f) ? value + 1 : (value - ((int)value) <= -0.5f) ? value - 1 : value);
 		}
 		/// <summary>
 		/// void sincos(float value, out float s, out float c);
